@@ -1,0 +1,7 @@
+namespace Zalvazo.CustomArgs
+{
+	/// <summary>
+	/// Raised when the user picks contact us; ContactUsArgs carries the request.
+	/// </summary>
+	public delegate void ContactUsEventHandler( object sender, ContactUsArgs e );
+}
