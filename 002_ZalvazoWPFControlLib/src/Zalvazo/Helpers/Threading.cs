@@ -7,7 +7,7 @@ namespace Zalvazo.Helpers
     /// Runs a callback on the thread that owns the given dispatcher, calling it directly when
     /// already there and blocking with Invoke otherwise.
     /// </summary>
-    class Threading
+    public class Threading
     {
         private Dispatcher DispatcherObject;
         private MakeThreadSafeDelegate MakeThreadSafeCallback;
@@ -31,7 +31,7 @@ namespace Zalvazo.Helpers
         private delegate void MakeThreadSafeDelegate(ThreadSafeDelegate sender, object[] args);
         private delegate void MakeThreadSafeDelegateNoArgs(ThreadSafeDelegateNoArgs sender);
 
-        public void MakeThreadSafe(ThreadSafeDelegate sender, object[] args)
+        public void MakeThreadSafe(ThreadSafeDelegate sender, params object[] args)
         {
             // The method-group delegate is built once and cached, so later cross-thread calls
             // reuse it instead of allocating a new one.
