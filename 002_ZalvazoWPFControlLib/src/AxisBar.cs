@@ -336,6 +336,7 @@ namespace Zalvazo.WPF_ControlLib
         private void Event_Width_Changed(object sender, EventArgs args)
         {
             UpdateBarCalcValues();
+            UpdateBar();
         }
 
         /// <summary>

@@ -346,7 +346,7 @@ namespace Zalvazo.WPF_ControlLib
             Int32 xRange = (xMin < xMax) ? xMax - xMin : xMin - xMax;
             Int32 yRange = (yMin < yMax) ? yMax - yMin : yMin - yMax;
             // yC is the output midpoint; the dead band around the centre of x is held at it.
-            Int32 yC = (yMin < yMax) ? (yRange + yMin) / 2 : (yRange + yMax) / 2;
+            Int32 yC = yRange / 2;
             xRange += 1;
             Int32[] data = new Int32[xRange];
 

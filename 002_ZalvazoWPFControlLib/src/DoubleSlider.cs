@@ -370,11 +370,6 @@ public class DoubleSlider : Control
     protected override void OnInitialized(EventArgs e)
     {
         base.OnInitialized(e);
-        // Resets all three values to 0 once the control is initialized, overwriting any value set
-        // earlier.
-        LeftValue = 0;
-        RightValue = 0;
-        MiddleValue = 0;
     }
 
     public override void OnApplyTemplate()

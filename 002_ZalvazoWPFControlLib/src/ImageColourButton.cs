@@ -236,13 +236,8 @@ namespace Zalvazo.WPF_ControlLib
 			DependencyProperty.Register("DefaultBrush",
 				typeof(Brush),
 				typeof(ImageColourButton), 
-				new FrameworkPropertyMetadata());
+				new FrameworkPropertyMetadata(DefaultPropertyChanged));
 
-        /// <summary>
-        /// Unlike the other brush properties, DefaultBrush is registered without a change callback
-        /// in its metadata. So this event is raised only through code that calls OnDefaultChanged
-        /// or DefaultPropertyChanged.
-        /// </summary>
         public static readonly RoutedEvent DefaultChangedEvent = EventManager.RegisterRoutedEvent("DefaultChanged", 
 			RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourButton));
 

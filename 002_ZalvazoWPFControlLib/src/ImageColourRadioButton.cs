@@ -232,15 +232,10 @@ namespace Zalvazo.WPF_ControlLib
         #endregion
 
         #region default
-        /// <summary>
-        /// Registered with empty metadata and no change callback, so DefaultPropertyChanged is
-        /// never called by the property system and DefaultChanged is not raised when DefaultBrush
-        /// changes.
-        /// </summary>
         [Category("Image Colour Radio Button")]
         public static readonly DependencyProperty DefaultBrushProperty =
             DependencyProperty.Register("DefaultBrush", typeof(Brush), typeof(ImageColourRadioButton)
-                , new FrameworkPropertyMetadata());
+                , new FrameworkPropertyMetadata(DefaultPropertyChanged));
 
         /// <summary>
         /// Declared with a handler type while the other brush events use the event args type; both
@@ -250,10 +245,6 @@ namespace Zalvazo.WPF_ControlLib
            EventManager.RegisterRoutedEvent("DefaultChanged", RoutingStrategy.Bubble,
                                typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourRadioButton));
 
-        /// <summary>
-        /// Has the shape of a change callback, but the DefaultBrush registration above does not
-        /// name it.
-        /// </summary>
         public static void DefaultPropertyChanged(DependencyObject dependencyObject,
             DependencyPropertyChangedEventArgs args)
         {

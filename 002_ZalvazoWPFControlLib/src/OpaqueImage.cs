@@ -19,15 +19,19 @@ public class OpaqueImage : Image
         }
         set
         {
-            // Setting Source through the base Image bypasses this setter, so the hit mask would
-            // not be rebuilt.
             base.Source = value;
-            UpdateMask();
         }
     }
 
+    /// <summary> Rebuilds the mask however Source is set (code, XAML, binding or style).</summary>
+    protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+    {
+        base.OnPropertyChanged(e);
+        if (e.Property == SourceProperty) UpdateMask();
+    }
+
     /// <summary> Updates the mask based on the source image.</summary>
-    /// <remarks> Called when the source property is set. </remarks>
+    /// <remarks> Called when the source property changes. </remarks>
     private void UpdateMask()
     {
 

@@ -30,7 +30,7 @@ namespace Zalvazo.WPF_ControlLib
 
         /// <summary>
         /// Default of 5000 ms. Zero stops cycling and values under MinimumDisplayTime are raised to
-        /// it, but only when changed after the template is applied.
+        /// it.
         /// </summary>
         public static readonly DependencyProperty DisplayTimeProperty =
             DependencyProperty.Register
@@ -164,10 +164,8 @@ namespace Zalvazo.WPF_ControlLib
             m_timerNewsChange = new System.Timers.Timer();
             m_timerNewsChange.AutoReset = true;
             m_timerNewsChange.Elapsed += new ElapsedEventHandler(TimerNewsChange_Elapsed);
-            // Takes DisplayTime as is here; the zero and minimum rules apply only in
-            // OnDisplayTimeChanged.
-            m_timerNewsChange.Interval = DisplayTime;
-            m_timerNewsChange.Start();
+            // The zero and minimum rules of OnDisplayTimeChanged apply here too.
+            OnDisplayTimeChanged(DisplayTime, DisplayTime);
         }
         #endregion
 
@@ -277,6 +275,7 @@ namespace Zalvazo.WPF_ControlLib
             // A null document means the load failed; the list is cleared so the ticker stops
             // advancing.
             m_rssDocument = args[0] as XmlDocument;
+            m_currentNewsItem = null;
             if (m_rssDocument == null)
             {
                 // Error loading rss document, disable control
@@ -321,15 +320,15 @@ namespace Zalvazo.WPF_ControlLib
             if (m_newsList == null) return;
             if (m_newsList.Count == 0) return;
 
-            // Starts at the first item, then walks siblings. A sibling that is not an item, such
-            // as an RSS channel element after the items, is shown as is.
+            // Starts at the first item, then walks siblings, skipping any that are not items.
             if (m_currentNewsItem == null)
             {
                 m_currentNewsItem = m_newsList[0];
             }
             else
             {
-                m_currentNewsItem = m_currentNewsItem.NextSibling;
+                do m_currentNewsItem = m_currentNewsItem.NextSibling;
+                while (m_currentNewsItem != null && m_currentNewsItem.Name != m_newsList[0].Name);
             }
 
             // Past the last sibling, wraps back to the first item.

@@ -35,7 +35,7 @@ namespace Zalvazo.WPF_ControlLib.Colour
             {
                 // Hue splits into six 60-degree sectors; i picks the sector and f is the position
                 // within it. Example: hue 90, s 1, v 1 gives i 1, f 0.5, qv 0.5, so R 0.5, G 1, B
-                // 0, which is 127, 255, 0.
+                // 0, which is 128, 255, 0.
                 var hf = hue / 60.0;
                 var i = (int)Math.Floor(hf);
                 var f = hf - i;
@@ -114,11 +114,11 @@ namespace Zalvazo.WPF_ControlLib.Colour
 
             }
 
-            // Truncates instead of rounding, so 0.5 becomes 127, and clamps values above 1 or
-            // below 0 into 0..255.
-            rValue.R = (byte)(Clamp((int)(R * 255.0)));
-            rValue.G = (byte)(Clamp((int)(G * 255.0)));
-            rValue.B = (byte)(Clamp((int)(B * 255.0)));
+            // Rounds to the nearest byte, so a colour read by ToHsv comes back unchanged, and clamps
+            // values above 1 or below 0 into 0..255.
+            rValue.R = (byte)(Clamp((int)Math.Round(R * 255.0)));
+            rValue.G = (byte)(Clamp((int)Math.Round(G * 255.0)));
+            rValue.B = (byte)(Clamp((int)Math.Round(B * 255.0)));
             return rValue;
         }
 
@@ -173,8 +173,8 @@ namespace Zalvazo.WPF_ControlLib.Colour
     }
 
     /// <summary>
-    /// Hue wraps by only one turn, so 400 is stored as 40 but 800 stays above 360. Saturation and
-    /// value throw outside 0..1.
+    /// Hue wraps into [0, 360), so 400 is stored as 40 and -30 as 330. Saturation and value throw
+    /// outside 0..1.
     /// </summary>
     public class Hsv
     {
@@ -198,11 +198,11 @@ namespace Zalvazo.WPF_ControlLib.Colour
                 }
                 else if (value < 0.0)
                 {
-                    m_hue = value + 360.0;
+                    m_hue = (value % 360.0 + 360.0) % 360.0;
                 }
-                else if (value > 360.0)
+                else if (value >= 360.0)
                 {
-                    m_hue = value - 360.0;
+                    m_hue = value % 360.0;
                 }
                 else
                 {

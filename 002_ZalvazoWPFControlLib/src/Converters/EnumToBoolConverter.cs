@@ -27,7 +27,7 @@ namespace Zalvazo.WPF_ControlLib.Converters
             if(checkValue == null) { return DependencyProperty.UnsetValue; }
 
             // Only a checked control should map back, to the enum member named by the parameter.
-            return Enum.Parse(targetType, checkValue);
+            return true.Equals(value) ? Enum.Parse(targetType, checkValue) : Binding.DoNothing;
         }
     }
 }
