@@ -16,11 +16,11 @@ namespace Zalvazo.Devices
 		public enum Instruction : byte
 		{
 			/// <summary>Send this instruction to set a value</summary>
-			SetValue = 0 ,
+			Command = 0 ,
 			/// <summary>Send this instruction to broadcast a value to the whole group</summary>
-			BroadcastValue = 1 ,
+			Set = 1 ,
 			/// <summary>Send this instruction to retrieve a value</summary>
-			GetValue = 2 ,
+			Get = 2 ,
 		}
 
 		/// <summary>
@@ -32,6 +32,8 @@ namespace Zalvazo.Devices
 			Mode = 1 ,
 			/// <summary>Sets LED brightness</summary>
 			LedBrightness = 2 ,
+			/// <summary>Sets the LED colour (R, G, B)</summary>
+			Rgb = ProjectChoices.GroupRgbCommand ,
 		}
 
 		/// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.IO;
-using Zalvazo.Devices.WinUsb;
 
 namespace Zalvazo.Devices.BulkDevice
 {
@@ -29,12 +28,11 @@ namespace Zalvazo.Devices.BulkDevice
         }
 
         /// <summary>
-        /// The finalizer passes true, so the event-unhooking branch of Dispose also runs during
-        /// finalization.
+        /// The finalizer passes false: the event-unhooking branch of Dispose runs only on Dispose().
         /// </summary>
         ~DataBulkEndpointDevice()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
         /// <summary>
@@ -99,7 +97,7 @@ namespace Zalvazo.Devices.BulkDevice
         {
             // The whole file is read into memory on the calling thread, so a missing or unreadable
             // file throws here and raises no upload event.
-            UploadData(File.ReadAllBytes(filename));
+            UploadData(System.IO.File.ReadAllBytes(filename));
         }
 
         /// <summary>
@@ -217,10 +215,8 @@ namespace Zalvazo.Devices.BulkDevice
                 bool success = Write(data, bytesSent, packetSize, true, out bytesWritten);
                 if (success == false)
                 {
-                    // A failed write raises UploadFailed here and again below, since bytesSent
-                    // then falls short of data.Length.
                     FireUploadFailedEvent("Write failed with error: " + LastError);
-                    break;
+                    return;
                 }
 
                 // Advances by the count the device accepted, not by packetSize, so a short write
@@ -267,16 +263,14 @@ namespace Zalvazo.Devices.BulkDevice
                         }
                         else
                         {
-                            // After this break, the check below raises DownloadFailed a second
-                            // time for the incomplete transfer.
                             FireDownloadFailedEvent("Firmware download fail. Read error code: " + LastError);
-                            break;
+                            return;
                         }
                     }
                     catch (Exception ex)
                     {
                         FireDownloadFailedEvent("Firmware download fail. Exception thrown: " + ex.Message);
-                        break;
+                        return;
                     }
                 }
 

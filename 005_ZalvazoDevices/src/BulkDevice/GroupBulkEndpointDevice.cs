@@ -1,5 +1,4 @@
 using System;
-using Zalvazo.Devices.WinUsb;
 
 namespace Zalvazo.Devices.BulkDevice
 {

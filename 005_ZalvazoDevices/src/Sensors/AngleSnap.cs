@@ -1,3 +1,4 @@
+using System.Xml;
 using Zalvazo.WPF_ControlLib.MVVM;
 
 namespace Zalvazo.Devices.Sensors
@@ -5,6 +6,7 @@ namespace Zalvazo.Devices.Sensors
     public class AngleSnap : BindableBase
     {
         public const int SIZE = 1;
+        public const string XML_TAG = "AngleSnap";
 
         private bool m_value;
 
@@ -31,5 +33,36 @@ namespace Zalvazo.Devices.Sensors
         {
             Serialize(ref data, index, Value);
         }
+
+        #region Xml
+        public string XmlTag()
+        {
+            return XML_TAG;
+        }
+
+        /// <summary>
+        /// Appends &lt;AngleSnap&gt;True&lt;/AngleSnap&gt; (or False) to parent and returns it.
+        /// </summary>
+        public XmlNode Serialize(XmlDocument xmlDoc, XmlNode parent)
+        {
+            XmlNode node = xmlDoc.CreateElement(XmlTag());
+            node.InnerText = Value.ToString();
+            parent.AppendChild(node);
+            return node;
+        }
+
+        public bool Deserialize(XmlNode node)
+        {
+            try
+            {
+                Value = bool.Parse(node.InnerText);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+        #endregion
     }
 }

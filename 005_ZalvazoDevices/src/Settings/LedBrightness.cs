@@ -34,7 +34,7 @@ namespace Zalvazo.Devices.Settings
         public static LedBrightness Deserialize(byte[] data, int start, UInt16 count)
         {
             var values = new LedBrightness();
-            for (int i = start; i <= count; ++i)
+            for (int i = start; i < start + count; ++i)
             {
                 values.Add(data[i]);
             }

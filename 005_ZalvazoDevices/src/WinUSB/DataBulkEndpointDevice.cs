@@ -59,7 +59,7 @@ namespace Zalvazo.Devices.WinUSB
         /// </summary>
         public void UploadData(string filename)
         {
-            UploadData(File.ReadAllBytes(filename));
+            UploadData(System.IO.File.ReadAllBytes(filename));
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Zalvazo.Devices.WinUSB
                 if (!Write(data, totalBytesSent, payloadSize, true, out bytesSent))
                 {
                     this.FireUploadFailedEvent("Write failed with error: " + base.LastError);
-                    break;
+                    return;
                 }
 
                 // A Write may report fewer bytes than requested. The offset moves by bytesSent, so

@@ -282,11 +282,10 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
             EmitUploadStarted();
             try
             {
-                // When opening fails, UploadFailed is raised but execution still continues into
-                // the upload below.
                 if (!m_burningDevice.Open(true)) // yes , open async
                 {
                     EmitUploadFailed("LoadDldFile: Unable to open an async device handle. ErrorNo: " + m_burningDevice.LastError );
+                    return;
                 }
 
                 m_burningDevice.OnProgressUpdated += Event_OnProgressUpdated;

@@ -1,4 +1,4 @@
-namespace Zalvazo.Devices.Sensors.PLN2036
+namespace Zalvazo.Devices.Sensors.PLN2037
 {
     using Zalvazo.WPF_ControlLib.MVVM;
     public class SensorDamping : Sensors.SensorDamping

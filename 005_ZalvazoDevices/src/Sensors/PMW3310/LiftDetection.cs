@@ -19,16 +19,16 @@ namespace Zalvazo.Devices.Sensors.PMW3310
             /// Commands use 253..255, above the 0..100 value range, so a command byte cannot be
             /// mistaken for a value.
             /// </summary>
-            Calibrate = 253,
+            Execute = 253,
             Manual = 254,
-            Auto = 255
+            USEFactoryDefaults = 255
         }
 
         public enum Status : byte
         {
             Off = 0,
-            Calibrating = 1,
-            CalibrationFailed = 2,
+            Executing = 1,
+            Failed = 2,
             On = 3
         }
 
@@ -63,9 +63,8 @@ namespace Zalvazo.Devices.Sensors.PMW3310
             value -= 1; /** Flip the values because the sensor has 1 being no lift height **/
             value *= -1;
 
-            // The cast truncates, so values that are not exact hundredths can lose one step;
-            // CorrectValue rounds to two decimals first.
-            data[start] = (byte)(value * STEPS);
+            // Rounded to the nearest step, so 0.9 gives 10 although (1 - 0.9) * 100 is just below 10.
+            data[start] = (byte)Math.Round(value * STEPS);
         }
 
         public static void SerializeCommand( ref byte[] data, int start, Commands command )
