@@ -1,4 +1,3 @@
-using Zalvazo.Data;
 
 namespace Zalvazo.Balias
 {

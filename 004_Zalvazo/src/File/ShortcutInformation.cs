@@ -26,9 +26,9 @@ namespace Zalvazo.File
             dynamic shellAppType = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
             try
             {
-                // FullName already gets ".lnk" appended here, so a FullName from
-                // SetupDirectoryInfo (which also adds ".lnk") yields a file ending in ".lnk.lnk".
-                var shortcut = shellAppType.CreateShortcut(FullName + ".lnk");
+                // FullName is the whole link file name, ".lnk" included (as SetupDirectoryInfo
+                // builds it).
+                var shortcut = shellAppType.CreateShortcut(FullName);
                 try
                 {
                     shortcut.Arguments = Arguments;

@@ -5,7 +5,6 @@ using Microsoft.Win32.SafeHandles;
 using Zalvazo;
 using Zalvazo.CustomArgs;
 using Zalvazo.Interfaces;
-using Zalvazo.Windows;
 using System.Windows.Interop;
 
 namespace Zalvazo.Interfaces

@@ -2,7 +2,6 @@ using System;
 using Zalvazo.CustomArgs;
 using Zalvazo.Devices;
 using Zalvazo.Interfaces;
-using Zalvazo.Xml.Dom;
 using BraveRia.Schema.SD;
 
 namespace Zalvazo.Interfaces

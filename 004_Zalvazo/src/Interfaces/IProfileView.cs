@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Zalvazo.Interfaces;
-using Zalvazo.Windows;
 
 namespace Zalvazo.Interfaces
 {

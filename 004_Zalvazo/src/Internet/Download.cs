@@ -121,6 +121,7 @@ namespace Zalvazo.Internet
 
             if (Connection.IsInternetConnected() == false)
             {
+                m_isDownloading = false;
                 return m_downloadSuccess;  
             }
 
@@ -128,7 +129,7 @@ namespace Zalvazo.Internet
             try
             {
                 
-                fs = File.OpenWrite( filename );
+                fs = System.IO.File.OpenWrite( filename );
                 WebRequest wr = WebRequest.Create( location );
                 WebResponse rsp         = wr.GetResponse();
                 BinaryReader reader     = new BinaryReader( rsp.GetResponseStream() );
@@ -170,7 +171,7 @@ namespace Zalvazo.Internet
             }
             if (m_downloadSuccess == false)
             {
-                File.Delete( filename );
+                System.IO.File.Delete( filename );
             }
             m_isDownloading = false;
             return m_downloadSuccess;

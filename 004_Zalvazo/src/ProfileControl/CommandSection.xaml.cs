@@ -574,11 +574,11 @@ namespace Zalvazo.ProfileControl
         /// </summary>
         public void UpdateActiveState()
         {
-            Point mousePos = Mouse.GetPosition(this);
+            Point mousePos = System.Windows.Input.Mouse.GetPosition(this);
 
             if (VectorGFX == false)
             {
-                Active = this.w_activeSection.HitAtPoint(mousePos.X, mousePos.Y);
+                Active = this.w_activeSection.HitAtPoint((int)mousePos.X, (int)mousePos.Y);
             }
             else
             {
