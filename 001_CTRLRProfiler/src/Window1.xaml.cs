@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 
 using Zalvazo.Profiler;
 using Zalvazo.Profiler.Plugins;
+using Zalvazo.ProfileLinking;
 
 
 namespace CTRLR_Profiler
@@ -24,7 +25,7 @@ namespace CTRLR_Profiler
         /// check work across processes.
         /// </summary>
         Mutex m_singleInstanceMutex = new Mutex(true, "{302ABB75-D5FE-41f1-93BE-C9973501948E}");
-        ProfilerControl m_profilerControl;
+        TorontoProfilerControl m_profilerControl;
 
         public Window1()
         {
@@ -33,6 +34,9 @@ namespace CTRLR_Profiler
 
             // Hide window to ensure no flashing.
             Visibility = Visibility.Hidden;
+            // With Visibility set, Application never shows the window, so its handle (and
+            // OnSourceInitialized) is created here.
+            new System.Windows.Interop.WindowInteropHelper(this).EnsureHandle();
         }
 
         protected override void OnSourceInitialized(EventArgs e)
@@ -48,13 +52,14 @@ namespace CTRLR_Profiler
             }
 
             // Create the profiler control that uses all plugins.
-            m_profilerControl = new ProfilerControl();
+            m_profilerControl = new TorontoProfilerControl();
 
             // Each GUID registers one controller type the profiler will accept.
             m_profilerControl.AddSupportedAlias(new Guid("5a55f078-0c13-4f80-a54f-60390ee14166"));
             m_profilerControl.AddSupportedAlias(new Guid("EB8743AA-8674-4d4d-AD98-23E575238A57"));
             m_profilerControl.AddSupportedAlias(new Guid("E01E6DA4-FC93-4a69-AFC7-35DD00C3018D"));
             m_profilerControl.AddSupportedAlias(new Guid("D458D8C9-4B34-4e58-89AC-3CDE25405C47"));
+            m_profilerControl.AddSupportedBalias(new Guid(CTRLR_Balias));
             m_profilerControl.AddPlugin(new DeviceProfiler(string.Empty, Properties.Resources.Unprofiled,
                             Properties.Resources.Profiled, StFilename, ControllerProfileDirectory));
             m_profilerControl.AddPlugin(new ProfileLinker(ProfileLinksFilename));

@@ -25,6 +25,9 @@ namespace FPP_Profiler
             // Collapsed keeps the window hidden for the whole run; it serves only to hook start-up
             // and closing.
             Visibility = Visibility.Collapsed;
+            // With Visibility set, Application never shows the window, so its handle (and
+            // OnSourceInitialized) is created here.
+            new System.Windows.Interop.WindowInteropHelper(this).EnsureHandle();
         }
         
         /// <summary>

@@ -40,14 +40,14 @@ namespace Zalvazo.Profiler
         {
             try
             {
-                // Locking ContextMenu throws NullReferenceException when the menu is null; that
+                // Locking ContextMenu throws ArgumentNullException when the menu is null; that
                 // case is handled by closing this UI.
                 lock (ContextMenu)
                 {
                     ResetExplorerContextMenu();
                 }
             }
-            catch (NullReferenceException)
+            catch (ArgumentNullException)
             {
                 Close();
             }

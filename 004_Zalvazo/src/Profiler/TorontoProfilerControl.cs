@@ -37,6 +37,20 @@ namespace Zalvazo.Profiler
 
         #region Public Methods
 
+        /// <summary>
+        /// Raised when a profile was written into a device slot.
+        /// </summary>
+        public static event EventHandler<ProfileUploadedEventArgs> ProfileUploaded;
+
+        public static void FireProfileUploaded(ProfileUploadedEventArgs e)
+        {
+            EventHandler<ProfileUploadedEventArgs> handler = ProfileUploaded;
+            if (handler != null)
+            {
+                handler(null, e);
+            }
+        }
+
         public void AddSupportedAlias(Guid alias)
         {
             m_supportedAliases.Add(alias);

@@ -186,14 +186,15 @@ namespace Zalvazo.Profiler.Plugins
                     
                     if (device.LastProfileAttemptFailed)
                     {
-                        // The loop runs all three times even after a success; only DeviceException
-                        // is caught here, so any other exception leaves the lock and the method.
+                        // The loop ends at the first success; only DeviceException is caught
+                        // here, so any other exception leaves the lock and the method.
                         for (int i = 3; i > 0; i--)
                         {
                             try
                             {
                                 device.ProgrammableInterface.Profile = profile;
                                 device.LastProfileAttemptFailed = false;
+                                break;
                             }
                             catch (Exceptions.DeviceException)
                             {

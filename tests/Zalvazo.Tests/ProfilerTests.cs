@@ -1,0 +1,301 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using Zalvazo.Devices;
+using Zalvazo.ProfileLinking;
+using Zalvazo.Profiler;
+using Zalvazo.Profiler.Plugins;
+
+namespace Zalvazo.Tests
+{
+    /// <summary>
+    /// The profiler path of 001/003: plugin lifecycle, tray entries per device and the profile
+    /// linker. Devices answer feature reports from memory instead of the OS.
+    /// </summary>
+    public class ProfilerTests : IDisposable
+    {
+        private const string Link = @"\\?\hid#vid_0738&pid_8250&mi_00&col01#7&1a2b3c&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}";
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "ProfilerTests" + Guid.NewGuid().ToString("N"));
+        private readonly Icon m_icon = SystemIcons.Application;
+
+        public ProfilerTests()
+        {
+            Directory.CreateDirectory(Path.Combine(m_dir, "Sub"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        #region Test devices
+
+        /// <summary>A Toronto device whose feature reports live in memory.</summary>
+        private class TestTorontoDevice : TorontoDevice
+        {
+            private readonly Dictionary<byte, byte[]> m_reports = new Dictionary<byte, byte[]>();
+
+            public TestTorontoDevice(string link) : base(link) { }
+
+            /// <summary>Writes that fail before the next one succeeds.</summary>
+            public int FailWrites;
+            public int Writes;
+
+            public override HidCapabilities Capabilities
+            {
+                get { return new HidCapabilities { FeatureReportByteLength = 256 }; }
+            }
+
+            public override string FriendlyName
+            {
+                get { return "Test pad"; }
+            }
+
+            public override int SetFeature(byte[] data)
+            {
+                Writes++;
+                if (FailWrites > 0)
+                {
+                    FailWrites--;
+                    return 31;
+                }
+                m_reports[data[0]] = (byte[])data.Clone();
+                return 0;
+            }
+
+            public override int GetFeature(ref byte[] data)
+            {
+                byte[] report;
+                if (m_reports.TryGetValue(data[0], out report))
+                {
+                    Array.Copy(report, data, Math.Min(report.Length, data.Length));
+                }
+                return 0;
+            }
+        }
+
+        private class RecordingPlugin : IPlugin
+        {
+            private readonly string m_name;
+            private readonly List<string> m_log;
+
+            public RecordingPlugin(string name, List<string> log)
+            {
+                m_name = name;
+                m_log = log;
+            }
+
+            public void Start() { m_log.Add(m_name + ".Start"); }
+            public void Stop() { m_log.Add(m_name + ".Stop"); }
+            public void Pause() { m_log.Add(m_name + ".Pause"); }
+            public void Resume() { m_log.Add(m_name + ".Resume"); }
+        }
+
+        private class TestLinker : ProfileLinker
+        {
+            public TestLinker(string linksFileName) : base(linksFileName) { }
+
+            public void Poll()
+            {
+                PollPrograms();
+            }
+        }
+
+        private static List<ProfilerUi> Uis(object profiler)
+        {
+            IEnumerable uis = (IEnumerable)profiler.GetType().GetField("m_deviceUis", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(profiler);
+            return uis.Cast<ProfilerUi>().ToList();
+        }
+
+        private static ToolStripMenuItem Item(ToolStripItemCollection items, string text)
+        {
+            return items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+        }
+
+        #endregion
+
+        [Fact]
+        public void ControlStartsPausesAndStopsPluginsInOrder()
+        {
+            List<string> log = new List<string>();
+            TorontoProfilerControl control = new TorontoProfilerControl();
+            control.AddPlugin(new RecordingPlugin("a", log));
+            try
+            {
+                control.Start();
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                // Device enumeration is a Windows API; the plugins were started before it.
+            }
+            control.AddPlugin(new RecordingPlugin("b", log));
+            control.Close();
+
+            Assert.Equal(new[] { "a.Start", "a.Pause", "a.Start", "b.Start", "a.Stop", "b.Stop" }, log);
+        }
+
+        [Fact]
+        public void DeviceProfilerGivesEachDeviceATrayMenuOfItsProfiles()
+        {
+            string top = Path.Combine(m_dir, "Race.pr0");
+            System.IO.File.WriteAllText(top, "");
+            System.IO.File.WriteAllText(Path.Combine(m_dir, "Sub", "Fight.pr0"), "");
+            System.IO.File.WriteAllText(Path.Combine(m_dir, "notes.txt"), "");
+            TestTorontoDevice device = new TestTorontoDevice(Link);
+            DeviceProfiler profiler = new DeviceProfiler(string.Empty, m_icon, m_icon, string.Empty, m_dir);
+            profiler.Start();
+
+            profiler.AddDevice(device);
+            ProfilerUi ui = Uis(profiler).Single();
+            ToolStripItemCollection items = ui.ContextMenu.Items;
+
+            Assert.Equal("Test pad", ui.DisplayName);
+            Assert.Equal(new[] { "Sub", "Race", "", "Clear profile" }, items.Cast<ToolStripItem>().Select(i => i.Text));
+            Assert.Equal("Fight", Item(items, "Sub").DropDownItems[0].Text);
+
+            Item(items, "Race").PerformClick();
+            Assert.Equal(top, device.Profile);
+            ui.UpdateTheContextMenuProfileList();
+            Assert.True(Item(ui.ContextMenu.Items, "Race").Checked);
+
+            Item(ui.ContextMenu.Items, "Clear profile").PerformClick();
+            Assert.Equal(string.Empty, device.Profile);
+
+            profiler.RemoveDevice(new TestTorontoDevice(Link.ToUpperInvariant()));
+            Assert.Empty(Uis(profiler));
+            Assert.Null(ui.ContextMenu);
+            profiler.Stop();
+        }
+
+        [Fact]
+        public void DeviceEntryAppliesTheStartupProfileOnlyToAnUnprofiledDeviceAndRetriesFailedWrites()
+        {
+            Guid alias = Guid.NewGuid();
+            byte[] aliasReport = new byte[256];
+            aliasReport[0] = 1; // the alias feature report
+            Array.Copy(alias.ToByteArray(), 0, aliasReport, 1, 16);
+            TestTorontoDevice unprofiled = new TestTorontoDevice(Link);
+            TestTorontoDevice profiled = new TestTorontoDevice(Link.Replace("col01", "col02"));
+            unprofiled.SetFeature(aliasReport);
+            profiled.SetFeature(aliasReport);
+            profiled.Profile = "Own.pr0";
+            Registry.SetStartupProfile(alias, "Startup.pr0");
+            try
+            {
+                DeviceProfiler profiler = new DeviceProfiler("Pad", m_icon, m_icon, string.Empty, m_dir);
+                profiler.AddDevice(unprofiled);
+                profiler.AddDevice(profiled);
+                Assert.Equal("Startup.pr0", unprofiled.Profile);
+                Assert.Equal("Own.pr0", profiled.Profile);
+
+                // One failed write is tried again, and the retries end at the first success.
+                profiled.FailWrites = 1;
+                profiled.Writes = 0;
+                Uis(profiler)[1].SetProfile("Next.pr0");
+                Assert.Equal(2, profiled.Writes);
+                Assert.Equal("Next.pr0", profiled.Profile);
+                profiler.RemoveDevice(unprofiled);
+                profiler.RemoveDevice(profiled);
+            }
+            finally
+            {
+                Registry.RemoveStartupProfile(alias);
+            }
+        }
+
+        [Fact]
+        public void FightDeviceProfilerGivesEachDeviceATrayEntry()
+        {
+            TestTorontoDevice device = new TestTorontoDevice(Link);
+            FightDeviceProfiler profiler = new FightDeviceProfiler(m_icon);
+            profiler.Start();
+
+            try
+            {
+                profiler.AddDevice(device);
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                // FightDeviceUi opens its own reader on the device through a Windows API, which
+                // cannot run here: no entry is made.
+                Assert.Empty(Uis(profiler));
+                return;
+            }
+            ProfilerUi ui = Uis(profiler).Single();
+            Assert.Equal("Test pad", ui.DisplayName);
+            Assert.Equal(new[] { "Clear profile" }, ui.ContextMenu.Items.Cast<ToolStripItem>().Select(i => i.Text));
+
+            profiler.RemoveDevice(device);
+            Assert.Empty(Uis(profiler));
+            Assert.Null(ui.ContextMenu);
+            // A refresh after close finds no menu and closes again instead of throwing.
+            ui.UpdateTheContextMenuProfileList();
+            profiler.Stop();
+        }
+
+        [Fact]
+        public void LinkerProfilesDevicesWhileALinkedProgramRunsAndRestoresThem()
+        {
+            string program = Path.Combine(m_dir, "zlinkedgame");
+            System.IO.File.Copy("/bin/sleep", program);
+            Process.Start("chmod", "+x " + program).WaitForExit();
+            string links = Path.Combine(m_dir, "ProgramLinks.xml");
+            string linked = Path.Combine(m_dir, "Game.pr0");
+            System.IO.File.WriteAllText(links, "<ProgramLinks><Link Program=\"" + program + "\" Profile=\"" + linked + "\" /></ProgramLinks>");
+            TestTorontoDevice profiled = new TestTorontoDevice(Link);
+            profiled.Profile = "Own.pr0";
+            TestTorontoDevice plain = new TestTorontoDevice(Link.Replace("col01", "col02"));
+            TestLinker linker = new TestLinker(links);
+            linker.Start();
+            linker.AddDevice(profiled);
+            linker.AddDevice(plain);
+
+            linker.Poll();
+            Assert.Equal("Own.pr0", profiled.Profile);
+
+            using (Process game = Process.Start(program, "30"))
+            {
+                // The new process may need a moment to show under its own name.
+                for (int i = 0; i < 40 && profiled.Profile != linked; i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    linker.Poll();
+                }
+                Assert.Equal(linked, profiled.Profile);
+                Assert.Equal(linked, plain.Profile);
+                game.Kill();
+                game.WaitForExit();
+            }
+            linker.Poll();
+            linker.Stop();
+
+            Assert.Equal("Own.pr0", profiled.Profile);
+            Assert.Equal(string.Empty, plain.Profile);
+        }
+
+        [Fact]
+        public void MissingOrDamagedLinksFileLinksNothing()
+        {
+            string damaged = Path.Combine(m_dir, "Damaged.xml");
+            System.IO.File.WriteAllText(damaged, "<ProgramLinks><Link Program=");
+            foreach (string links in new[] { Path.Combine(m_dir, "None.xml"), damaged })
+            {
+                TestTorontoDevice device = new TestTorontoDevice(Link);
+                device.Profile = "Own.pr0";
+                TestLinker linker = new TestLinker(links);
+                linker.Start();
+                linker.AddDevice(device);
+                linker.Poll();
+                linker.Stop();
+                Assert.Equal("Own.pr0", device.Profile);
+            }
+        }
+    }
+}
