@@ -1,0 +1,24 @@
+namespace Zalvazo.Branding.Mainstream
+{
+    /// <summary>
+    /// Angle snapping on or off; null while neither is chosen.
+    /// </summary>
+    public class AngleSnap : ChoiceControl
+    {
+        public AngleSnap()
+        {
+            AddChoice(true, delegate { return Strings.Get("On"); });
+            AddChoice(false, delegate { return Strings.Get("Off"); });
+            ApplyLocalizationStrings();
+        }
+
+        /// <summary>
+        /// Gets or sets whether angle snapping is on; null checks neither choice.
+        /// </summary>
+        public bool? IsAngleSnapOn
+        {
+            get { return (bool?)SelectedValue; }
+            set { SelectedValue = value; }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Linq;
+using PowerLevel = Zalvazo.Devices.Sensors.PowerConsumption.PowerLevel;
+
+namespace Zalvazo.Branding.Mainstream
+{
+    /// <summary>
+    /// A sensor power level picker, one choice per level.
+    /// </summary>
+    public class PowerConsumption : ChoiceControl<PowerLevel>
+    {
+        public PowerConsumption()
+        {
+            AddChoices(Enum.GetValues(typeof(PowerLevel)).Cast<PowerLevel>(), level => string.Format(Strings.Get("Watts"), (byte)level));
+        }
+    }
+}

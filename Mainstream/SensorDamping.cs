@@ -1,0 +1,17 @@
+using System;
+using System.Linq;
+using DampingLevel = Zalvazo.Devices.Sensors.SensorDamping.DampingLevel;
+
+namespace Zalvazo.Branding.Mainstream
+{
+    /// <summary>
+    /// A sensor damping level picker under a picture, one choice per level.
+    /// </summary>
+    public class SensorDamping : ChoiceControl<DampingLevel>
+    {
+        public SensorDamping()
+        {
+            AddChoices(Enum.GetValues(typeof(DampingLevel)).Cast<DampingLevel>(), level => string.Format(Strings.Get("Level"), (byte)level));
+        }
+    }
+}
