@@ -1,5 +1,4 @@
 using System.Linq;
-using Pr0fileEditor_Forms;
 
 namespace RATPro
 {

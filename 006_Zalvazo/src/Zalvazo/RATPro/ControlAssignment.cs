@@ -1,5 +1,4 @@
 using System.Linq;
-using Zalvazo.Serialization;
 
 namespace Zalvazo.RATPro
 {

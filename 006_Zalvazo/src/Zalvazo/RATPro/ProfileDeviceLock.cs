@@ -1,8 +1,4 @@
 using System;
-using Zalvazo.Device;
-using Zalvazo.RATPro.ProfileData;
-using Zalvazo.StoredProfiles;
-using Zalvazo.WPF.ControlLib;
 
 namespace Zalvazo.RATPro
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using BraveRia.Schema.SD;
 using Zalvazo.Devices;
 using Zalvazo.File;
-using Zalvazo.ProfileControl.StoredProfiles;
-using Zalvazo.ProfileEditor.StoredProfiles;
+using Zalvazo.Profiler;
 using ProfileDevice = Zalvazo.Devices.ProfileDevice;
 using Zalvazo.ProfileLinking;
 using Zalvazo.StoredProfiler;
@@ -40,7 +40,7 @@ namespace Zalvazo.RATPro
                 return;
             }
 
-            using (ProfileDevice dev = new ProfileDevice(device.LinkName))
+            using (ProfileDevice dev = OpenProfileDevice(device.LinkName))
             {
                 FindAndSetProfile(dev, link.Profile);
             }
@@ -53,7 +53,7 @@ namespace Zalvazo.RATPro
             {
                 return;
             }
-            using (ProfileDevice dev = new ProfileDevice(device.LinkName))
+            using (ProfileDevice dev = OpenProfileDevice(device.LinkName))
             {
                 m_interface.ProfileDevice = dev;
                 using (ProfileDeviceLock<RatInterface> rat = new ProfileDeviceLock<RatInterface>(m_interface))
@@ -90,6 +90,7 @@ namespace Zalvazo.RATPro
                             RatProInterface.SetSelectedProfile(rat.LockedDeviceInterface.ProfileDevice, m_restoreMode);
                         }
                         m_restoreMode = 255;
+                        m_restoreDefaultProfile = false;
                     }
                 }
             }
@@ -273,6 +274,14 @@ namespace Zalvazo.RATPro
         }
         #endregion
 
+        /// <summary>
+        /// The device that link and restore write to, opened by its link name.
+        /// </summary>
+        protected virtual ProfileDevice OpenProfileDevice(string linkName)
+        {
+            return new ProfileDevice(linkName);
+        }
+
         #region Private
         private void SendProfilePackets(SendProfileInfo info)
         {
@@ -290,7 +299,7 @@ namespace Zalvazo.RATPro
             }
 
             PR("Finished");
-            ProfilerControl.FireProfileUploaded(info.Args);
+            TorontoProfilerControl.FireProfileUploaded(info.Args);
         }
 
         private void PR(string message)

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Zalvazo.RATPro.SlotIndication;
 using Zalvazo.Devices;
 using Zalvazo.Helpers;
-using Zalvazo.Plugin.StoredProfile;
 using Zalvazo.StoredProfiler;
 using ProfileDevice = Zalvazo.Devices.ProfileDevice;
 using ProgressBar = System.Windows.Controls.ProgressBar;
@@ -293,13 +292,13 @@ namespace Zalvazo.RATPro
                 try
                 {
                     // ChosenProfileSlot reads the radio buttons, so the clear runs on the UI
-                    // thread. Exceptions thrown inside Invoke come back here and are shown from
-                    // this background thread.
+                    // thread. Exceptions thrown inside Invoke come back here and are shown on the
+                    // UI thread too.
                     Dispatcher.Invoke(new Action(delegate { m_interface.ClearProfile(ChosenProfileSlot); UpdateLoadedProfiles(); }));
                 }
                 catch (Exception exp)
                 {
-                    Branding.Mainstream.MessageBox.Show(string.Empty, exp.Message);
+                    Dispatcher.Invoke(new Action(delegate { Branding.Mainstream.MessageBox.Show(string.Empty, exp.Message); }));
                 }
                 finally
                 {
@@ -318,7 +317,7 @@ namespace Zalvazo.RATPro
         {
             // The selection-changed event may be raised off the UI thread, so the radio button
             // update is marshalled.
-            m_threadHelper.MakeThreadSafe(delegate { UpdateSelectedProfileSlot(); });
+            m_threadHelper.MakeThreadSafe(UpdateSelectedProfileSlot);
         }
 
         private void Event_Clear_Click(object sender, RoutedEventArgs e)

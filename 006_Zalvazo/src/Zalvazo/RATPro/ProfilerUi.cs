@@ -7,13 +7,14 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using BraveRia.Schema.SD;
 using Pr0fileEditorForms;
-using ProfileDoc;
 using Zalvazo.Devices;
 using Zalvazo.Helpers;
 using Zalvazo.ProfileControl;
-using Zalvazo.ProfileControl.StoredProfiles;
+using Zalvazo.Profiler;
 using Zalvazo.StoredProfiler;
+using RatSensor = Zalvazo.RATPro.RatProInterface.SupportedSensors;
 
 #endregion
 
@@ -110,6 +111,16 @@ namespace Zalvazo.RATPro
         {
             base.Close();
             Dispose();
+        }
+
+        /// <summary>
+        /// The base's status timer asks this each tick; the selected slot counts as profiled when
+        /// the device holds a profile Id for it.
+        /// </summary>
+        public override bool IsProfileActive()
+        {
+            UpdateProfiledStatus();
+            return IsProfiled;
         }
 
         protected override void UpdateContextMenu()
@@ -321,7 +332,7 @@ namespace Zalvazo.RATPro
             }
             // The uploaded event fires after the lock is released and also when the device lock
             // could not be obtained or sending threw.
-            ProfilerControl.FireProfileUploaded(info.Args);
+            TorontoProfilerControl.FireProfileUploaded(info.Args);
         }
 
         private void Event_ToolStripItem_MouseDown(object sender, MouseEventArgs e)

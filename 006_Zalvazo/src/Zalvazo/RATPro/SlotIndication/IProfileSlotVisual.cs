@@ -12,5 +12,6 @@ namespace Zalvazo.RATPro.SlotIndication
         string Text { get; set; }
         Visibility TextVisibility { get; set; }
         Visibility BackgroundVisibility { get; set; }
+        Thickness Margin { get; set; }
     }
 }

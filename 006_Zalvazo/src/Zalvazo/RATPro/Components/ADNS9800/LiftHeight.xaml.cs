@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Zalvazo.Devices;
 using Zalvazo.Devices.Sensors.ADNS9800;
-using Zalvazo.RATPro.SettingsPages;
 using Zalvazo.RATPro.Components;
 namespace Zalvazo.RATPro.Components.ADNS9800
 {

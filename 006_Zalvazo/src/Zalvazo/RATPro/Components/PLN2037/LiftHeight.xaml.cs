@@ -5,7 +5,6 @@ using System.Windows.Media;
 
 using Zalvazo.Devices;
 using Zalvazo.Devices.Sensors.PLN2037;
-using Zalvazo.RATPro.SettingsPages;
 using Zalvazo.RATPro.Components;
 
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 
 using Zalvazo.Devices;
 using Zalvazo.Devices.Sensors.PLN2037;
-using Zalvazo.RATPro.SettingsPages;
 using Zalvazo.RATPro.Components;
 namespace Zalvazo.RATPro.Components.PLN2037
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Zalvazo.Devices;
-using Zalvazo.RATPro.SettingsPages;
 
 using Zalvazo.RATPro.Components;
 namespace Zalvazo.RATPro.Components.PLN2037

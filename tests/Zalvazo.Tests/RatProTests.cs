@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+using Zalvazo.Devices;
+using Zalvazo.ProfileLinking;
+using Zalvazo.RATPro;
+
+namespace Zalvazo.Tests
+{
+    /// <summary>
+    /// 006: ProfileLinker&lt;T&gt; link and restore through RatProInterface, ProfileDeviceLock,
+    /// GetFilePaths and the -l argument.
+    /// </summary>
+    public class RatProTests : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "RatProTests_" + Guid.NewGuid().ToString("N"));
+
+        public RatProTests()
+        {
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        #region Fakes
+        /// <summary>A mouse with three slots; only the feature-report members are replaced.</summary>
+        private class FakeRat : ProfileDevice
+        {
+            public byte Selected;
+            public byte Addressed;
+            public Guid[] Ids = new Guid[3];
+            public string[] Names = { "", "", "" };
+            public List<byte[]> Written = new List<byte[]>();
+
+            public FakeRat() : base(@"\\?\hid#vid_0738&pid_1708&mi_01#fake#{4d1e55b2-f16f-11cf-88cb-001111000030}") { }
+
+            public override HidCapabilities Capabilities
+            {
+                get { return new HidCapabilities { FeatureReportByteLength = 64 }; }
+            }
+
+            public override int SetFeature(byte[] data)
+            {
+                Written.Add(data);
+                switch (data[0])
+                {
+                    case RatProInterface.REPORT_SELECTED_PROFILE: Selected = data[1]; break;
+                    case RatProInterface.REPORT_PROFILE_SLOT: Addressed = data[1]; break;
+                    case RatProInterface.REPORT_PROFILE_NAME: Names[Addressed] = Encoding.Unicode.GetString(data, 1, data.Length - 1).TrimEnd('\0'); break;
+                    case RatProInterface.REPORT_PROFILE_ID: Ids[Addressed] = new Guid(data.Skip(1).Take(16).ToArray()); break;
+                }
+                return 0;
+            }
+
+            public override int GetFeature(ref byte[] data)
+            {
+                switch (data[0])
+                {
+                    case RatProInterface.REPORT_SELECTED_PROFILE: data[1] = Selected; break;
+                    case RatProInterface.REPORT_PROFILE_NAME: Encoding.Unicode.GetBytes(Names[Addressed]).CopyTo(data, 1); break;
+                    case RatProInterface.REPORT_PROFILE_ID: Ids[Addressed].ToByteArray().CopyTo(data, 1); break;
+                }
+                return 0;
+            }
+
+            public bool WroteSetting()
+            {
+                return Written.Any(p => p[0] == RatProInterface.REPORT_ANGLE_SNAP);
+            }
+        }
+
+        public class TestRatInterface : RatProInterface
+        {
+            public TestRatInterface()
+            {
+                Sensor = SupportedSensors.PMW3310;
+            }
+        }
+
+        private class TestLinker : ProfileLinker<TestRatInterface>
+        {
+            public readonly FakeRat Rat = new FakeRat();
+
+            public TestLinker(string profileFolder) : base("links.xml", profileFolder) { }
+
+            protected override ProfileDevice OpenProfileDevice(string linkName)
+            {
+                return Rat;
+            }
+
+            public void Link(string profile)
+            {
+                ProfileDevice(Rat, new ProfileLink("game.exe", profile));
+            }
+
+            public void Restore()
+            {
+                RestoreDevice(Rat);
+            }
+        }
+        #endregion
+
+        private string WriteProfile(string relativePath, string name, Guid id)
+        {
+            string path = Path.Combine(m_dir, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            System.IO.File.WriteAllText(path, string.Format("<Profile Name=\"{0}\" Id=\"{1}\"><AngleSnap>True</AngleSnap><PollRate>Hz500</PollRate></Profile>", name, id));
+            return path;
+        }
+
+        [Fact]
+        public void LinkedProfileOnTheDeviceIsOnlySelectedAndRestoreReselects()
+        {
+            Guid game = Guid.NewGuid();
+            TestLinker linker = new TestLinker(m_dir);
+            linker.Rat.Ids[2] = game;
+            linker.Rat.Selected = 1;
+
+            linker.Link(WriteProfile("game.pr0", "Game", game));
+            Assert.Equal(2, linker.Rat.Selected);
+            Assert.False(linker.Rat.WroteSetting());
+
+            linker.Restore();
+            Assert.Equal(1, linker.Rat.Selected);
+        }
+
+        [Fact]
+        public void LinkedProfileIsUploadedIntoTheCurrentSlotAndRestoreClearsAnUnknownOne()
+        {
+            Guid user = Guid.NewGuid(), game = Guid.NewGuid();
+            TestLinker linker = new TestLinker(m_dir);
+            linker.Rat.Ids[0] = user;
+            linker.Rat.Selected = 0;
+            string gamePath = WriteProfile("game.pr0", "Game", game);
+
+            linker.Link(gamePath);
+            Assert.Equal(0, linker.Rat.Selected);
+            Assert.Equal(game, linker.Rat.Ids[0]);
+            Assert.Equal("Game", linker.Rat.Names[0]);
+            Assert.True(linker.Rat.WroteSetting());
+
+            // No profile file holds the user's Id, so the slot goes back to a cleared one.
+            linker.Restore();
+            Assert.Equal(Guid.Empty, linker.Rat.Ids[0]);
+
+            // The markers were reset: a later link found on the device only reselects the slot
+            // on restore, and leaves the user's profile in it.
+            linker.Rat.Ids[0] = user;
+            linker.Rat.Ids[1] = game;
+            linker.Link(gamePath);
+            Assert.Equal(1, linker.Rat.Selected);
+            linker.Restore();
+            Assert.Equal(0, linker.Rat.Selected);
+            Assert.Equal(user, linker.Rat.Ids[0]);
+        }
+
+        [Fact]
+        public void RestorePutsBackTheProfileFileWhoseIdWasInTheSlot()
+        {
+            Guid user = Guid.NewGuid(), game = Guid.NewGuid();
+            WriteProfile(Path.Combine("mine", "user.pr0"), "Mine", user);
+            TestLinker linker = new TestLinker(m_dir);
+            linker.Rat.Ids[1] = user;
+            linker.Rat.Names[1] = "Mine";
+            linker.Rat.Selected = 1;
+
+            linker.Link(WriteProfile("game.pr0", "Game", game));
+            Assert.Equal(game, linker.Rat.Ids[1]);
+
+            linker.Restore();
+            Assert.Equal(user, linker.Rat.Ids[1]);
+            Assert.Equal("Mine", linker.Rat.Names[1]);
+            Assert.Equal(1, linker.Rat.Selected);
+        }
+
+        [Fact]
+        public void ProfileDeviceLockRefusesASecondOwnerUntilReleased()
+        {
+            TestRatInterface rat = new TestRatInterface();
+            using (new ProfileDeviceLock<TestRatInterface>(rat))
+            {
+                Assert.Throws<Exception>(() => new ProfileDeviceLock<TestRatInterface>(rat));
+            }
+            new ProfileDeviceLock<TestRatInterface>(rat).Dispose();
+        }
+
+        [Fact]
+        public void GetFilePathsListsProfileFilesOfSubfoldersFirst()
+        {
+            System.IO.File.WriteAllText(Path.Combine(m_dir, "top.pr0"), "");
+            System.IO.File.WriteAllText(Path.Combine(m_dir, "notes.txt"), "");
+            Directory.CreateDirectory(Path.Combine(m_dir, "b"));
+            System.IO.File.WriteAllText(Path.Combine(m_dir, "b", "b1.pr0"), "");
+            Directory.CreateDirectory(Path.Combine(m_dir, "a"));
+            System.IO.File.WriteAllText(Path.Combine(m_dir, "a", "a1.pr0"), "");
+
+            List<string> paths = new TestLinker(m_dir).GetFilePaths(m_dir);
+
+            Assert.Equal(new[] { Path.Combine(m_dir, "a", "a1.pr0"), Path.Combine(m_dir, "b", "b1.pr0"), Path.Combine(m_dir, "top.pr0") }, paths);
+            Assert.Null(new TestLinker(m_dir).GetFilePaths(Path.Combine(m_dir, "missing")));
+        }
+
+        [Fact]
+        public void LinkArgumentGivesTheDeviceLinkName()
+        {
+            Assert.Equal(@"\\?\hid#vid_0738", STCommandLineArgs.GetLinkName(new[] { "editor.exe", @" -l\\?\hid#vid_0738" }));
+            Assert.Null(STCommandLineArgs.GetLinkName(new[] { "editor.exe" }));
+        }
+    }
+}
