@@ -82,6 +82,8 @@ namespace Zalvazo.Devices
             get { return m_linkGuid; }
         }
 
+        private const int ERROR_CALL_NOT_IMPLEMENTED = 120;
+
         /// <summary>The Win32 error of the last failed call.</summary>
         public int LastError { get; protected set; }
 
@@ -226,9 +228,19 @@ namespace Zalvazo.Devices
         /// </summary>
         internal SafeFileHandle CreateHandle(uint access, bool async)
         {
-            SafeFileHandle handle = NativeMethods.Kernel32.CreateFile(m_linkName, access,
-                NativeMethods.Kernel32.FILE_SHARE_READ | NativeMethods.Kernel32.FILE_SHARE_WRITE, IntPtr.Zero,
-                NativeMethods.Kernel32.OPEN_EXISTING, async ? NativeMethods.Kernel32.FILE_FLAG_OVERLAPPED : 0, IntPtr.Zero);
+            SafeFileHandle handle;
+            try
+            {
+                handle = NativeMethods.Kernel32.CreateFile(m_linkName, access,
+                    NativeMethods.Kernel32.FILE_SHARE_READ | NativeMethods.Kernel32.FILE_SHARE_WRITE, IntPtr.Zero,
+                    NativeMethods.Kernel32.OPEN_EXISTING, async ? NativeMethods.Kernel32.FILE_FLAG_OVERLAPPED : 0, IntPtr.Zero);
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                // A host without kernel32 has no device to open.
+                LastError = ERROR_CALL_NOT_IMPLEMENTED;
+                return null;
+            }
             if (handle.IsInvalid)
             {
                 LastError = Marshal.GetLastWin32Error();

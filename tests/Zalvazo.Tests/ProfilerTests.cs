@@ -110,7 +110,7 @@ namespace Zalvazo.Tests
 
         private static List<ProfilerUi> Uis(object profiler)
         {
-            IEnumerable uis = (IEnumerable)profiler.GetType().GetField("m_deviceUis", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(profiler);
+            IEnumerable uis = (IEnumerable)profiler.GetType().BaseType.GetField("m_deviceUis", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(profiler);
             return uis.Cast<ProfilerUi>().ToList();
         }
 
@@ -217,17 +217,7 @@ namespace Zalvazo.Tests
             FightDeviceProfiler profiler = new FightDeviceProfiler(m_icon);
             profiler.Start();
 
-            try
-            {
-                profiler.AddDevice(device);
-            }
-            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
-            {
-                // FightDeviceUi opens its own reader on the device through a Windows API, which
-                // cannot run here: no entry is made.
-                Assert.Empty(Uis(profiler));
-                return;
-            }
+            profiler.AddDevice(device);
             ProfilerUi ui = Uis(profiler).Single();
             Assert.Equal("Test pad", ui.DisplayName);
             Assert.Equal(new[] { "Clear profile" }, ui.ContextMenu.Items.Cast<ToolStripItem>().Select(i => i.Text));

@@ -45,10 +45,7 @@ namespace Zalvazo.Devices.Sensors
         /// </summary>
         public XmlNode Serialize(XmlDocument xmlDoc, XmlNode parent)
         {
-            XmlNode node = xmlDoc.CreateElement(XmlTag());
-            node.InnerText = Value.ToString();
-            parent.AppendChild(node);
-            return node;
+            return SettingXml.Append(xmlDoc, parent, XmlTag(), Value);
         }
 
         public bool Deserialize(XmlNode node)

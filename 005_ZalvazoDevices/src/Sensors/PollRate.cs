@@ -1,4 +1,3 @@
-using System;
 using System.Xml;
 using Zalvazo.WPF_ControlLib.MVVM;
 
@@ -61,10 +60,7 @@ namespace Zalvazo.Devices.Sensors
         /// </summary>
         public XmlNode Serialize(XmlDocument xmlDoc, XmlNode parent)
         {
-            XmlNode node = xmlDoc.CreateElement(XmlTag());
-            node.InnerText = Value.ToString();
-            parent.AppendChild(node);
-            return node;
+            return SettingXml.Append(xmlDoc, parent, XmlTag(), Value);
         }
 
         /// <summary>
@@ -72,15 +68,11 @@ namespace Zalvazo.Devices.Sensors
         /// </summary>
         public bool Deserialize(XmlNode node)
         {
-            try
-            {
-                Value = (Hz)Enum.Parse(typeof(Hz), node.InnerText);
-                return true;
-            }
-            catch
-            {
+            Hz value;
+            if (!SettingXml.TryRead(node, out value))
                 return false;
-            }
+            Value = value;
+            return true;
         }
         #endregion
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Xml;
 using Zalvazo.WPF_ControlLib.MVVM;
 
@@ -55,23 +54,16 @@ namespace Zalvazo.Devices.Sensors
 
         public XmlNode Serialize(XmlDocument xmlDoc, XmlNode parent)
         {
-            XmlNode node = xmlDoc.CreateElement(XmlTag());
-            node.InnerText = Value.ToString();
-            parent.AppendChild(node);
-            return node;
+            return SettingXml.Append(xmlDoc, parent, XmlTag(), Value);
         }
 
         public bool Deserialize(XmlNode node)
         {
-            try
-            {
-                Value = (PowerLevel)Enum.Parse(typeof(PowerLevel), node.InnerText);
-                return true;
-            }
-            catch
-            {
+            PowerLevel value;
+            if (!SettingXml.TryRead(node, out value))
                 return false;
-            }
+            Value = value;
+            return true;
         }
         #endregion
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Xml;
 using Zalvazo.WPF_ControlLib.MVVM;
 
@@ -38,23 +37,16 @@ namespace Zalvazo.Devices.Sensors
 
         public XmlNode Serialize(XmlDocument xmlDoc, XmlNode parent)
         {
-            XmlNode node = xmlDoc.CreateElement(XmlTag());
-            node.InnerText = Value.ToString();
-            parent.AppendChild(node);
-            return node;
+            return SettingXml.Append(xmlDoc, parent, XmlTag(), Value);
         }
 
         public bool Deserialize(XmlNode node)
         {
-            try
-            {
-                Value = (DampingLevel)Enum.Parse(typeof(DampingLevel), node.InnerText);
-                return true;
-            }
-            catch
-            {
+            DampingLevel value;
+            if (!SettingXml.TryRead(node, out value))
                 return false;
-            }
+            Value = value;
+            return true;
         }
         #endregion
     }
