@@ -45,6 +45,12 @@ namespace Zalvazo.Tests
 
             Assert.All(data.Skip(384).Take(256), v => Assert.Equal(511, v));
             Assert.NotEqual(511, data[383]);
+
+            // The table measures its output from 0 whatever the minimum, the dead band too.
+            data = curve.GetResponseCurve(0, 255, 100, 355);
+            Assert.Equal(0, data[0]);
+            Assert.Equal(255, data[255]);
+            Assert.Equal(127, data[128]);
         }
 
         [Fact]

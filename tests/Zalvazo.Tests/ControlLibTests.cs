@@ -89,23 +89,6 @@ namespace Zalvazo.Tests
     }
 
     /// <summary>
-    /// The S-curve's dead band sits at the middle of the output range, which the table measures
-    /// from 0 whatever the minimum.
-    /// </summary>
-    public class ControlLibAxisResponseCurveTests
-    {
-        [Fact]
-        public void DeadBandLevelIsTheMiddleOfTheRelativeOutput()
-        {
-            Int32[] data = new AxisResponseCurve { DeadBand = 0.25 }.GetResponseCurve(0, 255, 100, 355);
-
-            Assert.Equal(0, data[0]);
-            Assert.Equal(255, data[255]);
-            Assert.Equal(127, data[128]);
-        }
-    }
-
-    /// <summary>
     /// Themes/Generic.xaml gives every control that overrides DefaultStyleKey a style, holding the
     /// parts its code looks up (a missing required part throws in OnApplyTemplate).
     /// </summary>
