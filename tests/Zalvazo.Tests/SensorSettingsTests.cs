@@ -45,7 +45,6 @@ namespace Zalvazo.Tests
             new PollRate { Value = PollRate.Hz.Hz1000 }.Serialize(ref packet, 1);
 
             Assert.Equal(new byte[] { 0, 0x03, 0xE8 }, packet);
-            Assert.Equal(PollRate.Hz.Hz1000, PollRate.Deserialize(packet, 1));
         }
 
         [Theory]

@@ -39,11 +39,6 @@ namespace Zalvazo.Devices.Sensors
             data[start + 1] = (byte)((ushort)value & 0xff);
         }
 
-        static public Hz Deserialize(byte[] data, int start)
-        {
-            return (Hz)(ushort)((data[start] << 8) | data[start + 1]);
-        }
-
         public void Serialize(ref byte[] data, int index)
         {
             Serialize(ref data, index, Value);

@@ -36,11 +36,6 @@ namespace Zalvazo.Devices.Sensors
             data[start] = (byte)value;
         }
 
-        static public PowerLevel Deserialize(byte[] data, int start)
-        {
-            return (PowerLevel)data[start];
-        }
-
         public void Serialize(ref byte[] data, int index)
         {
             Serialize(ref data, index, Value);
