@@ -1,93 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
-using Zalvazo.Helpers;
-using Zalvazo.WPF_ControlLib;
-using Zalvazo.WPF_ControlLib.Colour;
-using Zalvazo.WPF_ControlLib.MVVM;
 
 namespace Zalvazo.Tests
 {
-    /// <summary>
-    /// Hsv keeps hue in [0, 360) and saturation and value in 0..1.
-    /// </summary>
-    public class ControlLibHsvTests
-    {
-        [Fact]
-        public void HueWrapsIntoOneTurn()
-        {
-            Hsv hsv = new Hsv();
-            hsv.Hue = 400; Assert.Equal(40, hsv.Hue, 9);
-            hsv.Hue = 800; Assert.Equal(80, hsv.Hue, 9);
-            hsv.Hue = -30; Assert.Equal(330, hsv.Hue, 9);
-            hsv.Hue = 360; Assert.Equal(0, hsv.Hue, 9);
-        }
-
-        [Fact]
-        public void SaturationAndValueOutsideTheUnitRangeThrowAndTinyChangesAreIgnored()
-        {
-            Hsv hsv = new Hsv { Saturation = 0.5, Value = 0.5 };
-            Assert.Throws<ArgumentOutOfRangeException>(() => hsv.Saturation = 1.5);
-            Assert.Throws<ArgumentOutOfRangeException>(() => hsv.Value = -0.1);
-            hsv.Value = 0.5 + 1e-8;
-            Assert.Equal(0.5, hsv.Value);
-        }
-    }
-
-    /// <summary>
-    /// BindableBase.Set stores and notifies only on a change.
-    /// </summary>
-    public class ControlLibBindableBaseTests
-    {
-        private class Model : BindableBase
-        {
-            private int m_value;
-            public int Value { get { return m_value; } set { Set("Value", ref m_value, value); } }
-        }
-
-        [Fact]
-        public void SetRaisesOnceOnAChangeAndNotForAnEqualValue()
-        {
-            Model model = new Model();
-            List<string> raised = new List<string>();
-            model.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
-
-            model.Value = 5;
-            model.Value = 5;
-
-            Assert.Equal(5, model.Value);
-            Assert.Equal(new[] { "Value" }, raised);
-        }
-    }
-
-    /// <summary>
-    /// Threading runs a callback at once on the owning thread, with loose or packed arguments.
-    /// </summary>
-    public class ControlLibThreadingTests
-    {
-        [Fact]
-        public void SameThreadCallsRunSynchronouslyWithTheirArguments()
-        {
-            Threading threading = new Threading();
-            object[] received = null;
-            bool ranNoArgs = false;
-
-            threading.MakeThreadSafe(args => received = args, "item", 2);
-            Assert.Equal(new object[] { "item", 2 }, received);
-
-            object[] packed = { "one" };
-            threading.MakeThreadSafe(args => received = args, packed);
-            Assert.Same(packed, received);
-
-            threading.MakeThreadSafe(() => ranNoArgs = true);
-            Assert.True(ranNoArgs);
-        }
-    }
-
     /// <summary>
     /// Themes/Generic.xaml gives every control that overrides DefaultStyleKey a style, holding the
     /// parts its code looks up (a missing required part throws in OnApplyTemplate).

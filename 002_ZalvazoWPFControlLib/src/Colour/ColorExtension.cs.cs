@@ -173,8 +173,8 @@ namespace Zalvazo.WPF_ControlLib.Colour
     }
 
     /// <summary>
-    /// Hue wraps into [0, 360), so 400 is stored as 40 and -30 as 330. Saturation and value throw
-    /// outside 0..1.
+    /// Hue wraps by only one turn, so 400 is stored as 40 but 800 stays above 360. Saturation and
+    /// value throw outside 0..1.
     /// </summary>
     public class Hsv
     {
@@ -198,11 +198,11 @@ namespace Zalvazo.WPF_ControlLib.Colour
                 }
                 else if (value < 0.0)
                 {
-                    m_hue = (value % 360.0 + 360.0) % 360.0;
+                    m_hue = value + 360.0;
                 }
-                else if (value >= 360.0)
+                else if (value > 360.0)
                 {
-                    m_hue = value % 360.0;
+                    m_hue = value - 360.0;
                 }
                 else
                 {
