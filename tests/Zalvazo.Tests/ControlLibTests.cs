@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xunit;
 
@@ -9,41 +10,42 @@ namespace Zalvazo.Tests
 {
     /// <summary>
     /// Themes/Generic.xaml gives every control that overrides DefaultStyleKey a style, holding the
-    /// parts its code looks up (a missing required part throws in OnApplyTemplate).
+    /// parts its code names: its TemplatePart attributes and the names it looks up (a missing
+    /// required part throws in OnApplyTemplate). Both are read from the sources, so no WPF type loads.
     /// </summary>
     public class ControlLibThemeTests
     {
-        private static readonly Dictionary<string, string[]> s_parts = new Dictionary<string, string[]>
-        {
-            { "AxisBar", new[] { "Bar", "DeadbandMarker" } }, { "AxisBox", new[] { "Pointer" } },
-            { "DoubleSlider", new[] { "Left", "Middle", "Right" } },
-            { "SettingsContentControl", new[] { "PART_Apply", "PART_Reset", "PART_ResetToFactoryDefaults" } },
-            { "SocialNetworkingLinks", new[] { "ButtonFacebook", "ButtonYoutube", "ButtonTwitter" } },
-            { "VariableHorizontalMovingImageControl", new[] { "PART_MovingImage", "PART_Container" } },
-            { "RssFeedDisplay", new[] { "LabelTitle", "LabelPublishDate", "ButtonLink" } },
-            { "LabelledSlider", new[] { "PART_Track" } }, { "DpiControl", new string[0] },
-            { "ImageButton", new string[0] }, { "ImageCheckBox", new string[0] }, { "ImageColourButton", new string[0] },
-            { "ImageColourRadioButton", new string[0] }, { "ImageRadioButton", new string[0] },
-            { "ModeSelectionComponent", new string[0] }, { "ObjectRadioButton", new string[0] },
-            { "PollRateControl", new string[0] }, { "RgbaSliders", new string[0] }, { "SvSelection", new string[0] },
-        };
-
         [Fact]
         public void EveryStyledControlHasAStyleWithItsParts()
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!Directory.Exists(Path.Combine(dir.FullName, "002_ZalvazoWPFControlLib")))
                 dir = dir.Parent;
-            XDocument theme = XDocument.Load(Path.Combine(dir.FullName, "002_ZalvazoWPFControlLib", "Themes", "Generic.xaml"));
+            string lib = Path.Combine(dir.FullName, "002_ZalvazoWPFControlLib");
+            XDocument theme = XDocument.Load(Path.Combine(lib, "Themes", "Generic.xaml"));
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
             Dictionary<string, string[]> styles = theme.Root.Elements()
                 .Where(e => e.Name.LocalName == "Style")
                 .ToDictionary(e => ((string)e.Attribute("TargetType")).Split(':')[1],
                               e => e.Descendants().Select(d => (string)d.Attribute(x + "Name")).Where(n => n != null).ToArray());
 
-            Assert.Equal(s_parts.Keys.OrderBy(k => k), styles.Keys.OrderBy(k => k));
-            foreach (KeyValuePair<string, string[]> control in s_parts)
-                Assert.Empty(control.Value.Except(styles[control.Key]));
+            Dictionary<string, string[]> parts = new Dictionary<string, string[]>();
+            foreach (string file in Directory.GetFiles(Path.Combine(lib, "src"), "*.cs", SearchOption.AllDirectories))
+            {
+                string code = System.IO.File.ReadAllText(file);
+                Match styled = Regex.Match(code, @"DefaultStyleKeyProperty\.OverrideMetadata\(\s*typeof\((\w+)\)");
+                if (!styled.Success)
+                    continue;
+                Dictionary<string, string> consts = Regex.Matches(code, @"const string (\w+) = ""(\w*)""").Cast<Match>()
+                    .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value);
+                parts[styled.Groups[1].Value] = Regex.Matches(code, @"(?:TemplatePart\(Name = |GetTemplateChild\(|FindName\()(?:\w+\.)?(""\w+""|\w+)")
+                    .Cast<Match>().Select(m => m.Groups[1].Value)
+                    .Select(name => name.StartsWith("\"") ? name.Trim('"') : consts[name]).ToArray();
+            }
+
+            Assert.Equal(parts.Keys.OrderBy(k => k), styles.Keys.OrderBy(k => k));
+            foreach (KeyValuePair<string, string[]> control in parts)
+                Assert.Empty(control.Value.Except(styles[control.Key]).Select(part => control.Key + "." + part));
         }
     }
 }

@@ -33,6 +33,11 @@ namespace Zalvazo.WPF_ControlLib.Colour
         private Slider m_hueSlider;
         private SvSelection m_svselection;
 
+        static HsvSelector()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(HsvSelector), new FrameworkPropertyMetadata(typeof(HsvSelector)));
+        }
+
         public Color SelectedColour
         {
             get { return (Color)GetValue(SelectedColourProperty); }

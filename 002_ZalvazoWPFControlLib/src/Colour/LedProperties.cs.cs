@@ -5,7 +5,6 @@ using System.Windows.Media;
 
 namespace Zalvazo.WPF_ControlLib.Colour
 {
-    [TemplatePart(Name = LedProperties.m_RgbaSlider, Type = typeof(RgbaSliders))]
     [TemplatePart(Name = LedProperties.m_HsvSelector, Type = typeof(HsvSelector))]
     [TemplatePart(Name = LedProperties.m_HexTextBox, Type = typeof(ValidatedTextBox))]
 
@@ -21,12 +20,16 @@ namespace Zalvazo.WPF_ControlLib.Colour
         public static readonly DependencyProperty NewColourProperty =
             DependencyProperty.Register("NewColour", typeof(Color), typeof(LedProperties), new UIPropertyMetadata(Colors.White));
 
-        private const string m_RgbaSlider = "PART_RgbaSlider";
         private const string m_HsvSelector = "PART_HsvSelector";
         private const string m_HexTextBox = "PART_HexTextBox";
 
         private HsvSelector m_hsvSelector;
         private ValidatedTextBox m_hexTextBox;
+
+        static LedProperties()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(LedProperties), new FrameworkPropertyMetadata(typeof(LedProperties)));
+        }
 
         #region Properties
         public Color NewColour
