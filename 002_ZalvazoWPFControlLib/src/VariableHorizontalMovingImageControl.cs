@@ -186,8 +186,8 @@ namespace Zalvazo.WPF_ControlLib
         {
             m_movingImage.Opacity = 1;
 
-            // Before the template is applied there is no storyboard, so the image is just placed
-            // at the left.
+            // Before the template is applied there is no storyboard, so the image just gets a zero
+            // margin.
             if (m_animation_Step1 == null)
             {
                 m_movingImage.Margin = new Thickness(0);
