@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Threading;
 using Zalvazo.WPF_ControlLib;
 
@@ -12,6 +14,7 @@ namespace ControlLibExample
     {
         private readonly DispatcherTimer m_timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
         private double m_time;
+        private bool m_appliedOption;
 
         public MainWindow()
         {
@@ -27,6 +30,8 @@ namespace ControlLibExample
             bitmap.Unlock();
             Opaque.Source = bitmap.Source;
 
+            Feed.Url = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExampleFeed.xml")).AbsoluteUri;
+
             m_timer.Tick += delegate
             {
                 m_time += 0.1;
@@ -36,6 +41,23 @@ namespace ControlLibExample
                 Box.Y = Math.Sin(m_time);
             };
             m_timer.Start();
+        }
+
+        // The settings frame's buttons act on its option: Apply keeps it, Reset puts it back, Factory clears it.
+        private void Apply_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            m_appliedOption = Option.IsChecked == true;
+        }
+
+        private void Reset_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            Option.IsChecked = m_appliedOption;
+        }
+
+        private void Factory_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            m_appliedOption = false;
+            Option.IsChecked = false;
         }
     }
 }
