@@ -5,6 +5,7 @@ using System.Windows.Media;
 
 namespace Zalvazo.WPF_ControlLib.Colour
 {
+    [TemplatePart(Name = LedProperties.m_RgbaSlider, Type = typeof(RgbaSliders))]
     [TemplatePart(Name = LedProperties.m_HsvSelector, Type = typeof(HsvSelector))]
     [TemplatePart(Name = LedProperties.m_HexTextBox, Type = typeof(ValidatedTextBox))]
 
@@ -20,6 +21,7 @@ namespace Zalvazo.WPF_ControlLib.Colour
         public static readonly DependencyProperty NewColourProperty =
             DependencyProperty.Register("NewColour", typeof(Color), typeof(LedProperties), new UIPropertyMetadata(Colors.White));
 
+        private const string m_RgbaSlider = "PART_RgbaSlider";
         private const string m_HsvSelector = "PART_HsvSelector";
         private const string m_HexTextBox = "PART_HexTextBox";
 
