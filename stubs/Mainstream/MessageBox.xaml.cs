@@ -1,3 +1,4 @@
+// A stand-in for the branded shell's control library (assembly Mainstream), which is not part of this project.
 using System.Windows;
 
 namespace Zalvazo.Branding.Mainstream
@@ -67,7 +68,7 @@ namespace Zalvazo.Branding.Mainstream
             box.ShowDialog();
         }
 
-        public void ApplyLocalizationStrings()
+        private void ApplyLocalizationStrings()
         {
             w_ok.Content = Strings.Get("Ok");
             w_cancel.Content = Strings.Get("Cancel");

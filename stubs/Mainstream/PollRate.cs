@@ -1,3 +1,4 @@
+// A stand-in for the branded shell's control library (assembly Mainstream), which is not part of this project.
 using System;
 using System.Linq;
 using System.Windows;

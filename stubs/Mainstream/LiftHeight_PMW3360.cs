@@ -1,3 +1,4 @@
+// A stand-in for the branded shell's control library (assembly Mainstream), which is not part of this project.
 using Distance = Zalvazo.Devices.Sensors.PMW3360.LiftHeight.Distance;
 
 namespace Zalvazo.Branding.Mainstream

@@ -1,3 +1,4 @@
+// A stand-in for the branded shell's control library (assembly Mainstream), which is not part of this project.
 using System.Globalization;
 using System.Resources;
 
@@ -11,11 +12,11 @@ namespace Zalvazo.Branding.Mainstream
         private static readonly ResourceManager m_resources = new ResourceManager("Zalvazo.Branding.Mainstream.Strings", typeof(Strings).Assembly);
 
         /// <summary>
-        /// Returns the text stored under <paramref name="name"/>, or <paramref name="fallback"/> when there is none.
+        /// Returns the text stored under <paramref name="name"/>, or the name when there is none.
         /// </summary>
-        public static string Get(string name, string fallback = null)
+        public static string Get(string name)
         {
-            return m_resources.GetString(name, CultureInfo.CurrentUICulture) ?? fallback ?? name;
+            return m_resources.GetString(name, CultureInfo.CurrentUICulture) ?? name;
         }
     }
 }

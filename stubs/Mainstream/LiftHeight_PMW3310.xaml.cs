@@ -1,3 +1,4 @@
+// A stand-in for the branded shell's control library (assembly Mainstream), which is not part of this project.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -86,7 +87,7 @@ namespace Zalvazo.Branding.Mainstream
 
         #region Methods
 
-        public void ApplyLocalizationStrings()
+        private void ApplyLocalizationStrings()
         {
             w_calibrated.Content = Strings.Get("Calibrated");
             w_factory.Content = Strings.Get("FactoryDefault");
