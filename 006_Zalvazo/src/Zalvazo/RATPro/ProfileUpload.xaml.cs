@@ -259,7 +259,9 @@ namespace Zalvazo.RATPro
                         {
                             m_interface.SendProfileToDevice(ChosenProfileSlot);
 
-                            // update the interface to show the device info
+                            // update the interface to show the device info, once the lock is
+                            // released: the refresh takes it, and the box below waits for the user
+                            m_interface.UnlockProfileDevice(lockCode);
                             UpdateLoadedProfiles();
                             Branding.Mainstream.MessageBox.Show("Completed", "Profile Upload Complete", Visibility.Collapsed);
                         }
