@@ -180,14 +180,15 @@ namespace Zalvazo.Tests
         }
 
         [Fact]
-        public void ProfileDeviceLockRefusesASecondOwnerUntilReleased()
+        public void TwoInterfacesOfOneDeviceShareItsLockUntilReleased()
         {
-            TestRatInterface rat = new TestRatInterface();
-            using (new ProfileDeviceLock<TestRatInterface>(rat))
+            TestRatInterface linker = new TestRatInterface { ProfileDevice = new FakeRat() };
+            TestRatInterface tray = new TestRatInterface { ProfileDevice = new FakeRat() };
+            using (new ProfileDeviceLock<TestRatInterface>(linker))
             {
-                Assert.Throws<Exception>(() => new ProfileDeviceLock<TestRatInterface>(rat));
+                Assert.Throws<Exception>(() => new ProfileDeviceLock<TestRatInterface>(tray));
             }
-            new ProfileDeviceLock<TestRatInterface>(rat).Dispose();
+            new ProfileDeviceLock<TestRatInterface>(tray).Dispose();
         }
 
         [Fact]

@@ -67,8 +67,10 @@ namespace Zalvazo.RATPro
             PMW3360
         }
 
-        private readonly object m_lockSync = new object();
-        private Guid m_lockOwner = Guid.Empty;
+        // The lock is the device's: its owner is kept by link name, shared by every instance of
+        // the process.
+        private static readonly object m_lockSync = new object();
+        private static readonly Dictionary<string, Guid> m_lockOwners = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase);
         private ProfileDevice m_profileDevice;
         private byte m_selectedProfile;
         private string m_settingsFile;
@@ -133,6 +135,20 @@ namespace Zalvazo.RATPro
                 }
             }
         }
+
+        /// <summary>
+        /// The owner of the device's lock; Guid.Empty while it is free.
+        /// </summary>
+        private Guid LockOwner
+        {
+            get { Guid owner; m_lockOwners.TryGetValue(LockName, out owner); return owner; }
+            set { m_lockOwners[LockName] = value; }
+        }
+
+        private string LockName
+        {
+            get { return ProfileDevice == null ? string.Empty : ProfileDevice.LinkName; }
+        }
         #endregion
 
         #region Static device commands
@@ -186,7 +202,7 @@ namespace Zalvazo.RATPro
             lock (m_lockSync)
             {
                 DateTime end = DateTime.UtcNow.AddMilliseconds(LOCK_TIMEOUT);
-                while (m_lockOwner != Guid.Empty && m_lockOwner != owner)
+                while (LockOwner != Guid.Empty && LockOwner != owner)
                 {
                     int remaining = (int)(end - DateTime.UtcNow).TotalMilliseconds;
                     if (remaining <= 0)
@@ -195,7 +211,7 @@ namespace Zalvazo.RATPro
                     }
                     Monitor.Wait(m_lockSync, remaining);
                 }
-                m_lockOwner = owner;
+                LockOwner = owner;
                 return true;
             }
         }
@@ -207,9 +223,9 @@ namespace Zalvazo.RATPro
         {
             lock (m_lockSync)
             {
-                if (m_lockOwner == owner)
+                if (LockOwner == owner)
                 {
-                    m_lockOwner = Guid.Empty;
+                    LockOwner = Guid.Empty;
                     Monitor.PulseAll(m_lockSync);
                 }
             }
