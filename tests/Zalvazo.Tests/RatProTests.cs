@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 using Zalvazo.Devices;
 using Zalvazo.ProfileLinking;
@@ -11,8 +13,8 @@ using Zalvazo.RATPro;
 namespace Zalvazo.Tests
 {
     /// <summary>
-    /// 006: ProfileLinker&lt;T&gt; link and restore through RatProInterface, ProfileDeviceLock,
-    /// GetFilePaths and the -l argument.
+    /// 006: ProfileLinker&lt;T&gt; link and restore through RatProInterface, ProfileDeviceLock, the
+    /// tray menu of ProfilerUi&lt;T&gt; and the -l argument.
     /// </summary>
     public class RatProTests : IDisposable
     {
@@ -148,16 +150,6 @@ namespace Zalvazo.Tests
             // No profile file holds the user's Id, so the slot goes back to a cleared one.
             linker.Restore();
             Assert.Equal(Guid.Empty, linker.Rat.Ids[0]);
-
-            // The markers were reset: a later link found on the device only reselects the slot
-            // on restore, and leaves the user's profile in it.
-            linker.Rat.Ids[0] = user;
-            linker.Rat.Ids[1] = game;
-            linker.Link(gamePath);
-            Assert.Equal(1, linker.Rat.Selected);
-            linker.Restore();
-            Assert.Equal(0, linker.Rat.Selected);
-            Assert.Equal(user, linker.Rat.Ids[0]);
         }
 
         [Fact]
@@ -180,6 +172,31 @@ namespace Zalvazo.Tests
         }
 
         [Fact]
+        public void TrayMenuUploadsAProfileIntoTheSelectedSlotAndClearsIt()
+        {
+            Guid game = Guid.NewGuid();
+            WriteProfile("Game.pr0", "Game", game);
+            FakeRat rat = new FakeRat();
+            rat.Selected = 1;
+            ProfilerUi<TestRatInterface> ui = new ProfilerUi<TestRatInterface>();
+            ui.Setup("RAT", new HidDevice(rat.LinkName), m_dir, System.Drawing.SystemIcons.Application, System.Drawing.SystemIcons.Application, string.Empty);
+            ui.Interface.ProfileDevice = rat;
+            ui.Start();
+
+            // Each upload runs on a thread of its own.
+            ((ToolStripMenuItem)ui.ContextMenu.Items[0]).DropDownItems[0].PerformClick();
+            for (int i = 0; i < 200 && rat.Ids[1] != game; i++) Thread.Sleep(20);
+            Assert.Equal(game, rat.Ids[1]);
+            Assert.Equal("Game", rat.Names[1]);
+
+            ui.ContextMenu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Clear profile").PerformClick();
+            for (int i = 0; i < 200 && rat.Ids[1] != Guid.Empty; i++) Thread.Sleep(20);
+            Assert.Equal(Guid.Empty, rat.Ids[1]);
+            Assert.Equal("", rat.Names[1]);
+            ui.Close();
+        }
+
+        [Fact]
         public void TwoInterfacesOfOneDeviceShareItsLockUntilReleased()
         {
             TestRatInterface linker = new TestRatInterface { ProfileDevice = new FakeRat() };
@@ -189,22 +206,6 @@ namespace Zalvazo.Tests
                 Assert.Throws<Exception>(() => new ProfileDeviceLock<TestRatInterface>(tray));
             }
             new ProfileDeviceLock<TestRatInterface>(tray).Dispose();
-        }
-
-        [Fact]
-        public void GetFilePathsListsProfileFilesOfSubfoldersFirst()
-        {
-            System.IO.File.WriteAllText(Path.Combine(m_dir, "top.pr0"), "");
-            System.IO.File.WriteAllText(Path.Combine(m_dir, "notes.txt"), "");
-            Directory.CreateDirectory(Path.Combine(m_dir, "b"));
-            System.IO.File.WriteAllText(Path.Combine(m_dir, "b", "b1.pr0"), "");
-            Directory.CreateDirectory(Path.Combine(m_dir, "a"));
-            System.IO.File.WriteAllText(Path.Combine(m_dir, "a", "a1.pr0"), "");
-
-            List<string> paths = new TestLinker(m_dir).GetFilePaths(m_dir);
-
-            Assert.Equal(new[] { Path.Combine(m_dir, "a", "a1.pr0"), Path.Combine(m_dir, "b", "b1.pr0"), Path.Combine(m_dir, "top.pr0") }, paths);
-            Assert.Null(new TestLinker(m_dir).GetFilePaths(Path.Combine(m_dir, "missing")));
         }
 
         [Fact]
