@@ -132,16 +132,19 @@ namespace Zalvazo.Devices
 
         /// <summary>
         /// Opens a read/write handle: an overlapped one (DeviceHandleAsync) when async is true,
-        /// else a blocking one (DeviceHandle). An open handle is kept.
+        /// else a blocking one (DeviceHandle). When either handle is open it is kept and no
+        /// second one is opened: a WinUSB device takes one handle at a time.
         /// </summary>
         public virtual bool Open(bool async)
         {
-            SafeFileHandle handle = async ? m_deviceHandleAsync : m_deviceHandle;
-            if (handle != null && !handle.IsInvalid && !handle.IsClosed)
+            foreach (SafeFileHandle open in new[] { m_deviceHandleAsync, m_deviceHandle })
             {
-                return true;
+                if (open != null && !open.IsInvalid && !open.IsClosed)
+                {
+                    return true;
+                }
             }
-            handle = CreateHandle(NativeMethods.Kernel32.GENERIC_READ | NativeMethods.Kernel32.GENERIC_WRITE, async);
+            SafeFileHandle handle = CreateHandle(NativeMethods.Kernel32.GENERIC_READ | NativeMethods.Kernel32.GENERIC_WRITE, async);
             if (handle == null)
             {
                 return false;

@@ -85,7 +85,7 @@ namespace Zalvazo.Devices
 			{
 				// Feature report: byte 0 holds the report id and bytes 1–16 hold the group GUID.
 				byte[] request = this.BuildPacket( FeatureId.DeviceGroup );
-				int retval = this.GetFeature( ref request );
+				int retval = request == null ? -1 : this.GetFeature( ref request );
 				// Any nonzero result from GetFeature is treated as "not in a group".
 				if ( retval == 0 )
 				{
@@ -105,13 +105,17 @@ namespace Zalvazo.Devices
 		#region Helpers
 
 		/// <summary>
-		/// Helper;  Builds a feature packet
+		/// Helper;  Builds a feature packet, or null when the device gives no report length
 		/// </summary>
 		private static byte[] BuildPacket( HidDevice device, FeatureId id )
 		{
 			// Sized to the device's feature report length, so any payload, plus the 3 header
 			// bytes, must fit within it.
 			byte[] req = new byte[device.Capabilities.FeatureReportByteLength];
+			if ( req.Length == 0 )
+			{
+				return null;
+			}
 			req[0] = (byte)id;
 			return req;
 		}
@@ -137,6 +141,10 @@ namespace Zalvazo.Devices
 		public static int SendGroupCommand( HidDevice device, Instruction instruction, Command command, byte[] data )
 		{
 			byte[] req = BuildPacket(device, FeatureId.GroupCommands);
+			if (req == null)
+			{
+				return -1;
+			}
 			// Layout: byte 0 is the report id, byte 1 the instruction, byte 2 the command, and
 			// bytes 3 onward the data.
 			req[1] = (byte)instruction;

@@ -44,7 +44,7 @@ namespace Zalvazo.Devices
             get
             {
                 byte[] report = NewReport(ProjectChoices.TorontoProfileReport);
-                if (GetFeature(ref report) != 0)
+                if (report == null || GetFeature(ref report) != 0)
                 {
                     return string.Empty;
                 }
@@ -53,6 +53,10 @@ namespace Zalvazo.Devices
             set
             {
                 byte[] report = NewReport(ProjectChoices.TorontoProfileReport);
+                if (report == null)
+                {
+                    throw new DeviceException("Profile: the device gives no feature report.");
+                }
                 byte[] name = Encoding.UTF8.GetBytes(value ?? string.Empty);
                 Array.Copy(name, 0, report, 1, Math.Min(name.Length, report.Length - 1));
                 int result = SetFeature(report);
@@ -68,7 +72,8 @@ namespace Zalvazo.Devices
         /// </summary>
         public void ClearProfile()
         {
-            int result = SetFeature(NewReport(ProjectChoices.TorontoProfileReport));
+            byte[] report = NewReport(ProjectChoices.TorontoProfileReport);
+            int result = report == null ? -1 : SetFeature(report);
             if (result != 0)
             {
                 PR("ClearProfile: SetFeature failed. Error code: " + result);
@@ -80,9 +85,16 @@ namespace Zalvazo.Devices
             Device.PR("TorontoDevice: ", msg);
         }
 
+        /// <summary>
+        /// A zeroed feature report with this id, or null when the device gives no report length.
+        /// </summary>
         private byte[] NewReport(byte id)
         {
             byte[] report = new byte[Capabilities.FeatureReportByteLength];
+            if (report.Length == 0)
+            {
+                return null;
+            }
             report[0] = id;
             return report;
         }
@@ -90,7 +102,7 @@ namespace Zalvazo.Devices
         private Guid ReadGuid(byte id)
         {
             byte[] report = NewReport(id);
-            if (report.Length < 17 || GetFeature(ref report) != 0)
+            if (report == null || report.Length < 17 || GetFeature(ref report) != 0)
             {
                 return Guid.Empty;
             }
