@@ -7,6 +7,7 @@ using Zalvazo.Helpers;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
+using Zalvazo.Devices.FirmwareUpdate._505F;
 
 namespace Zalvazo.Devices
 {
@@ -348,16 +349,13 @@ namespace Zalvazo.Devices
 
                 // UploadDldStream is given the same stream used by the checks, which has already
                 // been rewound and read.
-                bool retval = m_burningDevice.UploadDldStream(m_firmwareStream);
+                m_burningDevice.UploadDldStream(m_firmwareStream);
 
                 // Removed only on the normal path; if UploadDldStream throws, the handler stays
                 // attached.
                 m_burningDevice.OnProgressUpdated -= new EventHandler<ProgressInfoEventArgs>(Event_OnProgressUpdated);
 
-                if(retval)
-                    m_threadHelper.MakeThreadSafe(new Threading.ThreadSafeDelegateNoArgs(EmitUploadComplete));
-                else
-                    m_threadHelper.MakeThreadSafe(new Threading.ThreadSafeDelegateNoArgs(EmitUploadFailed));
+                m_threadHelper.MakeThreadSafe(new Threading.ThreadSafeDelegateNoArgs(EmitUploadComplete));
             }
             catch (Exception ex)
             {

@@ -6,6 +6,7 @@ using System.Threading;
 using Xunit;
 using Zalvazo.Devices;
 using Zalvazo.Devices.FirmwareUpdate._505F;
+using FirmwareUpload = Zalvazo.Devices.FirmwareUpdate._505F.FirmwareUpload;
 using Zalvazo.Exceptions;
 
 namespace Zalvazo.Tests
