@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Xunit;
 using Zalvazo.Devices;
 using Zalvazo.Devices.FirmwareUpdate._505F;
+using Zalvazo.Devices.FirmwareUpdate._506C;
 using FirmwareUpload = Zalvazo.Devices.FirmwareUpdate._505F.FirmwareUpload;
 using Zalvazo.Exceptions;
 
@@ -77,13 +79,31 @@ namespace Zalvazo.Tests
             }
         }
 
+        /// <summary>Opens when told to, keeps each packet written and answers "boot completed".</summary>
         private class FakeBurningDevice : FirmwareBurningDevice
         {
+            public bool Opens;
+            public readonly List<byte[]> Packets = new List<byte[]>();
+
             public FakeBurningDevice() : base(FppLink) { }
 
             public override bool Open(bool async)
             {
-                return false;
+                return Opens;
+            }
+
+            public override bool Write(byte[] data, int index, int length, bool useTimeout, out int bytesWritten)
+            {
+                Packets.Add((byte[])data.Clone());
+                bytesWritten = length;
+                return true;
+            }
+
+            public override bool Read(byte[] data, out int bytesRead, bool useTimeout)
+            {
+                data[1] = 1;
+                bytesRead = data.Length;
+                return true;
             }
 
             public override ushort GetVidFromDeviceMemory()
@@ -94,6 +114,46 @@ namespace Zalvazo.Tests
             public override ushort GetPidFromDeviceMemory()
             {
                 return 0x8250;
+            }
+        }
+
+        private class FakeBulk : Zalvazo.Devices.BulkDevice.DataBulkEndpointDevice
+        {
+            public readonly List<byte> Received = new List<byte>();
+
+            public FakeBulk() : base(FppLink) { }
+
+            public override bool Open(bool async)
+            {
+                return true;
+            }
+
+            public override bool Write(byte[] data, int index, int length, bool useTimeout, out int bytesWritten)
+            {
+                Received.AddRange(data.Skip(index).Take(length));
+                bytesWritten = length;
+                return true;
+            }
+        }
+
+        /// <summary>Keeps the wValue of each vendor command and acknowledges the end command.</summary>
+        private class FakeTransferControl : FirmwareTransferDeviceControl
+        {
+            public readonly List<ushort> Values = new List<ushort>();
+
+            public FakeTransferControl() : base(FppLink) { }
+
+            protected override bool VendorCommandOut(byte request, ushort value, ushort index)
+            {
+                Values.Add(value);
+                return true;
+            }
+
+            protected override bool VendorCommandIn(byte request, ushort value, ushort index, byte[] response)
+            {
+                Values.Add(value);
+                response[0] = 1;
+                return true;
             }
         }
 
@@ -161,6 +221,59 @@ namespace Zalvazo.Tests
             Thread.Sleep(300);
             Assert.Single(failures);
             Assert.Contains("Unable to open", failures[0]);
+        }
+
+        [Fact]
+        public void FirmwareBurn_SendsEachLineAsPacketsOfBlockSegmentDataAndChecksum()
+        {
+            // A header-only line, then a line of 10 bytes, block 0x1234 and 64 data bytes 00..3F.
+            StringBuilder line = new StringBuilder("0102030405060708090A1234");
+            for (int i = 0; i < 64; i++)
+            {
+                line.Append(i.ToString("X2"));
+            }
+            FakeBurningDevice device = new FakeBurningDevice { Opens = true };
+            List<string> progress = new List<string>();
+            device.OnProgressUpdated += (s, e) => progress.Add(e.Value + "/" + e.Maximum);
+
+            device.UploadDldStream(Text("000007388250FFFF0102\r\n" + line));
+
+            Assert.Equal(new[] { "0/2", "1/2", "2/2" }, progress);
+            Assert.Equal(3, device.Packets.Count);
+            byte[] header = new byte[64];
+            new byte[] { 0, 0, 7, 0x38, 0x82, 0x50, 0xFF, 0xFF, 1, 2 }.CopyTo(header, 0);
+            Assert.Equal(header, device.Packets[0]);
+            for (int segment = 0; segment < 2; segment++)
+            {
+                byte[] packet = device.Packets[1 + segment];
+                Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 0x12, 0x34, (byte)segment }, Prefix(packet, 13));
+                Assert.Equal(Enumerable.Range(32 * segment, 32).Select(i => (byte)i), packet.Skip(13).Take(32));
+                Assert.Equal(segment == 0 ? 109 : 110, packet[45]);
+            }
+        }
+
+        [Fact]
+        public void FirmwareTransfer_EndsWithTheChecksumOfUploadFinished()
+        {
+            byte[] image = Enumerable.Repeat((byte)0xFF, 300).ToArray();
+            FakeBulk bulk = new FakeBulk();
+            FakeTransferControl control = new FakeTransferControl();
+            FirmwareTransfer transfer = new FirmwareTransfer { Bulk = bulk, Control = control };
+            bool accepted = false;
+            ManualResetEvent finished = new ManualResetEvent(false);
+            transfer.UploadFinished += (s, e) =>
+            {
+                accepted = control.SendEndFirmwareUpload(((UploadFinishedEventArgs)e).Checksum);
+                finished.Set();
+            };
+
+            transfer.UploadFirmware(image);
+
+            Assert.True(finished.WaitOne(5000));
+            Assert.True(accepted);
+            Assert.Equal(image, bulk.Received.ToArray());
+            // Start command, then the sum 300 * 0xFF = 76500 wrapped to 16 bits.
+            Assert.Equal(new ushort[] { 0x506C, 0x2AD4 }, control.Values);
         }
 
         [Fact]

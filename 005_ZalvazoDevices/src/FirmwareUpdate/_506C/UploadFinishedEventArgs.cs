@@ -5,7 +5,7 @@ namespace Zalvazo.Devices.FirmwareUpdate._506C
 	/// <summary>
 	/// Carries the 16-bit sum of the uploaded image to UploadFinished subscribers.
 	/// </summary>
-	internal class UploadFinishedEventArgs : EventArgs
+	public class UploadFinishedEventArgs : EventArgs
 	{
 		public UploadFinishedEventArgs( ushort checksum )
 		{
