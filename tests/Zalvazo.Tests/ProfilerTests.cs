@@ -220,7 +220,8 @@ namespace Zalvazo.Tests
             profiler.AddDevice(device);
             ProfilerUi ui = Uis(profiler).Single();
             Assert.Equal("Test pad", ui.DisplayName);
-            Assert.Equal(new[] { "Clear profile" }, ui.ContextMenu.Items.Cast<ToolStripItem>().Select(i => i.Text));
+            // No profile folder, so no "Clear profile" item.
+            Assert.Empty(ui.ContextMenu.Items);
 
             profiler.RemoveDevice(device);
             Assert.Empty(Uis(profiler));

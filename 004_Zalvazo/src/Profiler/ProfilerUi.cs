@@ -14,9 +14,9 @@ namespace Zalvazo.Profiler
     /// <summary>
     /// Tray entry of one device (or one device group): a NotifyIcon with the display name and the
     /// profiled or unprofiled icon, and a menu that lists the profile folder (subfolders as
-    /// submenus, each profile file as an item that calls SetProfile), a clear-profile item and an
-    /// item that starts the editor. The profile members do nothing here; subclasses that reach a
-    /// device override them.
+    /// submenus, each profile file as an item that calls SetProfile), a clear-profile item where
+    /// there is a profile folder and an item that starts the editor. The profile members do
+    /// nothing here; subclasses that reach a device override them.
     /// </summary>
     public class ProfilerUi : IProfilerUi
     {
@@ -265,13 +265,16 @@ namespace Zalvazo.Profiler
         }
 
         /// <summary>
-        /// Adds the clear-profile item and, when an editor is named, the item that starts it.
-        /// Returns true when the profiles are listed by the override itself; this one does not list
-        /// them.
+        /// Adds the clear-profile item where the entry has a profile folder and, when an editor is
+        /// named, the item that starts it. Returns true when the profiles are listed by the
+        /// override itself; this one does not list them.
         /// </summary>
         protected virtual bool BuildContextMenu(ContextMenuStrip menuStrip, string path)
         {
-            menuStrip.Items.Add("Clear profile", null, Event_ClearProfile_Click);
+            if (!string.IsNullOrEmpty(path))
+            {
+                menuStrip.Items.Add("Clear profile", null, Event_ClearProfile_Click);
+            }
             if (!string.IsNullOrEmpty(m_userInterface))
             {
                 menuStrip.Items.Add("Edit profiles...", null, Event_StartUi_Click);
