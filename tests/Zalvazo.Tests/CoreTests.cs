@@ -70,7 +70,7 @@ namespace Zalvazo.Tests
         }
 
         [Fact]
-        public void DownloadCopiesAFileUriAndDeletesTheTargetWhenTheSourceIsMissing()
+        public void DownloadCopiesAFileUriOverALongerTargetAndDeletesTheTargetWhenTheSourceIsMissing()
         {
             string dir = Path.Combine(Path.GetTempPath(), "CoreDownload" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -80,6 +80,7 @@ namespace Zalvazo.Tests
                 new Random(4).NextBytes(data);
                 string source = Path.Combine(dir, "source.bin"), target = Path.Combine(dir, "target.bin");
                 System.IO.File.WriteAllBytes(source, data);
+                System.IO.File.WriteAllBytes(target, new byte[200000]);
 
                 var download = new Download();
                 int progress = 0;

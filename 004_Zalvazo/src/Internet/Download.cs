@@ -129,7 +129,7 @@ namespace Zalvazo.Internet
             try
             {
                 
-                fs = System.IO.File.OpenWrite( filename );
+                fs = System.IO.File.Create( filename );
                 WebRequest wr = WebRequest.Create( location );
                 WebResponse rsp         = wr.GetResponse();
                 BinaryReader reader     = new BinaryReader( rsp.GetResponseStream() );
