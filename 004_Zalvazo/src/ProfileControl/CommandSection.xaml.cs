@@ -26,8 +26,8 @@ namespace Zalvazo.ProfileControl
 		public CommandSection()
 		{
 			this.InitializeComponent();
-			// Setting Active runs the change callback, so the static/active image visibility is
-			// established before any mouse input arrives.
+			// false is Active's default, so no change callback runs here; the VectorGFX setter runs
+			// it, so that in image mode only the image of the current state shows.
 			this.Active = false;
 			this.Role = PersistRole.EnumRoleType.RoleBands;
 			this.Band = 1;
@@ -119,8 +119,7 @@ namespace Zalvazo.ProfileControl
 				if( value == false )
 				{
 					this.w_path.Visibility = System.Windows.Visibility.Collapsed;
-					this.w_staticSection.Visibility = System.Windows.Visibility.Visible;
-					this.w_activeSection.Visibility = System.Windows.Visibility.Visible;
+					ActivePropertyChanged(Active);
 					
 				}
 				else
