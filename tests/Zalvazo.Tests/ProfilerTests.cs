@@ -16,8 +16,8 @@ using Zalvazo.Profiler.Plugins;
 namespace Zalvazo.Tests
 {
     /// <summary>
-    /// The profiler path of 001/003: plugin lifecycle, tray entries per device and the profile
-    /// linker. Devices answer feature reports from memory instead of the OS.
+    /// The profiler path of 001/003: plugin lifecycle, device filters, tray entries per device and
+    /// the profile linker. Devices answer feature reports from memory instead of the OS.
     /// </summary>
     public class ProfilerTests : IDisposable
     {
@@ -106,6 +106,24 @@ namespace Zalvazo.Tests
             {
                 PollPrograms();
             }
+        }
+
+        /// <summary>A control whose arrived devices are the test devices given for their link names.</summary>
+        private class TestTorontoControl : TorontoProfilerControl
+        {
+            public readonly Dictionary<string, TorontoDevice> Devices = new Dictionary<string, TorontoDevice>();
+
+            protected override TorontoDevice CreateDevice(string linkName)
+            {
+                return Devices[linkName];
+            }
+        }
+
+        /// <summary>Hands the control a device arrival, as its device list does.</summary>
+        private static void Arrive(ProfilerControlBase control, string link)
+        {
+            MethodInfo added = control.GetType().GetMethod("Event_OnDeviceAdded", BindingFlags.NonPublic | BindingFlags.Instance);
+            added.Invoke(control, new object[] { null, new DeviceChangeEventArgs(new Device(link), true) });
         }
 
         private static List<ProfilerUi> Uis(object profiler)
@@ -287,5 +305,50 @@ namespace Zalvazo.Tests
                 Assert.Equal("Own.pr0", device.Profile);
             }
         }
+
+        [Fact]
+        public void TorontoControlHandsOnlyDevicesOfARegisteredAliasOrBaliasToItsPlugins()
+        {
+            Guid alias = Guid.NewGuid(), balias = Guid.NewGuid();
+            TestTorontoControl control = new TestTorontoControl();
+            control.AddSupportedAlias(alias);
+            control.AddSupportedBalias(balias);
+            DeviceProfiler plugin = new DeviceProfiler("Pad", m_icon, m_icon, string.Empty, m_dir);
+            control.AddPlugin(plugin);
+
+            // col03 carries the two GUIDs the wrong way round.
+            string[] links = { Link, Link.Replace("col01", "col02"), Link.Replace("col01", "col03") };
+            Guid[,] ids = { { alias, Guid.NewGuid() }, { Guid.NewGuid(), balias }, { balias, alias } };
+            for (int i = 0; i < links.Length; i++)
+            {
+                TestTorontoDevice device = new TestTorontoDevice(links[i]);
+                for (byte report = 1; report <= 2; report++)
+                {
+                    byte[] data = new byte[17];
+                    data[0] = report; // 1 the alias, 2 the balias
+                    Array.Copy(ids[i, report - 1].ToByteArray(), 0, data, 1, 16);
+                    device.SetFeature(data);
+                }
+                control.Devices[links[i]] = device;
+                Arrive(control, links[i]);
+            }
+
+            Assert.Equal(links.Take(2), Uis(plugin).Select(u => u.LinkName));
+        }
+
+        [Fact]
+        public void FightControlHandsOnlyTheCollectionItsFilterAcceptsToItsPlugins()
+        {
+            // 003's rule (FPP_Profiler's Window1.IsFSADevice, a WPF type the tests can't load).
+            FightProfilerControl control = new FightProfilerControl(d => d.Vid == 1848 && d.Pid == 33360 && d.InterfaceColumn == 1);
+            FightDeviceProfiler plugin = new FightDeviceProfiler(m_icon);
+            control.AddPlugin(plugin);
+
+            Arrive(control, Link.Replace("col01", "col02"));
+            Arrive(control, Link);
+
+            Assert.Equal(new[] { Link }, Uis(plugin).Select(u => u.LinkName));
+        }
+
     }
 }

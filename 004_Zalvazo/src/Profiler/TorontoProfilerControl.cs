@@ -99,7 +99,7 @@ namespace Zalvazo.Profiler
             {
                 // A device that fails to open, or any error while matching or notifying plugins,
                 // is swallowed and the device is skipped.
-                TorontoDevice device = new TorontoDevice(e.Device.LinkName);
+                TorontoDevice device = CreateDevice(e.Device.LinkName);
 
                 // A device is accepted if either its Alias or its Balias was registered; with both
                 // lists empty none are accepted.
@@ -133,6 +133,14 @@ namespace Zalvazo.Profiler
                 }
             }
 
+        }
+
+        /// <summary>
+        /// The Toronto interface of an arrived device; its alias and balias are read from it.
+        /// </summary>
+        protected virtual TorontoDevice CreateDevice(string linkName)
+        {
+            return new TorontoDevice(linkName);
         }
 
         #endregion
