@@ -12,12 +12,14 @@ using Zalvazo.Devices;
 using Zalvazo.ProfileLinking;
 using Zalvazo.Profiler;
 using Zalvazo.Profiler.Plugins;
+using Zalvazo.Profiler.Plugins.GroupedDevices;
 
 namespace Zalvazo.Tests
 {
     /// <summary>
     /// The profiler path of 001/003: plugin lifecycle, device filters, tray entries per device and
-    /// the profile linker. Devices answer feature reports from memory instead of the OS.
+    /// per device group, and the profile linker. Devices answer feature reports from memory
+    /// instead of the OS.
     /// </summary>
     public class ProfilerTests : IDisposable
     {
@@ -108,6 +110,35 @@ namespace Zalvazo.Tests
             }
         }
 
+        /// <summary>A group interface that answers its group id and keeps the last report of each id sent to it.</summary>
+        private class TestGroupedDevice : GroupedDevice
+        {
+            private readonly Guid m_group;
+            public readonly Dictionary<byte, byte[]> Sent = new Dictionary<byte, byte[]>();
+
+            public TestGroupedDevice(string link, Guid group) : base(link)
+            {
+                m_group = group;
+            }
+
+            public override HidCapabilities Capabilities
+            {
+                get { return new HidCapabilities { FeatureReportByteLength = 20 }; }
+            }
+
+            public override int SetFeature(byte[] data)
+            {
+                Sent[data[0]] = (byte[])data.Clone();
+                return 0;
+            }
+
+            public override int GetFeature(ref byte[] data)
+            {
+                Array.Copy(m_group.ToByteArray(), 0, data, 1, 16);
+                return 0;
+            }
+        }
+
         /// <summary>A control whose arrived devices are the test devices given for their link names.</summary>
         private class TestTorontoControl : TorontoProfilerControl
         {
@@ -124,6 +155,11 @@ namespace Zalvazo.Tests
         {
             MethodInfo added = control.GetType().GetMethod("Event_OnDeviceAdded", BindingFlags.NonPublic | BindingFlags.Instance);
             added.Invoke(control, new object[] { null, new DeviceChangeEventArgs(new Device(link), true) });
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static List<ProfilerUi> Uis(object profiler)
@@ -350,5 +386,49 @@ namespace Zalvazo.Tests
             Assert.Equal(new[] { Link }, Uis(plugin).Select(u => u.LinkName));
         }
 
+        [Fact]
+        public void DeviceGroupProfilerPairsInterfacesFilesThemByGroupAndSpreadsSettings()
+        {
+            Guid groupId = Guid.NewGuid();
+            string groupLink = @"\\?\hid#vid_0738&pid_8250&mi_01#7&1a2b3c&0&0001#{efd7041d-d262-4fb8-9435-3aa13700df8f}";
+            TestTorontoDevice padA = new TestTorontoDevice(Link), padB = new TestTorontoDevice(Link.Replace("1a2b3c", "4d5e6f"));
+            TestGroupedDevice groupA = new TestGroupedDevice(groupLink, groupId), groupB = new TestGroupedDevice(groupLink.Replace("1a2b3c", "4d5e6f"), groupId);
+            DeviceGroupProfiler profiler = new DeviceGroupProfiler("Group", m_icon, m_icon, string.Empty, m_dir);
+            profiler.AddSupportedDevice(0x0738, 0x8250);
+            MethodInfo addGroupInterface = typeof(DeviceGroupProfiler).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            // Interleaved: B's group interface must wait for B, not join A.
+            profiler.AddDevice(padA);
+            addGroupInterface.Invoke(profiler, new object[] { groupB });
+            addGroupInterface.Invoke(profiler, new object[] { groupA });
+            profiler.AddDevice(padB);
+
+            IDictionary groups = (IDictionary)Field(profiler, "m_groupedDevices");
+            ProfilerUi group = (ProfilerUi)groups[groupId];
+            IDictionary members = (IDictionary)Field(group, "m_groupedDevices");
+            CompositeDevice compositeA = (CompositeDevice)members[Link];
+            Assert.Equal(2, members.Count);
+            Assert.Same(groupA, compositeA.GroupInterface);
+
+            // A colour, a brightness and a mode set on A's group interface (input report: 9 a group
+            // command, 1 Set, the command, its data) go to every member as 9, 0 Command, the same.
+            MethodInfo received = typeof(CompositeDevice).GetMethod("Event_GroupReader_HidDataReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (byte[] report in new[] { new byte[] { 0, 9, 1, 3, 10, 20, 30 }, new byte[] { 0, 9, 1, 2, 40, 0, 0 }, new byte[] { 0, 9, 1, 1, 5, 0, 0 } })
+            {
+                received.Invoke(compositeA, new object[] { null, new HidDataEventArgs(report) });
+                byte[] command = { 9, 0, report[3], report[4], report[5], report[6] };
+                Assert.Equal(command, groupA.Sent[9].Take(6));
+                Assert.Equal(command, groupB.Sent[9].Take(6));
+            }
+
+            // A failed profile write is tried again until the first success.
+            padA.FailWrites = 1;
+            padA.Writes = 0;
+            group.SetProfile("Next.pr0");
+            Assert.Equal(2, padA.Writes);
+            Assert.Equal("Next.pr0", padB.Profile);
+            profiler.RemoveDevice(padA);
+            profiler.RemoveDevice(padB);
+        }
     }
 }
