@@ -6,6 +6,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Windows.Forms;
 using Xunit;
 using Zalvazo.Devices;
@@ -287,9 +288,26 @@ namespace Zalvazo.Tests
         [Fact]
         public void LinkerProfilesDevicesWhileALinkedProgramRunsAndRestoresThem()
         {
-            string program = Path.Combine(m_dir, "zlinkedgame");
-            System.IO.File.Copy("/bin/sleep", program);
-            Process.Start("chmod", "+x " + program).WaitForExit();
+            // The linked program: an exe written here that waits 30 s, so it runs on every host.
+            string program = Path.Combine(m_dir, "zlinkedgame.exe");
+            AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("zlinkedgame"), AssemblyBuilderAccess.Save, m_dir);
+            TypeBuilder type = assembly.DefineDynamicModule("zlinkedgame", "zlinkedgame.exe").DefineType("Game");
+            MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+            ILGenerator il = main.GetILGenerator();
+            il.Emit(OpCodes.Ldc_I4, 30000);
+            il.Emit(OpCodes.Call, typeof(System.Threading.Thread).GetMethod("Sleep", new[] { typeof(int) }));
+            il.Emit(OpCodes.Ret);
+            type.CreateType();
+            assembly.SetEntryPoint(main, PEFileKinds.WindowApplication);
+            assembly.Save("zlinkedgame.exe");
+            ProcessStartInfo start = new ProcessStartInfo(program);
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono lists the programs it runs under the runtime's file name: run this one
+                // through a copy of the runtime named like the program.
+                start = new ProcessStartInfo(Path.Combine(m_dir, "zlinkedgame"), "\"" + program + "\"");
+                System.IO.File.Copy(Process.GetCurrentProcess().MainModule.FileName, start.FileName);
+            }
             string links = Path.Combine(m_dir, "ProgramLinks.xml");
             string linked = Path.Combine(m_dir, "Game.pr0");
             System.IO.File.WriteAllText(links, "<ProgramLinks><Link Program=\"" + program + "\" Profile=\"" + linked + "\" /></ProgramLinks>");
@@ -304,7 +322,7 @@ namespace Zalvazo.Tests
             linker.Poll();
             Assert.Equal("Own.pr0", profiled.Profile);
 
-            using (Process game = Process.Start(program, "30"))
+            using (Process game = Process.Start(start))
             {
                 // The new process may need a moment to show under its own name.
                 for (int i = 0; i < 40 && profiled.Profile != linked; i++)
@@ -318,10 +336,9 @@ namespace Zalvazo.Tests
                 game.WaitForExit();
             }
             linker.Poll();
-            linker.Stop();
-
             Assert.Equal("Own.pr0", profiled.Profile);
             Assert.Equal(string.Empty, plain.Profile);
+            linker.Stop();
         }
 
         [Fact]
