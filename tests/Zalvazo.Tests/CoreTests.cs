@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using NorvaDor;
@@ -14,24 +15,32 @@ using Zalvazo.ProfileEvents;
 namespace Zalvazo.Tests
 {
     /// <summary>
-    /// 004's core: profile event channels, the startup-profile store, downloads, shortcut paths and
-    /// the in-place edit box.
+    /// 004's core: profile event channels, the startup-profile store, downloads, shortcut paths, the
+    /// in-place edit box and the drawn button.
     /// </summary>
     public class CoreTests
     {
         [Fact]
         public void ProfileEventsBroadcastReachesRegisteredHandlersUntilUnregistered()
         {
-            IProfileEvents events = new Events();
+            // Each step looks the channel up anew, as the program's callers do.
             int first = 0, second = 0;
             Handler<NoArgs> one = a => first++;
             Handler<NoArgs> two = a => second++;
-            events.Command_SaveProfile.Register(one);
-            events.Command_SaveProfile.Register(two);
-            events.Command_SaveProfile.Broadcast(new NoArgs());
-            events.Command_SaveProfile.Unregister(one);
-            events.Command_SaveProfile.Broadcast(new NoArgs());
-            events.Command_OpenProfile.Broadcast(new NoArgs());
+            EventsInstance.Events.Command_SaveProfile.Register(one);
+            EventsInstance.Events.Command_SaveProfile.Register(two);
+            try
+            {
+                EventsInstance.Events.Command_SaveProfile.Broadcast(new NoArgs());
+                EventsInstance.Events.Command_SaveProfile.Unregister(one);
+                EventsInstance.Events.Command_SaveProfile.Broadcast(new NoArgs());
+                EventsInstance.Events.Command_OpenProfile.Broadcast(new NoArgs());
+            }
+            finally
+            {
+                EventsInstance.Events.Command_SaveProfile.Unregister(one);
+                EventsInstance.Events.Command_SaveProfile.Unregister(two);
+            }
 
             Assert.Equal(1, first);
             Assert.Equal(2, second);
@@ -154,6 +163,21 @@ namespace Zalvazo.Tests
             Assert.Equal(saved, box.Saved);
             Assert.Empty(parent.Controls);
             Assert.True(box.IsDisposed);
+        }
+
+        [Fact]
+        public void TextButtonTakesItsSizeFromItsTextAndFont()
+        {
+            using (Font font = new Font(FontFamily.GenericSansSerif, 24f))
+            using (var button = new CustomButton.CustomButton())
+            {
+                button.textFont = font;
+                button.textOnButton = "Save";
+
+                // The measured text plus the button's padding of 3 on each side.
+                Size text = TextRenderer.MeasureText("Save", font);
+                Assert.Equal(new Size(text.Width + 6, text.Height + 6), button.Size);
+            }
         }
     }
 }
