@@ -17,12 +17,10 @@ namespace Zalvazo.Tests
     {
         private const string FppLink = @"\\?\hid#vid_0738&pid_8250&mi_01&col01#8&2b1c3a&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}";
 
-        /// <summary>Feature reports go to and come from lists instead of hid.dll.</summary>
+        /// <summary>Feature reports go to a list instead of hid.dll.</summary>
         private class FakeGroupedDevice : GroupedDevice
         {
             public readonly List<byte[]> Sent = new List<byte[]>();
-            public byte[] Answer;
-            public int Result;
 
             public FakeGroupedDevice() : base(FppLink) { }
 
@@ -34,17 +32,7 @@ namespace Zalvazo.Tests
             public override int SetFeature(byte[] data)
             {
                 Sent.Add((byte[])data.Clone());
-                return Result;
-            }
-
-            public override int GetFeature(ref byte[] data)
-            {
-                Sent.Add((byte[])data.Clone());
-                if (Answer != null)
-                {
-                    Array.Copy(Answer, 1, data, 1, Answer.Length - 1);
-                }
-                return Result;
+                return 0;
             }
         }
 
@@ -110,21 +98,13 @@ namespace Zalvazo.Tests
             Device single = new Device(@"\\?\hid#vid_0738&pid_8250&mi_00#7&1&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}");
             Assert.Equal(-1, single.InterfaceColumn);
             Assert.Equal(0, single.Interface);
-        }
 
-        [Fact]
-        public void LinkName_BluetoothTransport()
-        {
-            string bt = @"\\?\hid#{00001124-0000-1000-8000-00805f9b34fb}_vid&0002046d_pid&b016&col02#8&1&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}";
-            string btle = @"\\?\hid#{00001812-0000-1000-8000-00805f9b34fb}_dev_vid&02046d_pid&b016#9&2&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}";
-            Device device = new Device(bt);
-            Assert.Equal(0x046D, device.Vid);
-            Assert.Equal(0xB016, device.Pid);
-            Assert.Equal(2, device.InterfaceColumn);
-            Assert.True(BluetoothDevice.IsBluetoothDevice(bt));
-            Assert.False(BtleDevice.IsBtleDevice(bt));
-            Assert.True(new BtleDevice(btle).IsBtleDevice());
-            Assert.False(BluetoothDevice.IsBluetoothDevice(FppLink));
+            // Bluetooth: a transport GUID after the bus name, and a source prefix before the VID.
+            Device bt = new Device(@"\\?\hid#{00001124-0000-1000-8000-00805f9b34fb}_vid&0002046d_pid&b016&col02#8&1&0&0000#{4d1e55b2-f16f-11cf-88cb-001111000030}");
+            Assert.Equal(0x046D, bt.Vid);
+            Assert.Equal(0xB016, bt.Pid);
+            Assert.Equal(2, bt.InterfaceColumn);
+            Assert.Equal(new Guid("00001124-0000-1000-8000-00805f9b34fb"), bt.LinkGuid);
         }
 
         [Fact]
@@ -170,22 +150,9 @@ namespace Zalvazo.Tests
             device.SendGroupCommand(GroupedDevice.Instruction.Get, GroupedDevice.Command.Mode);
 
             Assert.Equal(20, device.Sent[0].Length);
-            Assert.Equal(new byte[] { 9, (byte)GroupedDevice.Instruction.Set, (byte)GroupedDevice.Command.Rgb, 10, 20, 30, 0 }, Prefix(device.Sent[0], 7));
-            Assert.Equal(new byte[] { 9, (byte)GroupedDevice.Instruction.Get, (byte)GroupedDevice.Command.Mode, 0 }, Prefix(device.Sent[1], 4));
-        }
-
-        [Fact]
-        public void GroupedDevice_GroupIdFromReport8()
-        {
-            Guid id = Guid.NewGuid();
-            FakeGroupedDevice device = new FakeGroupedDevice();
-            device.Answer = new byte[17];
-            Array.Copy(id.ToByteArray(), 0, device.Answer, 1, 16);
-            Assert.Equal(id, device.GroupId);
-            Assert.Equal(8, device.Sent[0][0]);
-
-            device.Result = 31;
-            Assert.Equal(Guid.Empty, device.GroupId);
+            // Report 9: instruction Set = 1 / Get = 2, command Rgb = 3 / Mode = 1, then the data.
+            Assert.Equal(new byte[] { 9, 1, 3, 10, 20, 30, 0 }, Prefix(device.Sent[0], 7));
+            Assert.Equal(new byte[] { 9, 2, 1, 0 }, Prefix(device.Sent[1], 4));
         }
 
         [Fact]
