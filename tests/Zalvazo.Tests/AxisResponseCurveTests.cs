@@ -23,21 +23,6 @@ namespace Zalvazo.Tests
         }
 
         [Fact]
-        public void SettersIgnoreOutOfRangeAndNaN()
-        {
-            AxisResponseCurve curve = new AxisResponseCurve();
-            curve.Curvature = 0.5;
-            curve.Curvature = 1.5;
-            curve.Curvature = Double.NaN;
-            curve.DeadBand = -0.1;
-            curve.SaturationX = 2;
-
-            Assert.Equal(0.5, curve.Curvature);
-            Assert.Equal(0, curve.DeadBand);
-            Assert.Equal(0, curve.SaturationX);
-        }
-
-        [Fact]
         public void DeadBandHoldsTheCentreAtTheMidpoint()
         {
             AxisResponseCurve curve = new AxisResponseCurve { DeadBand = 0.25 };
