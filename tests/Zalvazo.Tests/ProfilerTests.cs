@@ -6,18 +6,21 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Windows.Forms;
 using Xunit;
 using Zalvazo.Devices;
 using Zalvazo.ProfileLinking;
 using Zalvazo.Profiler;
 using Zalvazo.Profiler.Plugins;
+using Zalvazo.Profiler.Plugins.GroupedDevices;
 
 namespace Zalvazo.Tests
 {
     /// <summary>
-    /// The profiler path of 001/003: plugin lifecycle, tray entries per device and the profile
-    /// linker. Devices answer feature reports from memory instead of the OS.
+    /// The profiler path of 001/003: plugin lifecycle, device filters, tray entries per device and
+    /// per device group, and the profile linker. Devices answer feature reports from memory
+    /// instead of the OS.
     /// </summary>
     public class ProfilerTests : IDisposable
     {
@@ -106,6 +109,58 @@ namespace Zalvazo.Tests
             {
                 PollPrograms();
             }
+        }
+
+        /// <summary>A group interface that answers its group id and keeps the last report of each id sent to it.</summary>
+        private class TestGroupedDevice : GroupedDevice
+        {
+            private readonly Guid m_group;
+            public readonly Dictionary<byte, byte[]> Sent = new Dictionary<byte, byte[]>();
+
+            public TestGroupedDevice(string link, Guid group) : base(link)
+            {
+                m_group = group;
+            }
+
+            public override HidCapabilities Capabilities
+            {
+                get { return new HidCapabilities { FeatureReportByteLength = 20 }; }
+            }
+
+            public override int SetFeature(byte[] data)
+            {
+                Sent[data[0]] = (byte[])data.Clone();
+                return 0;
+            }
+
+            public override int GetFeature(ref byte[] data)
+            {
+                Array.Copy(m_group.ToByteArray(), 0, data, 1, 16);
+                return 0;
+            }
+        }
+
+        /// <summary>A control whose arrived devices are the test devices given for their link names.</summary>
+        private class TestTorontoControl : TorontoProfilerControl
+        {
+            public readonly Dictionary<string, TorontoDevice> Devices = new Dictionary<string, TorontoDevice>();
+
+            protected override TorontoDevice CreateDevice(string linkName)
+            {
+                return Devices[linkName];
+            }
+        }
+
+        /// <summary>Hands the control a device arrival, as its device list does.</summary>
+        private static void Arrive(ProfilerControlBase control, string link)
+        {
+            MethodInfo added = control.GetType().GetMethod("Event_OnDeviceAdded", BindingFlags.NonPublic | BindingFlags.Instance);
+            added.Invoke(control, new object[] { null, new DeviceChangeEventArgs(new Device(link), true) });
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static List<ProfilerUi> Uis(object profiler)
@@ -234,9 +289,26 @@ namespace Zalvazo.Tests
         [Fact]
         public void LinkerProfilesDevicesWhileALinkedProgramRunsAndRestoresThem()
         {
-            string program = Path.Combine(m_dir, "zlinkedgame");
-            System.IO.File.Copy("/bin/sleep", program);
-            Process.Start("chmod", "+x " + program).WaitForExit();
+            // The linked program: an exe written here that waits 30 s, so it runs on every host.
+            string program = Path.Combine(m_dir, "zlinkedgame.exe");
+            AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("zlinkedgame"), AssemblyBuilderAccess.Save, m_dir);
+            TypeBuilder type = assembly.DefineDynamicModule("zlinkedgame", "zlinkedgame.exe").DefineType("Game");
+            MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+            ILGenerator il = main.GetILGenerator();
+            il.Emit(OpCodes.Ldc_I4, 30000);
+            il.Emit(OpCodes.Call, typeof(System.Threading.Thread).GetMethod("Sleep", new[] { typeof(int) }));
+            il.Emit(OpCodes.Ret);
+            type.CreateType();
+            assembly.SetEntryPoint(main, PEFileKinds.WindowApplication);
+            assembly.Save("zlinkedgame.exe");
+            ProcessStartInfo start = new ProcessStartInfo(program);
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono lists the programs it runs under the runtime's file name: run this one
+                // through a copy of the runtime named like the program.
+                start = new ProcessStartInfo(Path.Combine(m_dir, "zlinkedgame"), "\"" + program + "\"");
+                System.IO.File.Copy(Process.GetCurrentProcess().MainModule.FileName, start.FileName);
+            }
             string links = Path.Combine(m_dir, "ProgramLinks.xml");
             string linked = Path.Combine(m_dir, "Game.pr0");
             System.IO.File.WriteAllText(links, "<ProgramLinks><Link Program=\"" + program + "\" Profile=\"" + linked + "\" /></ProgramLinks>");
@@ -251,7 +323,7 @@ namespace Zalvazo.Tests
             linker.Poll();
             Assert.Equal("Own.pr0", profiled.Profile);
 
-            using (Process game = Process.Start(program, "30"))
+            using (Process game = Process.Start(start))
             {
                 // The new process may need a moment to show under its own name.
                 for (int i = 0; i < 40 && profiled.Profile != linked; i++)
@@ -265,10 +337,9 @@ namespace Zalvazo.Tests
                 game.WaitForExit();
             }
             linker.Poll();
-            linker.Stop();
-
             Assert.Equal("Own.pr0", profiled.Profile);
             Assert.Equal(string.Empty, plain.Profile);
+            linker.Stop();
         }
 
         [Fact]
@@ -287,6 +358,95 @@ namespace Zalvazo.Tests
                 linker.Stop();
                 Assert.Equal("Own.pr0", device.Profile);
             }
+        }
+
+        [Fact]
+        public void TorontoControlHandsOnlyDevicesOfARegisteredAliasOrBaliasToItsPlugins()
+        {
+            Guid alias = Guid.NewGuid(), balias = Guid.NewGuid();
+            TestTorontoControl control = new TestTorontoControl();
+            control.AddSupportedAlias(alias);
+            control.AddSupportedBalias(balias);
+            DeviceProfiler plugin = new DeviceProfiler("Pad", m_icon, m_icon, string.Empty, m_dir);
+            control.AddPlugin(plugin);
+
+            // col03 carries the two GUIDs the wrong way round.
+            string[] links = { Link, Link.Replace("col01", "col02"), Link.Replace("col01", "col03") };
+            Guid[,] ids = { { alias, Guid.NewGuid() }, { Guid.NewGuid(), balias }, { balias, alias } };
+            for (int i = 0; i < links.Length; i++)
+            {
+                TestTorontoDevice device = new TestTorontoDevice(links[i]);
+                for (byte report = 1; report <= 2; report++)
+                {
+                    byte[] data = new byte[17];
+                    data[0] = report; // 1 the alias, 2 the balias
+                    Array.Copy(ids[i, report - 1].ToByteArray(), 0, data, 1, 16);
+                    device.SetFeature(data);
+                }
+                control.Devices[links[i]] = device;
+                Arrive(control, links[i]);
+            }
+
+            Assert.Equal(links.Take(2), Uis(plugin).Select(u => u.LinkName));
+        }
+
+        [Fact]
+        public void FightControlHandsOnlyTheCollectionItsFilterAcceptsToItsPlugins()
+        {
+            // 003's rule (FPP_Profiler's Window1.IsFSADevice, a WPF type the tests can't load).
+            FightProfilerControl control = new FightProfilerControl(d => d.Vid == 1848 && d.Pid == 33360 && d.InterfaceColumn == 1);
+            FightDeviceProfiler plugin = new FightDeviceProfiler(m_icon);
+            control.AddPlugin(plugin);
+
+            Arrive(control, Link.Replace("col01", "col02"));
+            Arrive(control, Link);
+
+            Assert.Equal(new[] { Link }, Uis(plugin).Select(u => u.LinkName));
+        }
+
+        [Fact]
+        public void DeviceGroupProfilerPairsInterfacesFilesThemByGroupAndSpreadsSettings()
+        {
+            Guid groupId = Guid.NewGuid();
+            string groupLink = @"\\?\hid#vid_0738&pid_8250&mi_01#7&1a2b3c&0&0001#{efd7041d-d262-4fb8-9435-3aa13700df8f}";
+            TestTorontoDevice padA = new TestTorontoDevice(Link), padB = new TestTorontoDevice(Link.Replace("1a2b3c", "4d5e6f"));
+            TestGroupedDevice groupA = new TestGroupedDevice(groupLink, groupId), groupB = new TestGroupedDevice(groupLink.Replace("1a2b3c", "4d5e6f"), groupId);
+            DeviceGroupProfiler profiler = new DeviceGroupProfiler("Group", m_icon, m_icon, string.Empty, m_dir);
+            profiler.AddSupportedDevice(0x0738, 0x8250);
+            MethodInfo addGroupInterface = typeof(DeviceGroupProfiler).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            // Interleaved: B's group interface must wait for B, not join A.
+            profiler.AddDevice(padA);
+            addGroupInterface.Invoke(profiler, new object[] { groupB });
+            addGroupInterface.Invoke(profiler, new object[] { groupA });
+            profiler.AddDevice(padB);
+
+            IDictionary groups = (IDictionary)Field(profiler, "m_groupedDevices");
+            ProfilerUi group = (ProfilerUi)groups[groupId];
+            IDictionary members = (IDictionary)Field(group, "m_groupedDevices");
+            CompositeDevice compositeA = (CompositeDevice)members[Link];
+            Assert.Equal(2, members.Count);
+            Assert.Same(groupA, compositeA.GroupInterface);
+
+            // A colour, a brightness and a mode set on A's group interface (input report: 9 a group
+            // command, 1 Set, the command, its data) go to every member as 9, 0 Command, the same.
+            MethodInfo received = typeof(CompositeDevice).GetMethod("Event_GroupReader_HidDataReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (byte[] report in new[] { new byte[] { 0, 9, 1, 3, 10, 20, 30 }, new byte[] { 0, 9, 1, 2, 40, 0, 0 }, new byte[] { 0, 9, 1, 1, 5, 0, 0 } })
+            {
+                received.Invoke(compositeA, new object[] { null, new HidDataEventArgs(report) });
+                byte[] command = { 9, 0, report[3], report[4], report[5], report[6] };
+                Assert.Equal(command, groupA.Sent[9].Take(6));
+                Assert.Equal(command, groupB.Sent[9].Take(6));
+            }
+
+            // A failed profile write is tried again until the first success.
+            padA.FailWrites = 1;
+            padA.Writes = 0;
+            group.SetProfile("Next.pr0");
+            Assert.Equal(2, padA.Writes);
+            Assert.Equal("Next.pr0", padB.Profile);
+            profiler.RemoveDevice(padA);
+            profiler.RemoveDevice(padB);
         }
     }
 }
