@@ -3,8 +3,11 @@ using System.Drawing;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Xml;
+using Zalvazo.CustomArgs;
 using Zalvazo.Devices;
 using Zalvazo.Devices.Sensors;
+using Zalvazo.ProfileEvents;
 using Zalvazo.RATPro;
 using Zalvazo.RATPro.SlotIndication;
 using Panels = Zalvazo.RATPro.Components;
@@ -31,6 +34,9 @@ namespace RatProExample
         private readonly ProfileUpload m_upload;
         private readonly ProfilerUi<ExampleRat> m_tray = new ProfilerUi<ExampleRat>();
         private ProfileLinker<ExampleRat> m_linker;
+        private readonly IProfileSetting[] m_profilePanels;
+        private readonly XmlDocument m_profile = new XmlDocument();
+        private readonly string m_profilePath;
 
         [STAThread]
         public static void Main()
@@ -46,8 +52,9 @@ namespace RatProExample
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             m_hardware.Initialize();
 
-            // The profile panels, each over the setting it edits, showing its default.
-            IProfileSetting[] profilePanels =
+            // The profile panels, each over the setting it edits, reset to its default before the
+            // profile file is read into it below.
+            m_profilePanels = new IProfileSetting[]
             {
                 new Panels.AngleSnap { SettingReference = new AngleSnap(), Default = false },
                 new Panels.Dpi { SettingReference = new DpiValues(50), Default = new DpiValues(50) { new DpiValue(800, 800, true), new DpiValue(1600, 1600, true) } },
@@ -63,7 +70,7 @@ namespace RatProExample
                 new Panels.PLN2037.SurfaceDetection { FeatureId = REPORT_SURFACE_DISTANCE, FeatureIdSurfaceQuality = REPORT_SURFACE_QUALITY, SettingReference = new Pln2037.SurfaceDistance(), Default = Pln2037.SurfaceDistance.Modes.Dynamic },
             };
             StackPanel panels = new StackPanel();
-            foreach (IProfileSetting panel in profilePanels)
+            foreach (IProfileSetting panel in m_profilePanels)
             {
                 panel.ApplyLocalizationStrings();
                 panel.Reset();
@@ -75,9 +82,18 @@ namespace RatProExample
                 panels.Children.Add((UIElement)panel);
             }
 
-            // The slot upload sends the profile file that ships with the example.
+            // The slot upload sends the profile file that ships with the example; the profile
+            // panels show it, and save to it when an upload starts.
+            m_profilePath = Path.Combine(folder, "Example.pr0");
             m_rat.ProfileDevice = m_hardware.Device;
-            m_rat.LoadSettings(Path.Combine(folder, "Example.pr0"));
+            m_rat.LoadSettings(m_profilePath);
+            m_profile.Load(m_profilePath);
+            foreach (IProfileSetting panel in m_profilePanels)
+            {
+                panel.Deserialize(m_profile.DocumentElement);
+                panel.LoadFromSettings();
+            }
+            EventsInstance.Events.Command_SaveProfile.Register(SaveProfile);
             m_upload = new ProfileUpload(0, m_rat.ProfileSlotCount, new ProfileSlotVisual(), m_rat);
             panels.Children.Add(m_upload);
             m_upload.Initialize();
@@ -96,8 +112,29 @@ namespace RatProExample
             }
         }
 
+        /// <summary>
+        /// Writes the profile panels' values to the profile file; raised on the upload's thread.
+        /// </summary>
+        private void SaveProfile(NoArgs args)
+        {
+            Dispatcher.Invoke(new Action(delegate
+                {
+                    // Serialize appends, so the settings the file held are removed first; the
+                    // root keeps its Name and Id.
+                    XmlElement root = m_profile.DocumentElement;
+                    root.IsEmpty = true;
+                    foreach (IProfileSetting panel in m_profilePanels)
+                    {
+                        panel.SaveToSettings();
+                        panel.Serialize(m_profile, root);
+                    }
+                    m_profile.Save(m_profilePath);
+                }));
+        }
+
         protected override void OnClosed(EventArgs e)
         {
+            EventsInstance.Events.Command_SaveProfile.Unregister(SaveProfile);
             if (m_linker != null)
             {
                 m_linker.Stop();
