@@ -26,8 +26,8 @@ namespace Zalvazo.ProfileControl
 		public CommandSection()
 		{
 			this.InitializeComponent();
-			// false is Active's default, so no change callback runs here; the VectorGFX setter runs
-			// it, so that in image mode only the image of the current state shows.
+			// false is Active's default, so no change callback runs here; the VectorGFX setter shows
+			// the image of Active's state.
 			this.Active = false;
 			this.Role = PersistRole.EnumRoleType.RoleBands;
 			this.Band = 1;
@@ -119,7 +119,8 @@ namespace Zalvazo.ProfileControl
 				if( value == false )
 				{
 					this.w_path.Visibility = System.Windows.Visibility.Collapsed;
-					ActivePropertyChanged(Active);
+					this.w_staticSection.Visibility = Active ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
+					this.w_activeSection.Visibility = Active ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
 					
 				}
 				else
