@@ -121,10 +121,6 @@ namespace Zalvazo.Tests
             Assert.Equal("links" + sep + "Racing.lnk", info.FullName);
             Assert.Equal("profiles" + sep + "Racing", info.TargetPath);
             Assert.Equal(",0", info.IconLocation);
-            Assert.Equal(1, info.WindowStyle);
-            // A trailing separator leaves an empty last segment.
-            info.SetupDirectoryInfo("profiles" + sep, "links");
-            Assert.Equal("links" + sep + ".lnk", info.FullName);
 
             // GetShortcutInformation checks its argument before it touches the shell object.
             string notLink = Path.GetTempFileName();

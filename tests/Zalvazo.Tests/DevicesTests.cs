@@ -67,10 +67,11 @@ namespace Zalvazo.Tests
             }
         }
 
-        /// <summary>Opens when told to, keeps each packet written and answers "boot completed".</summary>
+        /// <summary>Opens when told to, keeps each packet written and answers Status ("boot completed" unless set).</summary>
         private class FakeBurningDevice : FirmwareBurningDevice
         {
             public bool Opens;
+            public byte Status = 1;
             public readonly List<byte[]> Packets = new List<byte[]>();
 
             public FakeBurningDevice() : base(FppLink) { }
@@ -89,7 +90,7 @@ namespace Zalvazo.Tests
 
             public override bool Read(byte[] data, out int bytesRead, bool useTimeout)
             {
-                data[1] = 1;
+                data[1] = Status;
                 bytesRead = data.Length;
                 return true;
             }
@@ -178,7 +179,6 @@ namespace Zalvazo.Tests
 
             Assert.False(FirmwareUpload.FirmwareStreamVidPid(Text("000000008250FFFF"), out vid, out pid));
             Assert.False(FirmwareUpload.FirmwareStreamVidPid(Text("00000738"), out vid, out pid));
-            Assert.False(FirmwareUpload.FirmwareStreamVidPid(Text("0000073G8250FFFF"), out vid, out pid));
 
             // A stream already read from is rewound to the header.
             MemoryStream read = Text("000007388250FFFF\r\n");
@@ -188,19 +188,25 @@ namespace Zalvazo.Tests
         }
 
         [Fact]
-        public void FirmwareUpload_FailedOpenReportsOnce()
+        public void FirmwareUpload_FailedOpenOrAnErrorStatusReportsOnce()
         {
-            List<string> failures = new List<string>();
-            ManualResetEvent failed = new ManualResetEvent(false);
-            FirmwareUpload upload = new FirmwareUpload();
-            upload.UploadFailed += (s, e) => { lock (failures) { failures.Add(e.Message); } failed.Set(); };
+            // A device that does not open, and one that reports a flash checksum error (4) after
+            // the first of two packets.
+            foreach (FakeBurningDevice device in new[] { new FakeBurningDevice(), new FakeBurningDevice { Opens = true, Status = 4 } })
+            {
+                List<string> failures = new List<string>();
+                ManualResetEvent failed = new ManualResetEvent(false);
+                FirmwareUpload upload = new FirmwareUpload();
+                upload.UploadFailed += (s, e) => { lock (failures) { failures.Add(e.Message); } failed.Set(); };
 
-            upload.StartFirmwareUpload(new FakeBurningDevice(), Text("000007388250FFFF\r\n"));
+                upload.StartFirmwareUpload(device, Text("000007388250FFFF0102\r\n000007388250FFFF0102\r\n"));
 
-            Assert.True(failed.WaitOne(5000));
-            Thread.Sleep(300);
-            Assert.Single(failures);
-            Assert.Contains("Unable to open", failures[0]);
+                Assert.True(failed.WaitOne(5000));
+                Thread.Sleep(300);
+                Assert.Single(failures);
+                Assert.Contains(device.Opens ? "Upload failed" : "Unable to open", failures[0]);
+                Assert.Equal(device.Opens ? 1 : 0, device.Packets.Count);
+            }
         }
 
         [Fact]

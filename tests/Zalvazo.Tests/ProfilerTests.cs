@@ -50,10 +50,11 @@ namespace Zalvazo.Tests
             /// <summary>Writes that fail before the next one succeeds.</summary>
             public int FailWrites;
             public int Writes;
+            public ushort ReportLength = 256;
 
             public override HidCapabilities Capabilities
             {
-                get { return new HidCapabilities { FeatureReportByteLength = 256 }; }
+                get { return new HidCapabilities { FeatureReportByteLength = ReportLength }; }
             }
 
             public override string FriendlyName
@@ -204,8 +205,10 @@ namespace Zalvazo.Tests
             System.IO.File.WriteAllText(Path.Combine(m_dir, "Sub", "Fight.pr0"), "");
             System.IO.File.WriteAllText(Path.Combine(m_dir, "notes.txt"), "");
             TestTorontoDevice device = new TestTorontoDevice(Link);
-            DeviceProfiler profiler = new DeviceProfiler(string.Empty, m_icon, m_icon, string.Empty, m_dir);
+            Icon profiledIcon = SystemIcons.Information;
+            DeviceProfiler profiler = new DeviceProfiler(string.Empty, m_icon, profiledIcon, string.Empty, m_dir);
             profiler.Start();
+            PropertyInfo trayIcon = typeof(ProfilerUi).GetProperty("NotifyIcon", BindingFlags.NonPublic | BindingFlags.Instance);
 
             profiler.AddDevice(device);
             ProfilerUi ui = Uis(profiler).Single();
@@ -217,11 +220,13 @@ namespace Zalvazo.Tests
 
             Item(items, "Race").PerformClick();
             Assert.Equal(top, device.Profile);
+            Assert.Same(profiledIcon, ((NotifyIcon)trayIcon.GetValue(ui)).Icon);
             ui.UpdateTheContextMenuProfileList();
             Assert.True(Item(ui.ContextMenu.Items, "Race").Checked);
 
             Item(ui.ContextMenu.Items, "Clear profile").PerformClick();
             Assert.Equal(string.Empty, device.Profile);
+            Assert.Same(m_icon, ((NotifyIcon)trayIcon.GetValue(ui)).Icon);
 
             profiler.RemoveDevice(new TestTorontoDevice(Link.ToUpperInvariant()));
             Assert.Empty(Uis(profiler));
@@ -333,6 +338,22 @@ namespace Zalvazo.Tests
                 }
                 Assert.Equal(linked, profiled.Profile);
                 Assert.Equal(linked, plain.Profile);
+
+                // A device that arrives during the link gets it too.
+                TestTorontoDevice late = new TestTorontoDevice(Link.Replace("col01", "col03"));
+                late.Profile = "Late.pr0";
+                linker.AddDevice(late);
+                Assert.Equal(linked, late.Profile);
+
+                // Stop during the link gives each device its own profile back.
+                linker.Stop();
+                Assert.Equal("Own.pr0", profiled.Profile);
+                Assert.Equal(string.Empty, plain.Profile);
+                Assert.Equal("Late.pr0", late.Profile);
+
+                linker.Start();
+                linker.Poll();
+                Assert.Equal(linked, profiled.Profile);
                 game.Kill();
                 game.WaitForExit();
             }
@@ -370,12 +391,14 @@ namespace Zalvazo.Tests
             DeviceProfiler plugin = new DeviceProfiler("Pad", m_icon, m_icon, string.Empty, m_dir);
             control.AddPlugin(plugin);
 
-            // col03 carries the two GUIDs the wrong way round.
-            string[] links = { Link, Link.Replace("col01", "col02"), Link.Replace("col01", "col03") };
-            Guid[,] ids = { { alias, Guid.NewGuid() }, { Guid.NewGuid(), balias }, { balias, alias } };
+            // col03 carries the two GUIDs the wrong way round; col04 the alias, but it gives no
+            // feature report length.
+            string[] links = { Link, Link.Replace("col01", "col02"), Link.Replace("col01", "col03"), Link.Replace("col01", "col04") };
+            Guid[,] ids = { { alias, Guid.NewGuid() }, { Guid.NewGuid(), balias }, { balias, alias }, { alias, balias } };
+            TestTorontoDevice device = null;
             for (int i = 0; i < links.Length; i++)
             {
-                TestTorontoDevice device = new TestTorontoDevice(links[i]);
+                device = new TestTorontoDevice(links[i]);
                 for (byte report = 1; report <= 2; report++)
                 {
                     byte[] data = new byte[17];
@@ -384,10 +407,17 @@ namespace Zalvazo.Tests
                     device.SetFeature(data);
                 }
                 control.Devices[links[i]] = device;
+                if (i == 3)
+                {
+                    device.ReportLength = 0;
+                }
                 Arrive(control, links[i]);
             }
 
             Assert.Equal(links.Take(2), Uis(plugin).Select(u => u.LinkName));
+            // The device without reports reads as empty rather than throwing.
+            Assert.Equal(Guid.Empty, device.Alias);
+            Assert.Equal(string.Empty, device.Profile);
         }
 
         [Fact]

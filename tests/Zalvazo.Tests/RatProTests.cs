@@ -49,7 +49,7 @@ namespace Zalvazo.Tests
 
             public override int SetFeature(byte[] data)
             {
-                Written.Add(data);
+                lock (Written) Written.Add(data);
                 switch (data[0])
                 {
                     case RatProInterface.REPORT_SELECTED_PROFILE: Selected = data[1]; break;
@@ -74,6 +74,12 @@ namespace Zalvazo.Tests
             public bool WroteSetting()
             {
                 return Written.Any(p => p[0] == RatProInterface.REPORT_ANGLE_SNAP);
+            }
+
+            /// <summary>The index of the first packet written that is this one, or -1.</summary>
+            public int IndexOf(params byte[] packet)
+            {
+                lock (Written) return Written.FindIndex(p => p.SequenceEqual(packet));
             }
         }
 
@@ -183,16 +189,20 @@ namespace Zalvazo.Tests
             ui.Interface.ProfileDevice = rat;
             ui.Start();
 
-            // Each upload runs on a thread of its own.
+            // Each upload runs on a thread of its own, and ends with the save command after the Id.
+            byte[] save = { RatProInterface.REPORT_COMMAND, RatProInterface.COMMAND_SAVE };
             ((ToolStripMenuItem)ui.ContextMenu.Items[0]).DropDownItems[0].PerformClick();
-            for (int i = 0; i < 200 && rat.Ids[1] != game; i++) Thread.Sleep(20);
+            for (int i = 0; i < 200 && rat.IndexOf(save) < 0; i++) Thread.Sleep(20);
             Assert.Equal(game, rat.Ids[1]);
             Assert.Equal("Game", rat.Names[1]);
+            lock (rat.Written) Assert.Equal(RatProInterface.REPORT_PROFILE_ID, rat.Written[rat.IndexOf(save) - 1][0]);
 
+            // Clear sends the clear command with the selected slot and the sensor.
             ui.ContextMenu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Clear profile").PerformClick();
             for (int i = 0; i < 200 && rat.Ids[1] != Guid.Empty; i++) Thread.Sleep(20);
             Assert.Equal(Guid.Empty, rat.Ids[1]);
             Assert.Equal("", rat.Names[1]);
+            Assert.True(rat.IndexOf(RatProInterface.REPORT_COMMAND, RatProInterface.COMMAND_CLEAR_PROFILE, 1, (byte)RatProInterface.SupportedSensors.PMW3310) >= 0);
             ui.Close();
         }
 
