@@ -308,13 +308,14 @@ namespace Zalvazo.WPF_ControlLib
             xRange += 1;
             Int32[] data = new Int32[xRange];
 
-            // Both bands are measured from the low end. Whichever is smaller is held flat at its
-            // value, the region above the larger one is held flat, and the J curve spans the gap.
+            // The dead band is measured from the low end and, as in the S curve, the saturation
+            // from the high end. The region below the lower bound and the one above the upper
+            // bound are held flat, and the J curve spans the gap.
             Int32 deadBand = (Int32)(xRange * m_deadBand);
-            Int32 saturation = (Int32)(xRange * m_saturationX);
+            Int32 saturation = xRange - (Int32)(xRange * m_saturationX);
 
             Int32 sX = (Int32)0;
-            Int32 sY = (Int32)(yRange * m_saturationY);
+            Int32 sY = yRange - (Int32)(yRange * m_saturationY);
             Int32 min = (deadBand < saturation) ? deadBand : saturation;
             Int32 max = (deadBand < saturation) ? saturation : deadBand;
             Int32 valMin = (deadBand < saturation) ? sX : sY;

@@ -75,14 +75,20 @@ namespace Zalvazo.Tests
         [Fact]
         public void JCurveSpansFromTheDeadBandToSaturation()
         {
+            // With no dead band and no saturation the table rises over the whole range.
             AxisResponseCurve curve = new AxisResponseCurve { Curve = AxisResponseCurve.CurveType.JCurve };
-            Assert.All(curve.GetResponseCurve(0, 1023, 0, 1023), v => Assert.Equal(0, v));
-
-            curve.SaturationX = 1;
-            curve.SaturationY = 1;
             Int32[] data = curve.GetResponseCurve(0, 1023, 0, 1023);
             for (Int32 i = 0; i < data.Length; i++)
                 Assert.InRange(data[i] - i, -1, 1);
+
+            // The dead band holds the low end at 0; saturation, as in the S curve, holds the top.
+            curve.DeadBand = 0.1;
+            curve.SaturationX = 0.1;
+            curve.SaturationY = 0.1;
+            data = curve.GetResponseCurve(0, 1023, 0, 1023);
+            Assert.All(data.Take(102), v => Assert.Equal(0, v));
+            Assert.All(data.Skip(921), v => Assert.Equal(921, v));
+            Assert.InRange(data[512], 1, 920);
         }
     }
 }
