@@ -25,7 +25,7 @@ namespace Zalvazo.WPF_ControlLib
         /// RoutedPropertyChangedEventArgs&lt;ImageSource&gt; carrying both the old and new image.
         /// </summary>
         public static readonly RoutedEvent ImageSourcePropertyChangedEvent = EventManager.RegisterRoutedEvent("ImageSourceChanged",
-            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<ImageSource>), typeof(ImageColourButton));
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<ImageSource>), typeof(ImageColourButton));
 
         static ImageColourButton()
         {
@@ -76,10 +76,6 @@ namespace Zalvazo.WPF_ControlLib
         /// </summary>
         protected virtual void OnImageSourceChange(ImageSource oldValue, ImageSource newValue)
         {
-            // Assigning the value the property already holds does not run the change callback
-            // again, because the dependency property system only calls it when the effective value
-            // differs. So this line does not start a second round of change events.
-            ImageSource = newValue;
             // Either side may be null. A cleared image arrives here as a null newValue, and the
             // first assignment arrives with a null oldValue, because the default is null.
             var args = new RoutedPropertyChangedEventArgs<ImageSource>(oldValue, newValue);
@@ -100,7 +96,7 @@ namespace Zalvazo.WPF_ControlLib
                 new PropertyMetadata(HorizontalAlignment.Center, ImageHAlignPropertyChanged));
 
         public static readonly RoutedEvent ImageHAlignPropertyChangedEvent = EventManager.RegisterRoutedEvent("ImageHAlignChanged",
-            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<HorizontalAlignment>), typeof(ImageColourButton));
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<HorizontalAlignment>), typeof(ImageColourButton));
 
         [Category("Image Colour Button")]
         public HorizontalAlignment ImageHAlign
@@ -119,9 +115,6 @@ namespace Zalvazo.WPF_ControlLib
 
         private void OnImageHAlignChanged(HorizontalAlignment oldValue, HorizontalAlignment newValue)
         {
-            // Setting the value it already holds has no effect and starts no further callback, so
-            // the routed event below is raised once per change.
-            ImageHAlign = newValue;
             var args = new RoutedPropertyChangedEventArgs<HorizontalAlignment>(oldValue, newValue);
             args.RoutedEvent = ImageHAlignPropertyChangedEvent;
             RaiseEvent(args);
@@ -145,7 +138,7 @@ namespace Zalvazo.WPF_ControlLib
                 new PropertyMetadata(VerticalAlignment.Center, ImageVAlignPropertyChanged));
 
         public static readonly RoutedEvent ImageVAlignPropertyChangedEvent = EventManager.RegisterRoutedEvent("ImageVAlignChanged",
-            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<VerticalAlignment>), typeof(ImageColourButton));
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<VerticalAlignment>), typeof(ImageColourButton));
 
         [Category("Image Colour Button")]
         public VerticalAlignment ImageVAlign
@@ -164,7 +157,6 @@ namespace Zalvazo.WPF_ControlLib
 
         private void OnImageVAlignChanged(VerticalAlignment oldValue, VerticalAlignment newValue)
         {
-            ImageVAlign = newValue;
             var args = new RoutedPropertyChangedEventArgs<VerticalAlignment>(oldValue, newValue);
             args.RoutedEvent = ImageVAlignPropertyChangedEvent;
             RaiseEvent(args);
@@ -191,7 +183,7 @@ namespace Zalvazo.WPF_ControlLib
         /// set by a designer is reported with an all-zero old value.
         /// </summary>
         public static readonly RoutedEvent ImageMarginPropertyChangedEvent = EventManager.RegisterRoutedEvent("ImageMarginChanged",
-            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<Thickness>), typeof(ImageColourButton));
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Thickness>), typeof(ImageColourButton));
 
         [Category("Image Colour Button")]
         public Thickness ImageMargin
@@ -212,7 +204,6 @@ namespace Zalvazo.WPF_ControlLib
         {
             // Thickness is a struct, so the old and new margins are separate values. A margin
             // equal in all four sides to the current one does not reach this method.
-            ImageMargin = newValue;
             var args = new RoutedPropertyChangedEventArgs<Thickness>(oldValue, newValue);
             args.RoutedEvent = ImageMarginPropertyChangedEvent;
             RaiseEvent(args);
@@ -255,7 +246,6 @@ namespace Zalvazo.WPF_ControlLib
         /// </summary>
         protected virtual void OnDefaultChanged(Brush oldValue, Brush newValue)
         {
-            DefaultBrush = newValue;
             var args = new RoutedPropertyChangedEventArgs<Brush>(oldValue, newValue);
             args.RoutedEvent = DefaultChangedEvent;
             RaiseEvent(args);
@@ -284,7 +274,7 @@ namespace Zalvazo.WPF_ControlLib
 			new PropertyMetadata(null, ClickedBrushPropertyChanged));
         
         public static readonly RoutedEvent ClickedBrushChangedEvent = EventManager.RegisterRoutedEvent("ClickedBrushChanged",
-			RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<Brush>), typeof(ImageColourButton));
+			RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourButton));
 
 		[Category("Image Colour Button")]
 		public Brush ClickedBrush
@@ -317,7 +307,6 @@ namespace Zalvazo.WPF_ControlLib
 		/// </summary>
 		protected virtual void OnClickedBrushChanged(Brush oldValue, Brush newValue)
 		{
-			ClickedBrush = newValue;
 			var args = new RoutedPropertyChangedEventArgs<Brush>(oldValue, newValue);
 			args.RoutedEvent = ClickedBrushChangedEvent;
 			RaiseEvent(args);
@@ -334,7 +323,7 @@ namespace Zalvazo.WPF_ControlLib
             new PropertyMetadata(null, MouseOverPropertyChanged));
 
         public static readonly RoutedEvent MouseOverChangedEvent = EventManager.RegisterRoutedEvent("MouseOverChanged",
-            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<Brush>), typeof(ImageColourButton));
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourButton));
 
         [Category("Image Colour Button")]
         public Brush MouseOver
@@ -367,7 +356,6 @@ namespace Zalvazo.WPF_ControlLib
         /// </summary>
         protected virtual void OnMouseOverChanged(Brush oldValue, Brush newValue)
         {
-            MouseOver = newValue;
             var args = new RoutedPropertyChangedEventArgs<Brush>(oldValue, newValue);
             args.RoutedEvent = MouseOverChangedEvent;
             RaiseEvent(args);
@@ -394,7 +382,7 @@ namespace Zalvazo.WPF_ControlLib
         }
 
         public static readonly RoutedEvent DisabledChangedEvent = EventManager.RegisterRoutedEvent("DisabledChanged",
-            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<Brush>), typeof(ImageColourButton));
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourButton));
 
         public event RoutedEventHandler DisabledChanged
         {
@@ -415,12 +403,11 @@ namespace Zalvazo.WPF_ControlLib
         }
 
         /// <summary>
-        /// Raising DisabledChanged after the assignment means handlers see DisabledBrush already
-        /// holding newValue.
+        /// Raised from the change callback, so handlers see DisabledBrush already holding
+        /// newValue.
         /// </summary>
         protected virtual void OnDisabledChanged(Brush oldValue, Brush newValue)
         {
-            DisabledBrush = newValue;
             var args = new RoutedPropertyChangedEventArgs<Brush>(oldValue, newValue);
             args.RoutedEvent = DisabledChangedEvent;
             RaiseEvent(args);

@@ -42,7 +42,7 @@ namespace Zalvazo.WPF_ControlLib
         public static readonly RoutedEvent ImageSourcePropertyChangedEvent =
             EventManager.RegisterRoutedEvent("ImageSourceChanged",
                 RoutingStrategy.Bubble,
-                typeof(RoutedPropertyChangedEventArgs<ImageSource>),
+                typeof(RoutedPropertyChangedEventHandler<ImageSource>),
                 typeof(ImageColourRadioButton));
 
         public event RoutedEventHandler ImageSourceChanged
@@ -66,10 +66,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnImageSourceChange(ImageSource oldValue, ImageSource newValue)
         {
-            // Writing the new value back inside its own change callback assigns a value the
-            // property already holds, so the dependency property system raises no second change
-            // and this does not recurse.
-            ImageSource = newValue;
             // Carries old and new values so handlers up the tree can tell what changed without
             // reading the property again.
             RoutedPropertyChangedEventArgs<ImageSource> eventArgs = new RoutedPropertyChangedEventArgs<ImageSource> (oldValue, newValue);
@@ -103,7 +99,7 @@ namespace Zalvazo.WPF_ControlLib
         public static readonly RoutedEvent ImageHAlignPropertyChangedEvent =
             EventManager.RegisterRoutedEvent("ImageHAlignChanged",
                     RoutingStrategy.Bubble,
-                    typeof(RoutedPropertyChangedEventArgs<HorizontalAlignment>),
+                    typeof(RoutedPropertyChangedEventHandler<HorizontalAlignment>),
                     typeof(ImageColourRadioButton));
 
         /// <summary>
@@ -120,7 +116,6 @@ namespace Zalvazo.WPF_ControlLib
 
         private void OnImageHAlignChanged(HorizontalAlignment oldValue, HorizontalAlignment newValue)
         {
-            ImageHAlign = newValue;
             RoutedPropertyChangedEventArgs<HorizontalAlignment> eventArgs = new RoutedPropertyChangedEventArgs<HorizontalAlignment>(oldValue, newValue);
             eventArgs.RoutedEvent = ImageHAlignPropertyChangedEvent;
             RaiseEvent(eventArgs);
@@ -154,7 +149,7 @@ namespace Zalvazo.WPF_ControlLib
         public static readonly RoutedEvent ImageVAlignPropertyChangedEvent =
             EventManager.RegisterRoutedEvent("ImageVAlignChanged",
                     RoutingStrategy.Bubble,
-                    typeof(RoutedPropertyChangedEventArgs<VerticalAlignment>),
+                    typeof(RoutedPropertyChangedEventHandler<VerticalAlignment>),
                     typeof(ImageColourRadioButton));
 
         private static void ImageVAlignPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -167,7 +162,6 @@ namespace Zalvazo.WPF_ControlLib
 
         private void OnImageVAlignChanged(VerticalAlignment oldValue, VerticalAlignment newValue)
         {
-            ImageVAlign = newValue;
             RoutedPropertyChangedEventArgs<VerticalAlignment> eventArgs = new RoutedPropertyChangedEventArgs<VerticalAlignment>(oldValue, newValue);
             eventArgs.RoutedEvent = ImageVAlignPropertyChangedEvent;
             RaiseEvent(eventArgs);
@@ -205,7 +199,7 @@ namespace Zalvazo.WPF_ControlLib
         public static readonly RoutedEvent ImageMarginPropertyChangedEvent =
             EventManager.RegisterRoutedEvent("ImageMarginChanged",
                     RoutingStrategy.Bubble,
-                    typeof(RoutedPropertyChangedEventArgs<Thickness>),
+                    typeof(RoutedPropertyChangedEventHandler<Thickness>),
                     typeof(ImageColourRadioButton));
 
         private static void ImageMarginPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -218,7 +212,6 @@ namespace Zalvazo.WPF_ControlLib
 
         private void OnImageMarginChanged(Thickness oldValue, Thickness newValue)
         {
-            ImageMargin = newValue;
             RoutedPropertyChangedEventArgs<Thickness> eventArgs = new RoutedPropertyChangedEventArgs<Thickness>(oldValue, newValue);
             eventArgs.RoutedEvent = ImageMarginPropertyChangedEvent;
             RaiseEvent(eventArgs);
@@ -237,10 +230,6 @@ namespace Zalvazo.WPF_ControlLib
             DependencyProperty.Register("DefaultBrush", typeof(Brush), typeof(ImageColourRadioButton)
                 , new FrameworkPropertyMetadata(DefaultPropertyChanged));
 
-        /// <summary>
-        /// Declared with a handler type while the other brush events use the event args type; both
-        /// register as a bubbling event on this class.
-        /// </summary>
         public static readonly RoutedEvent DefaultChangedEvent =
            EventManager.RegisterRoutedEvent("DefaultChanged", RoutingStrategy.Bubble,
                                typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourRadioButton));
@@ -256,7 +245,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnDefaultChanged(Brush oldValue, Brush newValue)
         {
-            DefaultBrush = newValue;
             RoutedPropertyChangedEventArgs<Brush> eventArgs = new
                    RoutedPropertyChangedEventArgs<Brush>
                                           (oldValue, newValue);
@@ -311,7 +299,7 @@ namespace Zalvazo.WPF_ControlLib
 
         public static readonly RoutedEvent ClickedBrushChangedEvent =
            EventManager.RegisterRoutedEvent("ClickedBrushChanged", RoutingStrategy.Bubble,
-                               typeof(RoutedPropertyChangedEventArgs<Brush>), typeof(ImageColourRadioButton));
+                               typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourRadioButton));
 
 
         public event RoutedEventHandler ClickedBrushChanged
@@ -333,7 +321,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnClickedBrushChanged(Brush oldValue, Brush newValue)
         {
-            ClickedBrush = newValue;
             RoutedPropertyChangedEventArgs<Brush> eventArgs = new
                    RoutedPropertyChangedEventArgs<Brush>
                                           (oldValue, newValue);
@@ -368,7 +355,7 @@ namespace Zalvazo.WPF_ControlLib
 
         public static readonly RoutedEvent MouseOverChangedEvent =
            EventManager.RegisterRoutedEvent("MouseOverChanged", RoutingStrategy.Bubble,
-                               typeof(RoutedPropertyChangedEventArgs<Brush>), typeof(ImageColourRadioButton));
+                               typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourRadioButton));
 
 
         public event RoutedEventHandler MouseOverChanged
@@ -390,7 +377,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnMouseOverChanged(Brush oldValue, Brush newValue)
         {
-            MouseOver = newValue;
             RoutedPropertyChangedEventArgs<Brush> eventArgs = new
                    RoutedPropertyChangedEventArgs<Brush>
                                           (oldValue, newValue);
@@ -424,7 +410,7 @@ namespace Zalvazo.WPF_ControlLib
 
         public static readonly RoutedEvent DisabledChangedEvent =
            EventManager.RegisterRoutedEvent("DisabledChanged", RoutingStrategy.Bubble,
-                               typeof(RoutedPropertyChangedEventArgs<Brush>), typeof(ImageColourRadioButton));
+                               typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourRadioButton));
 
 
         public event RoutedEventHandler DisabledChanged
@@ -446,7 +432,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnDisabledChanged(Brush oldValue, Brush newValue)
         {
-            DisabledBrush = newValue;
             RoutedPropertyChangedEventArgs<Brush> eventArgs = new
                    RoutedPropertyChangedEventArgs<Brush>
                                           (oldValue, newValue);
@@ -481,7 +466,7 @@ namespace Zalvazo.WPF_ControlLib
 
         public static readonly RoutedEvent CheckedChangedEvent =
            EventManager.RegisterRoutedEvent("CheckedChanged", RoutingStrategy.Bubble,
-                               typeof(RoutedPropertyChangedEventArgs<Brush>), typeof(ImageColourRadioButton));
+                               typeof(RoutedPropertyChangedEventHandler<Brush>), typeof(ImageColourRadioButton));
 
 
         public event RoutedEventHandler CheckedChanged
@@ -503,7 +488,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnCheckedChanged(Brush oldValue, Brush newValue)
         {
-            CheckedBrush = newValue;
             RoutedPropertyChangedEventArgs<Brush> eventArgs = new
                    RoutedPropertyChangedEventArgs<Brush>
                                           (oldValue, newValue);
