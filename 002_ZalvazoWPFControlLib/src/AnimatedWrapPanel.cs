@@ -18,6 +18,10 @@ namespace Zalvazo.WPF_ControlLib
         /// The length of the animations
         /// </summary>
         private TimeSpan s_animationLength = TimeSpan.FromMilliseconds(200);
+        /// <summary>
+        /// The child count last reported by ChildrenCountChanged
+        /// </summary>
+        private int m_childrenCount = 0;
 
         public static readonly RoutedEvent ChildrenCountChangedEvent = EventManager.RegisterRoutedEvent("ChildrenCountChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<int>), typeof(AnimatedWrapPanel));
         public event RoutedEventHandler ChildrenCountChanged
@@ -72,7 +76,7 @@ namespace Zalvazo.WPF_ControlLib
             measureSize.Width = double.IsPositiveInfinity(availableSize.Width) ? curX : availableSize.Width;
             measureSize.Height = double.IsPositiveInfinity(availableSize.Height) ? curY : availableSize.Height;
 
-            // The event fires on every measure pass, not only when the child count changes.
+            // The event fires on a measure pass that finds the child count changed.
             SendChildrenCountChanged();
 
             #region Return this control's size
@@ -140,6 +144,8 @@ namespace Zalvazo.WPF_ControlLib
 
         private void SendChildrenCountChanged()
         {
+            if (Children.Count == m_childrenCount) return;
+            m_childrenCount = Children.Count;
             this.RaiseEvent(new RoutedEventArgs(ChildrenCountChangedEvent));
         }
 

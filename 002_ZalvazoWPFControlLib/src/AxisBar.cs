@@ -242,21 +242,17 @@ namespace Zalvazo.WPF_ControlLib
                 m_bar.ApplyTemplate();
             }
 
-            // Update Bar calcs after width changed
-            PropertyDescriptor widthDescriptor = TypeDescriptor.GetProperties(typeof(AxisBar))["ActualWidth"];
-            // The subscription is made again each time the template is applied. It is never
-            // removed, so the handlers pile up.
-            widthDescriptor.AddValueChanged(this, new EventHandler(Event_Width_Changed));
+            // Update Bar calcs after width changed. The control's own event keeps no outside
+            // reference to it, and removing the handler first keeps a re-applied template from
+            // adding it twice.
+            SizeChanged -= Event_Width_Changed;
+            SizeChanged += Event_Width_Changed;
 
             UpdateBar();
         }
 
         protected virtual void OnMaximumChanged(double oldValue, double newValue)
         {
-            // The property already holds newValue, so this assignment does not raise the callback
-            // again.
-            Maximum = newValue;
-
             // Value is clamped into the new range. That raises ValueChanged before MaximumChanged.
             if (Value > Maximum)
                 Value = Maximum;
@@ -275,8 +271,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnBarVisibleChanged(bool oldValue, bool newValue)
         {
-            BarVisible = newValue;
-
             if (m_bar != null)
                 m_bar.Visibility = BarVisible ? Visibility.Visible : Visibility.Hidden;
 
@@ -292,8 +286,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnMinimumChanged(double oldValue, double newValue)
         {
-            Minimum = newValue;
-
             if (Value < Minimum)
                 Value = Minimum;
 
@@ -308,7 +300,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnValueChanged(double oldValue, double newValue)
         {
-            Value = newValue;
             UpdateBar();
 
             // Use the RaiseEvent method to raise the event.

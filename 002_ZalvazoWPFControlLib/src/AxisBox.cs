@@ -51,9 +51,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnX_MinimumChanged(double oldValue, double newValue)
         {
-            // Writing the same value back does not re-enter this method, because the dependency
-            // property system raises change callbacks only when the value actually differs.
-            X_Minimum = newValue;
             // Repositioning happens before the event is raised, so handlers see the pointer
             // already moved.
             UpdatePointer();
@@ -95,7 +92,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnX_MaximumChanged(double oldValue, double newValue)
         {
-            X_Maximum = newValue;
             UpdatePointer();
             RoutedPropertyChangedEventArgs<double> args = new RoutedPropertyChangedEventArgs<double>(oldValue, newValue);
             args.RoutedEvent = AxisBox.X_MaximumChangedEvent;
@@ -135,7 +131,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnY_MinimumChanged(double oldValue, double newValue)
         {
-            Y_Minimum = newValue;
             UpdatePointer();
             RoutedPropertyChangedEventArgs<double> args = new RoutedPropertyChangedEventArgs<double>(oldValue, newValue);
             args.RoutedEvent = AxisBox.Y_MinimumChangedEvent;
@@ -175,7 +170,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnY_MaximumChanged(double oldValue, double newValue)
         {
-            Y_Maximum = newValue;
             UpdatePointer();
             RoutedPropertyChangedEventArgs<double> args = new RoutedPropertyChangedEventArgs<double>(oldValue, newValue);
             args.RoutedEvent = AxisBox.Y_MaximumChangedEvent;
@@ -219,7 +213,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnXChanged(double oldValue, double newValue)
         {
-            X = newValue;
             UpdatePointer();
             RoutedPropertyChangedEventArgs<double> args = new RoutedPropertyChangedEventArgs<double>(oldValue, newValue);
             args.RoutedEvent = AxisBox.XChangedEvent;
@@ -259,7 +252,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnYChanged(double oldValue, double newValue)
         {
-            Y = newValue;
             UpdatePointer();
             RoutedPropertyChangedEventArgs<double> args = new RoutedPropertyChangedEventArgs<double>(oldValue, newValue);
             args.RoutedEvent = AxisBox.YChangedEvent;
@@ -306,7 +298,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnPointerVisibleChanged(bool oldValue, bool newValue)
         {
-            PointerVisible = newValue;
             // The template may not be applied yet, so m_pointer can still be null here;
             // OnApplyTemplate applies the visibility later.
             if (null != m_pointer)
@@ -358,7 +349,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnPointerDrawPointAtCentreChanged(bool oldValue, bool newValue)
         {
-            PointerDrawPointAtCentre = newValue;
             UpdatePointer();
             RoutedPropertyChangedEventArgs<bool> args = new RoutedPropertyChangedEventArgs<bool>(oldValue, newValue);
             args.RoutedEvent = AxisBox.PointerDrawPointAtCentreChangedEvent;
@@ -442,10 +432,10 @@ namespace Zalvazo.WPF_ControlLib
                 yPos = yPos - (m_pointer.ActualHeight * yScale);
             }
 
-            // A zero range yields NaN; falling back to 0 parks the pointer top-left instead of
-            // assigning a NaN margin, which WPF rejects.
-            xPos = (Double.IsNaN(xPos)) ? 0 : xPos;
-            yPos = (Double.IsNaN(yPos)) ? 0 : yPos;
+            // A zero range yields NaN or an infinity, margins that WPF rejects or cannot lay out;
+            // falling back to 0 parks the pointer top-left.
+            xPos = (Double.IsNaN(xPos) || Double.IsInfinity(xPos)) ? 0 : xPos;
+            yPos = (Double.IsNaN(yPos) || Double.IsInfinity(yPos)) ? 0 : yPos;
 
             // Negative right and bottom margins cancel the pointer's own size, so it does not
             // shrink the layout space available to it.

@@ -89,8 +89,8 @@ namespace Zalvazo.WPF_ControlLib
 
         private void ImageButton_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // When the flag is off, visibility is never touched here, so a button collapsed
-            // earlier stays collapsed after the flag is cleared.
+            // When the flag is off, visibility is not touched here; clearing the flag shows a
+            // button it collapsed (OnCollapseWhenDisabledChanged).
             if (CollapseWhenDisabled)
             {
                 // Collapsed, not Hidden, so a disabled button gives up its layout space.
@@ -125,9 +125,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnNormalChanged(ImageSource oldValue, ImageSource newValue)
         {
-            // Setting the same value again does not re-enter this callback, because WPF skips
-            // change notification when the new value equals the current one.
-            Normal = newValue;
             // The event args carry both values, so handlers can compare the old image with the new
             // one.
             var newEventArgs = new RoutedPropertyChangedEventArgs<ImageSource>(oldValue, newValue);
@@ -160,8 +157,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnClickedImageChanged(ImageSource oldValue, ImageSource newValue)
         {
-            // Same as Normal: re-setting the current value raises no second change.
-            ClickedImage = newValue;
             var newEventArgs = new RoutedPropertyChangedEventArgs<ImageSource>(oldValue, newValue);
             newEventArgs.RoutedEvent = ClickedImageChangedEvent;
             RaiseEvent(newEventArgs);
@@ -192,8 +187,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnOverChanged(ImageSource oldValue, ImageSource newValue)
         {
-            // Same as Normal: re-setting the current value raises no second change.
-            Over = newValue;
             var newEventArgs = new RoutedPropertyChangedEventArgs<ImageSource>(oldValue, newValue);
             newEventArgs.RoutedEvent = OverChangedEvent;
             RaiseEvent(newEventArgs);
@@ -224,8 +217,6 @@ namespace Zalvazo.WPF_ControlLib
 
         protected virtual void OnDisabledChanged(ImageSource oldValue, ImageSource newValue)
         {
-            // Same as Normal: re-setting the current value raises no second change.
-            Disabled = newValue;
             var newEventArgs = new RoutedPropertyChangedEventArgs<ImageSource>(oldValue, newValue);
             newEventArgs.RoutedEvent = DisabledChangedEvent;
             RaiseEvent(newEventArgs);
@@ -255,13 +246,13 @@ namespace Zalvazo.WPF_ControlLib
         }
 
         /// <summary>
-        /// Changing this flag does not itself update Visibility; the new value only takes effect on
-        /// the next IsEnabled change.
+        /// The new flag takes effect at once on a disabled button: setting it collapses the
+        /// button, clearing it shows the button again.
         /// </summary>
         protected virtual void OnCollapseWhenDisabledChanged(bool oldValue, bool newValue)
         {
-            // Re-setting the current value raises no second change, so this does not recurse.
-            CollapseWhenDisabled = newValue;
+            if (!IsEnabled)
+                Visibility = newValue ? Visibility.Collapsed : Visibility.Visible;
             var newEventArgs = new RoutedPropertyChangedEventArgs<bool>(oldValue, newValue);
             newEventArgs.RoutedEvent = CollapseWhenDisabledChangedEvent;
             RaiseEvent(newEventArgs);

@@ -34,9 +34,10 @@ public class OpaqueImage : Image
     /// <remarks> Called when the source property changes. </remarks>
     private void UpdateMask()
     {
-
-        // The cast needs a BitmapSource; a drawing-based ImageSource or null will throw here.
-        // Pbgra32 puts alpha at byte 3 of each pixel.
+        // Only a BitmapSource has pixels to read; with no source, or a drawing-based one, there is
+        // no mask and nothing hits. Pbgra32 puts alpha at byte 3 of each pixel.
+        m_mask = null;
+        if (!(Source is BitmapSource)) return;
         BitmapSource bitmapSource = new FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Pbgra32, null, 0);
         Int32Rect cropRect = new Int32Rect(0, 0, bitmapSource.PixelWidth, bitmapSource.PixelHeight);
         CroppedBitmap croppedBitmap = new CroppedBitmap(bitmapSource, cropRect);
@@ -86,8 +87,8 @@ public class OpaqueImage : Image
         int s = x + y * m_width;
         int p = s % 8;
         int i = s >> 3;
-        // An index past the end or below zero counts as a miss rather than throwing.
-        if (i >= m_mask.Length)
+        // No mask, or an index past the end or below zero, counts as a miss rather than throwing.
+        if (m_mask == null || i >= m_mask.Length)
         {
             return false;
         }

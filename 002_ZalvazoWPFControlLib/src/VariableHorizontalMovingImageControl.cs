@@ -174,8 +174,10 @@ namespace Zalvazo.WPF_ControlLib
 
             Loaded += new RoutedEventHandler(Event_OnControlLoaded);
 
-            //start this play-loop for when caller's initial value for IsEnabled is true.
-            IsAnimationRunning = true;
+            //start this play-loop for when caller's initial value for IsEnabled is true; a disabled
+            //control shows the image dimmed instead.
+            IsAnimationRunning = IsEnabled;
+            if (!IsEnabled) m_movingImage.Opacity = 0.25;
         }
 
         /// <summary>
@@ -279,8 +281,8 @@ namespace Zalvazo.WPF_ControlLib
         private void Event_OnControlLoaded(object sender, RoutedEventArgs e)
         {
 
-            //when control is loaded make it start animation by itself    
-            IsAnimationRunning = true;
+            //when control is loaded make it start animation by itself, if enabled
+            IsAnimationRunning = IsEnabled;
 
         }
     }

@@ -17,11 +17,16 @@ namespace Zalvazo.WPF_ControlLib.Colour
         /// event instead of being pushed back into the parts.
         /// </summary>
         private bool m_localChange = false;
+        /// <summary>
+        /// Set while the parts are filled from SelectedColour, so their change events do not
+        /// rebuild the colour from half-updated parts.
+        /// </summary>
+        private bool m_fillingParts = false;
         public static readonly DependencyProperty SelectedColourProperty =
             DependencyProperty.Register("SelectedColour", typeof (Color), typeof (HsvSelector),new UIPropertyMetadata(Colors.White, OnSelectedColourChanged));
 
         public static readonly RoutedEvent OnSelectedColourPropertyChangedEvent =
-        EventManager.RegisterRoutedEvent("OnSelectedColourPropertyChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<Color>), typeof(HsvSelector));
+        EventManager.RegisterRoutedEvent("OnSelectedColourPropertyChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Color>), typeof(HsvSelector));
         public event RoutedEventHandler OnSelectedColourPropertyChanged
         {
             add { AddHandler(OnSelectedColourPropertyChangedEvent, value); }
@@ -87,15 +92,19 @@ namespace Zalvazo.WPF_ControlLib.Colour
         private void Event_HueSlider_Loaded(object sender, EventArgs e)
         {
             var hsv = SelectedColour.ToHsv();
+            m_fillingParts = true;
             m_hueSlider.Value = hsv.Hue;
+            m_fillingParts = false;
         }
 
         private void Event_SvSelection_Loaded(object sender, EventArgs e)
         {
             var hsv = SelectedColour.ToHsv();
+            m_fillingParts = true;
             m_svselection.Hue = hsv.Hue;
             m_svselection.Value = hsv.Value;
             m_svselection.SaturationValue = hsv.Saturation;
+            m_fillingParts = false;
         }
 
         /// <summary>
@@ -107,9 +116,11 @@ namespace Zalvazo.WPF_ControlLib.Colour
             if (!m_localChange && m_hueSlider != null && m_svselection != null)
             {
                 var hsv = SelectedColour.ToHsv();
+                m_fillingParts = true;
                 m_hueSlider.Value = hsv.Hue;
                 m_svselection.SaturationValue = hsv.Saturation;
                 m_svselection.Value = hsv.Value;
+                m_fillingParts = false;
             }
             else
             {
@@ -135,6 +146,7 @@ namespace Zalvazo.WPF_ControlLib.Colour
         /// </summary>
         void EventSvselectionColourChange(object sender, RoutedEventArgs e)
         {
+            if (m_fillingParts) return;
             Color input = new Color();
             input = input.FromHsv(m_svselection.Hue, m_svselection.SaturationValue, m_svselection.Value);
             m_localChange = true;

@@ -12,7 +12,9 @@ namespace Zalvazo.WPF_ControlLib.Converters
             String checkValue = parameter as String;
             if(checkValue == null) { return DependencyProperty.UnsetValue; }
 
-            // Values that name no member of their enum give UnsetValue instead of false.
+            // Null (a nullable enum holding none) matches no member, so it gives false; values that
+            // name no member of their enum give UnsetValue instead of false.
+            if(value == null) { return false; }
             if(!Enum.IsDefined(value.GetType(), value))
                 return DependencyProperty.UnsetValue;
 
