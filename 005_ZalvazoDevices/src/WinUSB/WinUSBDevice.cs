@@ -186,8 +186,10 @@ namespace Zalvazo.Devices.WinUSB
                                     if (DeviceHandleAsync != null && !DeviceHandleAsync.IsClosed)
                                     {
                                         // CancelIo cancels only I/O issued by the calling thread
-                                        // on this handle.
+                                        // on this handle. The wait lets the cancelled transfer
+                                        // end before the buffer and OVERLAPPED go away.
                                         NativeMethods.Kernel32.CancelIo(DeviceHandleAsync);
+                                        NativeMethods.WinUSB.WinUsb_GetOverlappedResult(m_handle, ref lpOverlapped, out recievedBytes, true);
                                     }
                                     bResult = false;
                                     recievedBytes = 0;
@@ -196,6 +198,7 @@ namespace Zalvazo.Devices.WinUSB
                                     if (DeviceHandleAsync != null && !DeviceHandleAsync.IsClosed)
                                     {
                                         NativeMethods.Kernel32.CancelIo(DeviceHandleAsync);
+                                        NativeMethods.WinUSB.WinUsb_GetOverlappedResult(m_handle, ref lpOverlapped, out recievedBytes, true);
                                     }
                                     bResult = false;
                                     recievedBytes = 0;
@@ -262,6 +265,14 @@ namespace Zalvazo.Devices.WinUSB
                         // The wait happens inside the fixed block, so the buffer stays pinned
                         // while the device may still be reading it.
                         waitResult = WaitHandle.WaitAny(new WaitHandle[] { ar, m_abortWrite }, WriteTimeout);
+
+                        // An abort or timeout cancels the transfer and waits for it to end here,
+                        // before the buffer is unpinned and the OVERLAPPED goes away.
+                        if (waitResult != 0)
+                        {
+                            NativeMethods.Kernel32.CancelIo(DeviceHandleAsync);
+                            NativeMethods.Kernel32.GetOverlappedResult(DeviceHandleAsync, ref lpOverlapped, out bytesWritten3, true);
+                        }
                     }
                 }
 
@@ -284,10 +295,8 @@ namespace Zalvazo.Devices.WinUSB
                     case 1:
                         // After a cancel the method returns false and bytesWritten stays 0, even
                         // if some bytes went out.
-                        NativeMethods.Kernel32.CancelIo(DeviceHandleAsync);
                         break;
                     case WaitHandle.WaitTimeout:
-                        NativeMethods.Kernel32.CancelIo(DeviceHandleAsync);
                         break;
                 }
             }
