@@ -7,6 +7,7 @@ using Zalvazo.Helpers;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
+using System.Text;
 using Zalvazo.Devices.FirmwareUpdate._505F;
 
 namespace Zalvazo.Devices
@@ -53,6 +54,11 @@ namespace Zalvazo.Devices
         /// </summary>
         public bool StartFirmwareUpload(ZalvazoDevice device, StreamReader firmware)
         {
+            // A stream that cannot seek is read into memory, so each VID/PID check and the upload
+            // start at the header line.
+            if (!firmware.BaseStream.CanSeek)
+                firmware = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(firmware.ReadToEnd())));
+
             m_device = device;
             m_firmwareStream = firmware;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -207,6 +208,22 @@ namespace Zalvazo.Tests
                 Assert.Contains(device.Opens ? "Upload failed" : "Unable to open", failures[0]);
                 Assert.Equal(device.Opens ? 1 : 0, device.Packets.Count);
             }
+        }
+
+        [Fact]
+        public void FirmwareUpload_BurnsAStreamThatCannotSeekFromItsHeader()
+        {
+            // Checked twice against the device, then burnt: the header packet and two segments.
+            string text = "000007388250FFFF0102\r\n0102030405060708090A1234" + new string('0', 128);
+            FakeBurningDevice device = new FakeBurningDevice { Opens = true };
+            ManualResetEvent completed = new ManualResetEvent(false);
+            FirmwareUpload upload = new FirmwareUpload();
+            upload.UploadComplete += (s, e) => completed.Set();
+
+            upload.StartFirmwareUpload(device, new CryptoStream(Text(Convert.ToBase64String(Encoding.ASCII.GetBytes(text))), new FromBase64Transform(), CryptoStreamMode.Read));
+
+            Assert.True(completed.WaitOne(5000));
+            Assert.Equal(3, device.Packets.Count);
         }
 
         [Fact]

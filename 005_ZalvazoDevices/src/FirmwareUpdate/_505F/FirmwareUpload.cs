@@ -4,6 +4,7 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
 	using System.IO;
 	using System.Threading;
 	using System.Globalization;
+	using System.Text;
 	using Zalvazo.Exceptions;
 
     /// <summary>
@@ -98,6 +99,11 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
 
         public void StartFirmwareUpload(ZalvazoDevice device, StreamReader firmware)
         {
+            // A stream that cannot seek is read into memory, so each VID/PID check and the upload
+            // start at the header line.
+            if (!firmware.BaseStream.CanSeek)
+                firmware = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(firmware.ReadToEnd())));
+
             m_device = device;
             m_firmwareStream = firmware;
             string msg;
