@@ -365,9 +365,7 @@ namespace Zalvazo.Devices
             }
             catch (Exception ex)
             {
-                // This failure is raised directly on the background thread, not through
-                // m_threadHelper.
-                EmitUploadFailed();
+                m_threadHelper.MakeThreadSafe(new Threading.ThreadSafeDelegateNoArgs(EmitUploadFailed));
 
                 PR("LoadDldFile: " + ex.Message);
             }
