@@ -373,13 +373,10 @@ namespace Zalvazo.Devices
 
         void EmitUploadComplete()
         {
-            // With no subscriber, cleanup is skipped too, so the burning device stays open.
-            if (UploadComplete != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadComplete(this, new EventArgs());
-                CloseBurnableDevice();
-            }
+            // Cleanup runs with or without a subscriber, so the burning device is closed.
+            UnregisterForBurnableDeviceEvents();
+            UploadComplete?.Invoke(this, new EventArgs());
+            CloseBurnableDevice();
         }
 
         /// <summary>
@@ -388,12 +385,9 @@ namespace Zalvazo.Devices
         /// </summary>
         void EmitUploadFailed()
         {
-            if (UploadFailed != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadFailed(this, new EventArgs());
-                CloseBurnableDevice();
-            }
+            UnregisterForBurnableDeviceEvents();
+            UploadFailed?.Invoke(this, new EventArgs());
+            CloseBurnableDevice();
         }
 
         void EmitUploadStarted()

@@ -60,10 +60,11 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
                 throw new DeviceException("UploadDldFile: File: " + uploadFile + " doesn't exist");
             }
 
-            // The reader is closed only after all lines are read; if the device fails to open
-            // first, the file stays open.
-            StreamReader reader = new StreamReader(uploadFile);
-            UploadDldStream(reader);
+            // The reader is closed even when the device fails to open or a line cannot be read.
+            using (StreamReader reader = new StreamReader(uploadFile))
+            {
+                UploadDldStream(reader);
+            }
         }
 
         public void UploadDldStream(Stream stream)

@@ -310,26 +310,18 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
 
         private void EmitUploadComplete()
         {
-            // Unhooking and closing the device happen only while a handler is attached to the
-            // event.
-            if (UploadComplete != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadComplete(this, null);
-                CloseBurnableDevice();
-            }
+            // Unhooking and closing the device happen whether or not a handler is attached.
+            UnregisterForBurnableDeviceEvents();
+            UploadComplete?.Invoke(this, null);
+            CloseBurnableDevice();
         }
 
         private void EmitUploadFailed(string message)
         {
-            // As with completion, cleanup happens only while a handler is attached to
-            // UploadFailed.
-            if (UploadFailed != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadFailed(this, new FirmwareEventArgs(message));
-                CloseBurnableDevice();
-            }
+            // As with completion, cleanup happens whether or not a handler is attached.
+            UnregisterForBurnableDeviceEvents();
+            UploadFailed?.Invoke(this, new FirmwareEventArgs(message));
+            CloseBurnableDevice();
         }
 
         private void EmitUploadStarted()
