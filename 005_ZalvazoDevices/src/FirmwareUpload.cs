@@ -7,6 +7,7 @@ using Zalvazo.Helpers;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
+using System.Text;
 using Zalvazo.Devices.FirmwareUpdate._505F;
 
 namespace Zalvazo.Devices
@@ -53,6 +54,11 @@ namespace Zalvazo.Devices
         /// </summary>
         public bool StartFirmwareUpload(ZalvazoDevice device, StreamReader firmware)
         {
+            // A stream that cannot seek is read into memory, so each VID/PID check and the upload
+            // start at the header line.
+            if (!firmware.BaseStream.CanSeek)
+                firmware = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(firmware.ReadToEnd())));
+
             m_device = device;
             m_firmwareStream = firmware;
 
@@ -359,9 +365,7 @@ namespace Zalvazo.Devices
             }
             catch (Exception ex)
             {
-                // This failure is raised directly on the background thread, not through
-                // m_threadHelper.
-                EmitUploadFailed();
+                m_threadHelper.MakeThreadSafe(new Threading.ThreadSafeDelegateNoArgs(EmitUploadFailed));
 
                 PR("LoadDldFile: " + ex.Message);
             }
@@ -369,13 +373,10 @@ namespace Zalvazo.Devices
 
         void EmitUploadComplete()
         {
-            // With no subscriber, cleanup is skipped too, so the burning device stays open.
-            if (UploadComplete != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadComplete(this, new EventArgs());
-                CloseBurnableDevice();
-            }
+            // Cleanup runs with or without a subscriber, so the burning device is closed.
+            UnregisterForBurnableDeviceEvents();
+            UploadComplete?.Invoke(this, new EventArgs());
+            CloseBurnableDevice();
         }
 
         /// <summary>
@@ -384,12 +385,9 @@ namespace Zalvazo.Devices
         /// </summary>
         void EmitUploadFailed()
         {
-            if (UploadFailed != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadFailed(this, new EventArgs());
-                CloseBurnableDevice();
-            }
+            UnregisterForBurnableDeviceEvents();
+            UploadFailed?.Invoke(this, new EventArgs());
+            CloseBurnableDevice();
         }
 
         void EmitUploadStarted()

@@ -4,6 +4,7 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
 	using System.IO;
 	using System.Threading;
 	using System.Globalization;
+	using System.Text;
 	using Zalvazo.Exceptions;
 
     /// <summary>
@@ -98,6 +99,11 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
 
         public void StartFirmwareUpload(ZalvazoDevice device, StreamReader firmware)
         {
+            // A stream that cannot seek is read into memory, so each VID/PID check and the upload
+            // start at the header line.
+            if (!firmware.BaseStream.CanSeek)
+                firmware = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(firmware.ReadToEnd())));
+
             m_device = device;
             m_firmwareStream = firmware;
             string msg;
@@ -304,26 +310,18 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
 
         private void EmitUploadComplete()
         {
-            // Unhooking and closing the device happen only while a handler is attached to the
-            // event.
-            if (UploadComplete != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadComplete(this, null);
-                CloseBurnableDevice();
-            }
+            // Unhooking and closing the device happen whether or not a handler is attached.
+            UnregisterForBurnableDeviceEvents();
+            UploadComplete?.Invoke(this, null);
+            CloseBurnableDevice();
         }
 
         private void EmitUploadFailed(string message)
         {
-            // As with completion, cleanup happens only while a handler is attached to
-            // UploadFailed.
-            if (UploadFailed != null)
-            {
-                UnregisterForBurnableDeviceEvents();
-                UploadFailed(this, new FirmwareEventArgs(message));
-                CloseBurnableDevice();
-            }
+            // As with completion, cleanup happens whether or not a handler is attached.
+            UnregisterForBurnableDeviceEvents();
+            UploadFailed?.Invoke(this, new FirmwareEventArgs(message));
+            CloseBurnableDevice();
         }
 
         private void EmitUploadStarted()
