@@ -139,6 +139,26 @@ namespace Zalvazo.Tests
         }
 
         [Fact]
+        public void AnEarlierLinkLeftUnrestoredDoesNotClearTheSlotALaterLinkReturnsTo()
+        {
+            Guid user = Guid.NewGuid(), game = Guid.NewGuid();
+            TestLinker linker = new TestLinker(m_dir);
+            linker.Rat.Ids[0] = Guid.NewGuid();
+
+            // The first link replaces a profile no file holds, and its restore never comes (the
+            // device went away); the next link finds its profile in slot 2.
+            linker.Link(WriteProfile("first.pr0", "First", Guid.NewGuid()));
+            linker.Rat.Ids[1] = user;
+            linker.Rat.Ids[2] = game;
+            linker.Rat.Selected = 1;
+            linker.Link(WriteProfile("game.pr0", "Game", game));
+
+            linker.Restore();
+            Assert.Equal(1, linker.Rat.Selected);
+            Assert.Equal(user, linker.Rat.Ids[1]);
+        }
+
+        [Fact]
         public void LinkedProfileIsUploadedIntoTheCurrentSlotAndRestoreClearsAnUnknownOne()
         {
             Guid user = Guid.NewGuid(), game = Guid.NewGuid();

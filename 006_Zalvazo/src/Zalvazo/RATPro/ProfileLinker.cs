@@ -121,6 +121,11 @@ namespace Zalvazo.RATPro
                     */
                     rat.LockedDeviceInterface.LoadSettings(filename);
 
+                    // The restore markers are this link's own: those of an earlier link that was
+                    // never restored must not decide what this link's restore does.
+                    m_restoreDefaultProfile = false;
+                    m_restoreFilepath = string.Empty;
+
                     // get the current profile that the device is set to. We need to reset the profile back to this.
                     RatProInterface.GetSelectedProfile(device, out m_restoreMode);
 
