@@ -39,6 +39,8 @@ namespace Zalvazo.Tests
             public Guid[] Ids = new Guid[3];
             public string[] Names = { "", "", "" };
             public List<byte[]> Written = new List<byte[]>();
+            /// <summary>While Gate is reset, a command waits for it; Waiting is set once one does.</summary>
+            public ManualResetEvent Gate = new ManualResetEvent(true), Waiting = new ManualResetEvent(false);
 
             public FakeRat() : base(@"\\?\hid#vid_0738&pid_1708&mi_01#fake#{4d1e55b2-f16f-11cf-88cb-001111000030}") { }
 
@@ -49,6 +51,11 @@ namespace Zalvazo.Tests
 
             public override int SetFeature(byte[] data)
             {
+                if (data[0] == RatProInterface.REPORT_COMMAND && !Gate.WaitOne(0))
+                {
+                    Waiting.Set();
+                    Gate.WaitOne();
+                }
                 lock (Written) Written.Add(data);
                 switch (data[0])
                 {
@@ -120,6 +127,15 @@ namespace Zalvazo.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             System.IO.File.WriteAllText(path, string.Format("<Profile Name=\"{0}\" Id=\"{1}\"><AngleSnap>True</AngleSnap><PollRate>Hz500</PollRate></Profile>", name, id));
             return path;
+        }
+
+        private ProfilerUi<TestRatInterface> StartTray(FakeRat rat)
+        {
+            ProfilerUi<TestRatInterface> ui = new ProfilerUi<TestRatInterface>();
+            ui.Setup("RAT", new HidDevice(rat.LinkName), m_dir, System.Drawing.SystemIcons.Application, System.Drawing.SystemIcons.Application, string.Empty);
+            ui.Interface.ProfileDevice = rat;
+            ui.Start();
+            return ui;
         }
 
         [Fact]
@@ -204,10 +220,7 @@ namespace Zalvazo.Tests
             WriteProfile("Game.pr0", "Game", game);
             FakeRat rat = new FakeRat();
             rat.Selected = 1;
-            ProfilerUi<TestRatInterface> ui = new ProfilerUi<TestRatInterface>();
-            ui.Setup("RAT", new HidDevice(rat.LinkName), m_dir, System.Drawing.SystemIcons.Application, System.Drawing.SystemIcons.Application, string.Empty);
-            ui.Interface.ProfileDevice = rat;
-            ui.Start();
+            ProfilerUi<TestRatInterface> ui = StartTray(rat);
 
             // Each upload runs on a thread of its own, and ends with the save command after the Id.
             byte[] save = { RatProInterface.REPORT_COMMAND, RatProInterface.COMMAND_SAVE };
@@ -223,6 +236,28 @@ namespace Zalvazo.Tests
             Assert.Equal(Guid.Empty, rat.Ids[1]);
             Assert.Equal("", rat.Names[1]);
             Assert.True(rat.IndexOf(RatProInterface.REPORT_COMMAND, RatProInterface.COMMAND_CLEAR_PROFILE, 1, (byte)RatProInterface.SupportedSensors.PMW3310) >= 0);
+            ui.Close();
+        }
+
+        [Fact]
+        public void TrayNameReadWaitsForAnUploadThatHoldsTheDevice()
+        {
+            FakeRat rat = new FakeRat();
+            rat.Selected = 2;
+            ProfilerUi<TestRatInterface> ui = StartTray(rat);
+
+            // The clear holds the device past the lock timeout while the menu asks for the names.
+            rat.Gate.Reset();
+            ui.ClearProfile();
+            Assert.True(rat.Waiting.WaitOne(5000));
+            ui.UpdateTheContextMenuProfileList();
+            Thread.Sleep(RatProInterface.LOCK_TIMEOUT + 500);
+            lock (rat.Written) rat.Written.Clear();
+            rat.Gate.Set();
+
+            // The names are read once the clear is done.
+            for (int i = 0; i < 200 && rat.IndexOf(RatProInterface.REPORT_PROFILE_SLOT, 0) < 0; i++) Thread.Sleep(20);
+            Assert.True(rat.IndexOf(RatProInterface.REPORT_PROFILE_SLOT, 0) >= 0);
             ui.Close();
         }
 

@@ -185,13 +185,14 @@ namespace Zalvazo.RATPro
         private void Thread_GetLoadedProfiles()
         {
             Guid id = Guid.NewGuid();
-            if (Interface.LockProfileDevice(id))
+            // DeviceLock is taken before the interface lock, the same order the upload thread
+            // uses, and held for the whole read so that packet uploads cannot interleave with the
+            // name queries.
+            lock (DeviceLock)
             {
-                try
+                if (Interface.LockProfileDevice(id))
                 {
-                    // DeviceLock is held for the whole read so that packet uploads, which take the
-                    // same lock, cannot interleave with the name queries.
-                    lock (DeviceLock)
+                    try
                     {
                         PR("Getting profile names from the device.");
                         for (byte i = 0; i < Interface.ProfileSlotCount; i++)
@@ -209,19 +210,19 @@ namespace Zalvazo.RATPro
                         }
                         PR("Got profile names");
                     }
+                    catch
+                    {
+                    }
+                    finally
+                    {
+                        Interface.UnlockProfileDevice(id);
+                    }
                 }
-                catch
+                else
                 {
+                    NotifyIcon.ShowBalloonTip(2000, "Thread_GetLoadedProfiles", "Failed to obtain device lock.",
+                        ToolTipIcon.Error);
                 }
-                finally
-                {
-                    Interface.UnlockProfileDevice(id);
-                }
-            }
-            else
-            {
-                NotifyIcon.ShowBalloonTip(2000, "Thread_GetLoadedProfiles", "Failed to obtain device lock.",
-                    ToolTipIcon.Error);
             }
         }
 
