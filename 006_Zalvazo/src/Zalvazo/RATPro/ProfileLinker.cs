@@ -228,11 +228,18 @@ namespace Zalvazo.RATPro
             return(false);
         }
 
-        public List<string> GetFilePaths(string parentPath)
+        /// <param name="searched">The folders this search has been in: a folder reached again,
+        /// through a shortcut to itself or to an ancestor, is not searched again.</param>
+        public List<string> GetFilePaths(string parentPath, HashSet<string> searched = null)
         {
             if (Directory.Exists(parentPath) == false)
             {
                 return null;
+            }
+            searched = searched ?? new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            if (!searched.Add(Path.GetFullPath(parentPath).TrimEnd(Path.DirectorySeparatorChar)))
+            {
+                return new List<string>();
             }
 
             // Subfolders and shortcut targets that are folders are searched recursively in sorted
@@ -254,8 +261,7 @@ namespace Zalvazo.RATPro
             listPaths.Sort();
             foreach (string path in listPaths)
             {
-                // Shortcuts that point back to an ancestor folder would recurse without end.
-                paths.AddRange(GetFilePaths(path));
+                paths.AddRange(GetFilePaths(path, searched));
             }
 
             paths.AddRange(Directory.GetFiles(parentPath, "*." + Folders.Pr0fileExtension));
