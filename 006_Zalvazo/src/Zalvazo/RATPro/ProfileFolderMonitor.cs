@@ -12,14 +12,23 @@ namespace Zalvazo.RATPro
     {
         private FileSystemWatcher m_watcher;
         private Guid m_deviceBalias;
+        /// <summary>
+        /// The folders the scan has been in, so one reached again through a shortcut is not
+        /// searched again.
+        /// </summary>
+        private HashSet<string> m_searchedFolders = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
 
         public ProfileFolderMonitor(string folder, Guid deviceBalias)
         {
             m_deviceBalias = deviceBalias;
+            // The table exists before the watcher raises its first event.
+            LoadedProfiles = new Dictionary<string, Guid>();
             m_watcher = new FileSystemWatcher(folder);
 
             m_watcher.IncludeSubdirectories = true;
+            // Only profile files are opened; a folder or another file would never open.
+            m_watcher.Filter = "*.pr0";
             m_watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
             m_watcher.Created += new FileSystemEventHandler(Event_OnCreated);
             m_watcher.Deleted += new FileSystemEventHandler(Event_OnDeleted);
@@ -27,7 +36,6 @@ namespace Zalvazo.RATPro
             // Begin watching.
             m_watcher.EnableRaisingEvents = true;
 
-            LoadedProfiles = new Dictionary<string, Guid>();
             DirectorySearch(folder);
         }
 
@@ -41,8 +49,11 @@ namespace Zalvazo.RATPro
         void Event_OnDeleted(object sender, FileSystemEventArgs e)
         {
             // Remove returns false for an unknown path, so deleting a folder or a non-profile file
-            // leaves the table unchanged.
-            LoadedProfiles.Remove(e.FullPath);
+            // leaves the table unchanged. The watcher's events and the scan share the table.
+            lock (LoadedProfiles)
+            {
+                LoadedProfiles.Remove(e.FullPath);
+            }
         }
 
 
@@ -64,8 +75,11 @@ namespace Zalvazo.RATPro
             }
 
             Guid newId = Pr0file.GetProfileId(p.CurrentProfile, m_deviceBalias);
-            // Add throws if this path is already a key.
-            LoadedProfiles.Add(fullPath, newId);
+            // A path both the scan and the watcher find keeps the Id read last.
+            lock (LoadedProfiles)
+            {
+                LoadedProfiles[fullPath] = newId;
+            }
 
         }
 
@@ -74,6 +88,11 @@ namespace Zalvazo.RATPro
         {
             try
             {
+                if (!m_searchedFolders.Add(Path.GetFullPath(directory).TrimEnd(Path.DirectorySeparatorChar)))
+                {
+                    return;
+                }
+
                 // The initial scan loads only *.pr0 files, stored as full paths, the same form as
                 // the event FullPath used for removal.
                 var files = from file in Directory.GetFiles(directory, "*.pr0").Select(System.IO.Path.GetFullPath)
