@@ -104,6 +104,7 @@ namespace Zalvazo.RATPro
         public virtual bool Serialize(System.Xml.XmlDocument xmlDoc, System.Xml.XmlNode parent)
         {
             bool success = false;
+            bool settingsDone = true;
 
             try
             {
@@ -118,6 +119,8 @@ namespace Zalvazo.RATPro
                     }
                     catch (Exception exp)
                     {
+                        // The other settings are still written, but the result is false.
+                        settingsDone = false;
                         Debug(exp);
                     }
                 }
@@ -127,7 +130,7 @@ namespace Zalvazo.RATPro
                 // the method return false.
                 FeatureMap.Serialize(xmlDoc, parent);
 
-                success = true;
+                success = settingsDone;
             }
             catch (Exception exp)
             {
@@ -144,6 +147,7 @@ namespace Zalvazo.RATPro
         public virtual bool Deserialize(System.Xml.XmlNode parent)
         {
             bool success = false;
+            bool settingsDone = true;
 
             try
             {
@@ -162,11 +166,13 @@ namespace Zalvazo.RATPro
                     }
                     catch (Exception exp)
                     {
+                        // The other settings are still read, but the result is false.
+                        settingsDone = false;
                         Debug(exp);
                     }
                 }
 
-                success = true;
+                success = settingsDone;
             }
             catch (Exception exp)
             {
