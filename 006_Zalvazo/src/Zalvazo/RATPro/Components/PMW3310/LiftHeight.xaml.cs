@@ -27,7 +27,8 @@ namespace Zalvazo.RATPro.Components.PMW3310
         private Zalvazo.Devices.ProfileDevice s_profileDevice;
 
         /// <summary>
-        /// Set by the dialog's Cancel button to end the polling thread at its next wait.
+        /// Set by the dialog's Cancel button to end the polling thread at its next wait, and
+        /// cleared when a calibration starts.
         /// </summary>
         private AutoResetEvent m_cancelCalibration = new AutoResetEvent(false);
         private Zalvazo.Branding.Mainstream.MessageBox m_calibrationDialog = null;
@@ -184,9 +185,12 @@ namespace Zalvazo.RATPro.Components.PMW3310
 
         private Zalvazo.Devices.Sensors.PMW3310.LiftDetection.Status GetStatus()
         {
-            // No null check here, unlike GetLiftHeight, so this assumes the device always answers
-            // during calibration.
+            // A device that gives no report during calibration counts as a failed calibration.
             byte[] feature = this.Device.GetFeature(this.FeatureId);
+            if (feature == null)
+            {
+                return Zalvazo.Devices.Sensors.PMW3310.LiftDetection.Status.Failed;
+            }
             this.SettingReference.Value = Zalvazo.Devices.Sensors.PMW3310.LiftDetection.Deserialize(feature, 1);
             
             return Zalvazo.Devices.Sensors.PMW3310.LiftDetection.DeserializeStatus(feature, 2);
@@ -208,6 +212,9 @@ namespace Zalvazo.RATPro.Components.PMW3310
             this.m_calibrationDialog.CancelClick += new System.Windows.RoutedEventHandler(this.Event_CalibrationDialog_CancelClick);
 
             this.InitializeCalibrationDialog();
+
+            // A Cancel that came after the last calibration's thread ended must not end this one.
+            this.m_cancelCalibration.Reset();
 
             // Polling runs on a background thread because ShowDialog below blocks the UI thread
             // until the dialog closes.
