@@ -23,9 +23,9 @@ namespace Zalvazo.RATPro.Components.PLN2037
         /// </summary>
         private const string TITLE_FORMAT = "{0:N3} mm";
         /// <summary>
-        /// With no decimals the footer shows 0.2 as "0 mm" and 1 as "1 mm".
+        /// With one decimal the footer shows 0.2 as "0.2 mm" and 1 as "1.0 mm".
         /// </summary>
-        private const string FOOTER_FORMAT = "{0:N0} mm";
+        private const string FOOTER_FORMAT = "{0:N1} mm";
 
 
 
