@@ -45,6 +45,9 @@ namespace Zalvazo.RATPro.Components.PLN2037
             private get { return s_profileDevice; }
             set
             {
+                // Unchecking stops the old device's surface reports and reader before it is
+                // replaced; the box is checked again to read the new one.
+                w_surfaceData.IsChecked = false;
                 s_profileDevice = value;
                 ProfileDeviceUpdated();
             }
