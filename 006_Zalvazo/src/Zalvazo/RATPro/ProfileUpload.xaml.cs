@@ -101,6 +101,8 @@ namespace Zalvazo.RATPro
             // is the profile update thread finished?
             if (m_profileUpdateFinished.WaitOne(0) == true)
             {
+                // Reset before the thread starts, so a second call made meanwhile starts none.
+                m_profileUpdateFinished.Reset();
                 new Thread(Thread_UpdateLoadedProfiles).Start();
             }
         }
@@ -205,9 +207,6 @@ namespace Zalvazo.RATPro
                 try
                 {
                     IProfileSlotVisual slot;
-                    // Reset happens only after the lock is taken. A second thread started in the
-                    // gap would pass the WaitOne check in UpdateLoadedProfiles.
-                    m_profileUpdateFinished.Reset();
 
                     // get all profiles
                     foreach (RadioButton button in m_slots)
@@ -237,6 +236,7 @@ namespace Zalvazo.RATPro
             }
             else
             {
+                m_profileUpdateFinished.Set();
                 System.Windows.MessageBox.Show("Failed to obtain device lock.", "Thread_UpdateLoadedProfiles", MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
@@ -295,8 +295,8 @@ namespace Zalvazo.RATPro
                 {
                     // ChosenProfileSlot reads the radio buttons, so the clear runs on the UI
                     // thread. Exceptions thrown inside Invoke come back here and are shown on the
-                    // UI thread too.
-                    Dispatcher.Invoke(new Action(delegate { m_interface.ClearProfile(ChosenProfileSlot); UpdateLoadedProfiles(); }));
+                    // UI thread too. The refresh starts once the lock is released, as after an upload.
+                    Dispatcher.Invoke(new Action(delegate { m_interface.ClearProfile(ChosenProfileSlot); m_interface.UnlockProfileDevice(lockCode); UpdateLoadedProfiles(); }));
                 }
                 catch (Exception exp)
                 {
