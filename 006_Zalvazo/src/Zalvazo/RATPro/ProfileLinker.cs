@@ -121,6 +121,11 @@ namespace Zalvazo.RATPro
                     */
                     rat.LockedDeviceInterface.LoadSettings(filename);
 
+                    // The restore markers are this link's own: those of an earlier link that was
+                    // never restored must not decide what this link's restore does.
+                    m_restoreDefaultProfile = false;
+                    m_restoreFilepath = string.Empty;
+
                     // get the current profile that the device is set to. We need to reset the profile back to this.
                     RatProInterface.GetSelectedProfile(device, out m_restoreMode);
 
@@ -223,11 +228,18 @@ namespace Zalvazo.RATPro
             return(false);
         }
 
-        public List<string> GetFilePaths(string parentPath)
+        /// <param name="searched">The folders this search has been in: a folder reached again,
+        /// through a shortcut to itself or to an ancestor, is not searched again.</param>
+        public List<string> GetFilePaths(string parentPath, HashSet<string> searched = null)
         {
             if (Directory.Exists(parentPath) == false)
             {
                 return null;
+            }
+            searched = searched ?? new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            if (!searched.Add(Path.GetFullPath(parentPath).TrimEnd(Path.DirectorySeparatorChar)))
+            {
+                return new List<string>();
             }
 
             // Subfolders and shortcut targets that are folders are searched recursively in sorted
@@ -249,8 +261,7 @@ namespace Zalvazo.RATPro
             listPaths.Sort();
             foreach (string path in listPaths)
             {
-                // Shortcuts that point back to an ancestor folder would recurse without end.
-                paths.AddRange(GetFilePaths(path));
+                paths.AddRange(GetFilePaths(path, searched));
             }
 
             paths.AddRange(Directory.GetFiles(parentPath, "*." + Folders.Pr0fileExtension));
