@@ -195,6 +195,13 @@ namespace Zalvazo.Tests
             control.Close();
 
             Assert.Equal(new[] { "a.Start", "a.Pause", "a.Start", "b.Start", "a.Stop", "b.Stop" }, log);
+
+            // Closed without a Start, a control still stops its plugins.
+            log.Clear();
+            TorontoProfilerControl unstarted = new TorontoProfilerControl();
+            unstarted.AddPlugin(new RecordingPlugin("c", log));
+            unstarted.Close();
+            Assert.Equal(new[] { "c.Start", "c.Pause", "c.Stop" }, log);
         }
 
         [Fact]

@@ -35,9 +35,12 @@ namespace Zalvazo.Profiler
         #region Public Methods
         public void Close()
         {
-            // Requires StartDeviceEnumeration to have run first; otherwise m_deviceEnumerator is
-            // still null here.
-            m_deviceEnumerator.StopListen();
+            // Before StartDeviceEnumeration there is no listener to stop; the plugins are stopped
+            // either way.
+            if (m_deviceEnumerator != null)
+            {
+                m_deviceEnumerator.StopListen();
+            }
             StopPlugins();    
         }
 
