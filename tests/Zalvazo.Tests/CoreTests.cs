@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using NorvaDor;
 using Xunit;
@@ -160,6 +161,31 @@ namespace Zalvazo.Tests
             Assert.Equal(saved, box.Saved);
             Assert.Empty(parent.Controls);
             Assert.True(box.IsDisposed);
+        }
+
+        private class PaintedButton : CustomButton.CustomButton
+        {
+            public void Paint(Graphics graphics) { OnPaint(new PaintEventArgs(graphics, ClientRectangle)); }
+        }
+
+        [Fact]
+        public void ButtonPaintsBeforeItHasContentAndReleasesEachFaceItReplaces()
+        {
+            FieldInfo faceField = typeof(CustomButton.CustomButton).GetField("m_buttonFace", BindingFlags.NonPublic | BindingFlags.Instance);
+            using (Bitmap target = new Bitmap(100, 40))
+            using (Graphics graphics = Graphics.FromImage(target))
+            using (var button = new PaintedButton())
+            {
+                button.Paint(graphics);
+                button.textOnButton = "Save";
+                button.Paint(graphics);
+                Bitmap face = (Bitmap)faceField.GetValue(button);
+
+                button.textOnButton = "Load";
+                button.Paint(graphics);
+                Assert.NotSame(face, faceField.GetValue(button));
+                Assert.Throws<ArgumentException>(() => face.Width);
+            }
         }
 
         [Fact]

@@ -367,6 +367,11 @@ namespace Zalvazo.CustomButton
         /// </summary>
         protected override void OnPaint(PaintEventArgs pe)
         {
+            // A button given no text, icon or image yet has no face, and nothing is drawn.
+            if (m_type == ButtonType.NONE && m_buttonFace == null)
+            {
+                return;
+            }
             if (m_needsRedraw)
             {
                 UpdateButton();
@@ -556,27 +561,42 @@ namespace Zalvazo.CustomButton
         }
 
         /// <summary>
-        /// Each rebuild allocates a new face bitmap sized to the control. NONE leaves the old face
-        /// in place.
+        /// Each rebuild allocates a new face bitmap sized to the control and disposes the one it
+        /// replaces. NONE leaves the old face in place.
         /// </summary>
         private void UpdateButton()
         {
+            Bitmap oldFace = m_buttonFace;
             switch(m_type )
             {
                 case ButtonType.ICON:
                     m_buttonFace = new Bitmap(this.Size.Width, this.Size.Height);
-                    DrawButton(Graphics.FromImage(m_buttonFace), new Rectangle(0, 0, this.Size.Width, this.Size.Height), m_icon, m_buttonDrawState, new Pen(this.BackColor));
+                    using (Graphics graphics = Graphics.FromImage(m_buttonFace))
+                    using (Pen background = new Pen(this.BackColor))
+                    {
+                        DrawButton(graphics, new Rectangle(0, 0, this.Size.Width, this.Size.Height), m_icon, m_buttonDrawState, background);
+                    }
                     break;
 
                 case ButtonType.TEXT:
                     m_buttonFace = new Bitmap(this.Size.Width, this.Size.Height);
-                    DrawButton(Graphics.FromImage(m_buttonFace), new Rectangle(0, 0, this.Size.Width, this.Size.Height), m_text, m_font, m_buttonDrawState);
+                    using (Graphics graphics = Graphics.FromImage(m_buttonFace))
+                    {
+                        DrawButton(graphics, new Rectangle(0, 0, this.Size.Width, this.Size.Height), m_text, m_font, m_buttonDrawState);
+                    }
                     break;
 
                 case ButtonType.IMAGE:
                     m_buttonFace = new Bitmap(this.Size.Width, this.Size.Height);
-                    DrawImageButton(Graphics.FromImage(m_buttonFace), new Rectangle(0, 0, this.Size.Width, this.Size.Height), m_buttonDrawState);
+                    using (Graphics graphics = Graphics.FromImage(m_buttonFace))
+                    {
+                        DrawImageButton(graphics, new Rectangle(0, 0, this.Size.Width, this.Size.Height), m_buttonDrawState);
+                    }
                     break;
+            }
+            if (oldFace != null && oldFace != m_buttonFace)
+            {
+                oldFace.Dispose();
             }
         }
 
