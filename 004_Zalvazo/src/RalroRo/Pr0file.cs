@@ -79,6 +79,8 @@ namespace RalroRo
 				System.IO.StreamWriter writer = new StreamWriter(output, m_encoding);
 				WritePr0 parser = new WritePr0();
 				parser.Write(m_root, writer);
+				// The writer buffers its text: it is flushed before the file closes.
+				writer.Flush();
 			}
 			return true;
 		}
