@@ -465,6 +465,10 @@ namespace Zalvazo.Tests
             Assert.Equal(2, members.Count);
             Assert.Same(groupA, compositeA.GroupInterface);
 
+            // Resume enumerates the group interfaces again; a filed one starts no pending composite.
+            addGroupInterface.Invoke(profiler, new object[] { new TestGroupedDevice(groupLink, groupId) });
+            Assert.Empty((IList)Field(profiler, "m_connectingDevices"));
+
             // A colour, a brightness and a mode set on A's group interface (input report: 9 a group
             // command, 1 Set, the command, its data) go to every member as 9, 0 Command, the same.
             MethodInfo received = typeof(CompositeDevice).GetMethod("Event_GroupReader_HidDataReceived", BindingFlags.NonPublic | BindingFlags.Instance);

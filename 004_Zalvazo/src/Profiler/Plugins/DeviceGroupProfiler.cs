@@ -148,6 +148,19 @@ namespace Zalvazo.Profiler.Plugins
             {
                 return;
             }
+            lock (this.m_groupedDevices)
+            {
+                // Resume enumerates the group interfaces again: a copy of one already filed in a
+                // group is disposed, not kept as a new pending composite.
+                foreach (var group in this.m_groupedDevices.Values)
+                {
+                    if (group.FindDevice(newDevice.LinkName) != null)
+                    {
+                        newDevice.Dispose();
+                        return;
+                    }
+                }
+            }
             lock (this.m_connectingDevices)
             {
                 foreach (var pendingConnection in this.m_connectingDevices.ToArray())
