@@ -207,14 +207,16 @@ namespace Zalvazo.Profiler.Plugins
                                 group.Start();
                             }
                         }
+                        // Inside the lock, so the group cannot be removed between the check above
+                        // and this lookup.
+                        m_groupedDevices[groupGuid].AddDevice(device);
                     }
-                    // Called outside the lock, so the group can be removed between the check above
-                    // and this lookup; the resulting exception is swallowed by the catch below.
-                    m_groupedDevices[groupGuid].AddDevice(device);
                 }
             }
             catch (System.Exception)
             {
+                // A composite that no group took is no longer tracked anywhere: it is released.
+                device.Dispose();
             }
         }
 
