@@ -189,12 +189,12 @@ namespace Zalvazo.Tests
             }
             catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
             {
-                // Device enumeration is a Windows API; the plugins were started before it.
+                // Device enumeration is a Windows API; the plugins were resumed before it.
             }
             control.AddPlugin(new RecordingPlugin("b", log));
             control.Close();
 
-            Assert.Equal(new[] { "a.Start", "a.Pause", "a.Start", "b.Start", "a.Stop", "b.Stop" }, log);
+            Assert.Equal(new[] { "a.Start", "a.Pause", "a.Resume", "b.Start", "a.Stop", "b.Stop" }, log);
 
             // Closed without a Start, a control still stops its plugins.
             log.Clear();

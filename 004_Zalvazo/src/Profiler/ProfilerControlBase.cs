@@ -77,9 +77,19 @@ namespace Zalvazo.Profiler
             }
         }
 
+        /// <summary>
+        /// Plugins added before Start were started and paused, so they are resumed.
+        /// </summary>
         public virtual void Start()
         {
-            StartPlugins();
+            if (PlugInState == RunState.Paused)
+            {
+                ResumePlugins();
+            }
+            else
+            {
+                StartPlugins();
+            }
         }      
         
         #endregion
