@@ -578,13 +578,16 @@ namespace Zalvazo.ProfileControl
 
             if (VectorGFX == false)
             {
-                Active = this.w_activeSection.HitAtPoint((int)mousePos.X, (int)mousePos.Y);
+                // The image may sit offset within this control, so the point is taken in its own
+                // coordinates.
+                Point imagePoint = this.TranslatePoint(mousePos, w_activeSection);
+                Active = this.w_activeSection.HitAtPoint((int)imagePoint.X, (int)imagePoint.Y);
             }
             else
             {
-                // Translating a point onto the same element leaves it unchanged; the mouse
-                // position is already relative to this control.
-                Point hitPoint = this.w_path.TranslatePoint(mousePos, w_path);
+                // The mouse position is relative to this control; the path may sit offset within
+                // it (margin, alignment), so the point is translated into the path's coordinates.
+                Point hitPoint = this.TranslatePoint(mousePos, w_path);
                 Active = this.w_path.HitAtPoint(hitPoint.X, hitPoint.Y);
             }
         }
