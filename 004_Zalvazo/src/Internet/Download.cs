@@ -97,7 +97,8 @@ namespace Zalvazo.Internet
             }
             catch
             {
-                if (string.IsNullOrEmpty( filenameToCleanup ) == false)
+                // A finished handler that throws after a good download leaves the file in place.
+                if (m_downloadSuccess == false && string.IsNullOrEmpty( filenameToCleanup ) == false)
                 {
                     System.IO.File.Delete( filenameToCleanup );
                 }
