@@ -602,27 +602,30 @@ namespace Zalvazo.Profiler.Plugins
         {
             m_defaultProfileTimer.Stop();
             string profile = string.Empty;
-            // Runs on the UI thread without taking the lock, unlike the other readers of this
-            // dictionary.
-            foreach (CompositeDevice device in m_groupedDevices.Values)
+            // Runs on the UI thread; the lock keeps a group update on the HID thread from
+            // changing the dictionary during the loop.
+            lock (this.m_groupedDevices)
             {
-                if (device.IsComplete)
+                foreach (CompositeDevice device in m_groupedDevices.Values)
                 {
-                    if (Registry.GetStartupProfile(device.ProgrammableInterface.Alias, ref profile))
+                    if (device.IsComplete)
                     {
-                        try
+                        if (Registry.GetStartupProfile(device.ProgrammableInterface.Alias, ref profile))
                         {
-                            // The saved startup profile is applied only to a device that has no
-                            // profile yet, so one already chosen is not replaced.
-                            if (string.IsNullOrEmpty(device.ProgrammableInterface.Profile) && !string.IsNullOrEmpty(profile))
+                            try
                             {
-                                device.ProgrammableInterface.ClearProfile();
-                                device.ProgrammableInterface.Profile = profile;
+                                // The saved startup profile is applied only to a device that has no
+                                // profile yet, so one already chosen is not replaced.
+                                if (string.IsNullOrEmpty(device.ProgrammableInterface.Profile) && !string.IsNullOrEmpty(profile))
+                                {
+                                    device.ProgrammableInterface.ClearProfile();
+                                    device.ProgrammableInterface.Profile = profile;
+                                }
                             }
-                        }
-                        catch (Exceptions.DeviceException)
-                        {
-                            continue;
+                            catch (Exceptions.DeviceException)
+                            {
+                                continue;
+                            }
                         }
                     }
                 }
