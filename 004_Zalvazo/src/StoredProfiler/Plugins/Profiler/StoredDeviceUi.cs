@@ -143,6 +143,8 @@ namespace Zalvazo.StoredProfiler.Plugins.Profiler
         {
             // Repeated calls return early, so Dispose can be called more than once.
             if (IsDisposed) return;
+            // Disposing without Close releases the same: the entry, the device and its reader.
+            Close();
             IsDisposed = true;
         }
         #endregion
