@@ -59,9 +59,9 @@ namespace Zalvazo.File
             // The icon location string is passed to the shortcut as given, an empty path with
             // index 0.
             IconLocation = ",0";
-            // The last path segment names the link; a dir ending in a separator gives an empty
-            // segment, so the link is named just ".lnk".
-            string[] tmp = dir.Split(new char[] { System.IO.Path.DirectorySeparatorChar });
+            // The last path segment names the link; a separator at the end of dir is dropped first,
+            // so that segment is the folder's name.
+            string[] tmp = dir.TrimEnd(System.IO.Path.DirectorySeparatorChar).Split(new char[] { System.IO.Path.DirectorySeparatorChar });
             FullName = linkDir + System.IO.Path.DirectorySeparatorChar + tmp[tmp.Length - 1] + ".lnk";
         }
 
