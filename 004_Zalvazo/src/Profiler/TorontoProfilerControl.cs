@@ -109,6 +109,11 @@ namespace Zalvazo.Profiler
                     m_deviceList.Add(device);
                     AddDeviceToPlugins(device);
                 }
+                else
+                {
+                    // A device of another alias is not kept, so its handle is released.
+                    device.Dispose();
+                }
             }
             catch { }
 
