@@ -78,7 +78,9 @@ namespace Zalvazo {
     /// </summary>
     public static bool GetStartupProfile(Guid alias, ref string profile) {
       string s = alias.ToString("B");
-      return GetString(OpenKey(ProfileEditorStartupProfileKey, false), s, ref profile);
+      using (RegistryKey key = OpenKey(ProfileEditorStartupProfileKey, false)) {
+        return GetString(key, s, ref profile);
+      }
     }
 
     /// <summary>
