@@ -189,12 +189,19 @@ namespace Zalvazo.Tests
             }
             catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
             {
-                // Device enumeration is a Windows API; the plugins were started before it.
+                // Device enumeration is a Windows API; the plugins were resumed before it.
             }
             control.AddPlugin(new RecordingPlugin("b", log));
             control.Close();
 
-            Assert.Equal(new[] { "a.Start", "a.Pause", "a.Start", "b.Start", "a.Stop", "b.Stop" }, log);
+            Assert.Equal(new[] { "a.Start", "a.Pause", "a.Resume", "b.Start", "a.Stop", "b.Stop" }, log);
+
+            // Closed without a Start, a control still stops its plugins.
+            log.Clear();
+            TorontoProfilerControl unstarted = new TorontoProfilerControl();
+            unstarted.AddPlugin(new RecordingPlugin("c", log));
+            unstarted.Close();
+            Assert.Equal(new[] { "c.Start", "c.Pause", "c.Stop" }, log);
         }
 
         [Fact]
@@ -457,6 +464,10 @@ namespace Zalvazo.Tests
             CompositeDevice compositeA = (CompositeDevice)members[Link];
             Assert.Equal(2, members.Count);
             Assert.Same(groupA, compositeA.GroupInterface);
+
+            // Resume enumerates the group interfaces again; a filed one starts no pending composite.
+            addGroupInterface.Invoke(profiler, new object[] { new TestGroupedDevice(groupLink, groupId) });
+            Assert.Empty((IList)Field(profiler, "m_connectingDevices"));
 
             // A colour, a brightness and a mode set on A's group interface (input report: 9 a group
             // command, 1 Set, the command, its data) go to every member as 9, 0 Command, the same.

@@ -35,9 +35,12 @@ namespace Zalvazo.Profiler
         #region Public Methods
         public void Close()
         {
-            // Requires StartDeviceEnumeration to have run first; otherwise m_deviceEnumerator is
-            // still null here.
-            m_deviceEnumerator.StopListen();
+            // Before StartDeviceEnumeration there is no listener to stop; the plugins are stopped
+            // either way.
+            if (m_deviceEnumerator != null)
+            {
+                m_deviceEnumerator.StopListen();
+            }
             StopPlugins();    
         }
 
@@ -74,9 +77,19 @@ namespace Zalvazo.Profiler
             }
         }
 
+        /// <summary>
+        /// Plugins added before Start were started and paused, so they are resumed.
+        /// </summary>
         public virtual void Start()
         {
-            StartPlugins();
+            if (PlugInState == RunState.Paused)
+            {
+                ResumePlugins();
+            }
+            else
+            {
+                StartPlugins();
+            }
         }      
         
         #endregion

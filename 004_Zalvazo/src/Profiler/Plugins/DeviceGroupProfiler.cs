@@ -148,6 +148,19 @@ namespace Zalvazo.Profiler.Plugins
             {
                 return;
             }
+            lock (this.m_groupedDevices)
+            {
+                // Resume enumerates the group interfaces again: a copy of one already filed in a
+                // group is disposed, not kept as a new pending composite.
+                foreach (var group in this.m_groupedDevices.Values)
+                {
+                    if (group.FindDevice(newDevice.LinkName) != null)
+                    {
+                        newDevice.Dispose();
+                        return;
+                    }
+                }
+            }
             lock (this.m_connectingDevices)
             {
                 foreach (var pendingConnection in this.m_connectingDevices.ToArray())
@@ -194,14 +207,16 @@ namespace Zalvazo.Profiler.Plugins
                                 group.Start();
                             }
                         }
+                        // Inside the lock, so the group cannot be removed between the check above
+                        // and this lookup.
+                        m_groupedDevices[groupGuid].AddDevice(device);
                     }
-                    // Called outside the lock, so the group can be removed between the check above
-                    // and this lookup; the resulting exception is swallowed by the catch below.
-                    m_groupedDevices[groupGuid].AddDevice(device);
                 }
             }
             catch (System.Exception)
             {
+                // A composite that no group took is no longer tracked anywhere: it is released.
+                device.Dispose();
             }
         }
 
