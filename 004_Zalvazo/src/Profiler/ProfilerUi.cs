@@ -294,7 +294,9 @@ namespace Zalvazo.Profiler
         /// One menu level for a folder: its subfolders and the folders its shortcuts point to
         /// become submenus, its profile files items that set the profile.
         /// </summary>
-        protected ToolStripDropDown GetContextMenu(string path)
+        /// <param name="above">The folders of the menus above this one: a shortcut back to one of
+        /// them, or to this folder, gets an empty submenu instead of menus without end.</param>
+        protected ToolStripDropDown GetContextMenu(string path, List<string> above = null)
         {
             ToolStripDropDownMenu menu = new ToolStripDropDownMenu();
             m_fileListMenus.Add(menu);
@@ -302,6 +304,13 @@ namespace Zalvazo.Profiler
             {
                 return menu;
             }
+            string fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar);
+            above = new List<string>(above ?? new List<string>());
+            if (above.Exists(folder => string.Equals(folder, fullPath, StringComparison.OrdinalIgnoreCase)))
+            {
+                return menu;
+            }
+            above.Add(fullPath);
 
             List<string> folders = new List<string>(Directory.GetDirectories(path));
             foreach (string shortcut in Directory.GetFiles(path, "*.lnk"))
@@ -316,7 +325,7 @@ namespace Zalvazo.Profiler
             foreach (string folder in folders)
             {
                 ToolStripMenuItem folderItem = new ToolStripMenuItem(Path.GetFileName(folder), FolderImage);
-                folderItem.DropDown = GetContextMenu(folder);
+                folderItem.DropDown = GetContextMenu(folder, above);
                 menu.Items.Add(folderItem);
             }
 
