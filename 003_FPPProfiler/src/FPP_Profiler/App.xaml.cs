@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace FSA_Profiler
+namespace FPP_Profiler
 {
     /// <summary>
     /// Interaction logic for App.xaml
