@@ -430,7 +430,7 @@ namespace Zalvazo.Tests
         [Fact]
         public void FightControlHandsOnlyTheCollectionItsFilterAcceptsToItsPlugins()
         {
-            // 003's rule (FPP_Profiler's Window1.IsFSADevice, a WPF type the tests can't load).
+            // 003's rule (FPP_Profiler's Window1.IsFPPDevice, a WPF type the tests can't load).
             FightProfilerControl control = new FightProfilerControl(d => d.Vid == 1848 && d.Pid == 33360 && d.InterfaceColumn == 1);
             FightDeviceProfiler plugin = new FightDeviceProfiler(m_icon);
             control.AddPlugin(plugin);

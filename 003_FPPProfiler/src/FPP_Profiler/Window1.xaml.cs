@@ -52,7 +52,7 @@ namespace FPP_Profiler
                 new Zalvazo.Profiler.Plugins.FightDeviceProfiler(FPP_Profiler.Properties.Resources.Profiled);
 
             // Create profiler control object
-            m_profilerControl = new FightProfilerControl(IsFSADevice);
+            m_profilerControl = new FightProfilerControl(IsFPPDevice);
 
             // Add the plugin
             m_profilerControl.AddPlugin(fightplugin);
@@ -74,16 +74,11 @@ namespace FPP_Profiler
         }
 
         // Function to check if the device attached is an FPP
-        private static bool IsFSADevice(Device device)
+        private static bool IsFPPDevice(Device device)
         {
-            bool isFSADevice = false;
             // Matching Vid and Pid is not enough; only the entry with InterfaceColumn 1 is
             // accepted.
-            if (device.Vid == VendorID && device.Pid == ProductID && device.InterfaceColumn == 1)
-            {
-                isFSADevice = true;
-            }
-            return (isFSADevice);
+            return device.Vid == VendorID && device.Pid == ProductID && device.InterfaceColumn == 1;
         }
 
         // Define unique mutex to ensure only a single instance of the profiler runs
