@@ -15,7 +15,7 @@ namespace Zalvazo.Profiler
         /// <summary>
         /// Starts as Paused, so plugins added before Start() are started and then paused at once.
         /// </summary>
-        private RunState s_plugInState = RunState.Paused;
+        private RunState m_plugInState = RunState.Paused;
         private DeviceList m_deviceEnumerator = null;
         private List<IPlugin> m_pluginList = new List<IPlugin>();
 
@@ -126,7 +126,7 @@ namespace Zalvazo.Profiler
                 plugIn.Start();
             }
 
-            s_plugInState = RunState.Running;
+            m_plugInState = RunState.Running;
         }
 
         void PausePlugins()
@@ -136,7 +136,7 @@ namespace Zalvazo.Profiler
                 plugIn.Pause();
             }
 
-            s_plugInState = RunState.Paused;
+            m_plugInState = RunState.Paused;
         }
 
         void ResumePlugins()
@@ -146,7 +146,7 @@ namespace Zalvazo.Profiler
                 plugIn.Resume();
             }
 
-            s_plugInState = RunState.Running;
+            m_plugInState = RunState.Running;
         }
 
         void StopPlugins()
@@ -156,7 +156,7 @@ namespace Zalvazo.Profiler
                 plugIn.Stop();
             }
 
-            s_plugInState = RunState.Stopped;
+            m_plugInState = RunState.Stopped;
         }
 
         #endregion
@@ -179,7 +179,7 @@ namespace Zalvazo.Profiler
         {
             get
             {
-                return s_plugInState;
+                return m_plugInState;
             }
         }
 

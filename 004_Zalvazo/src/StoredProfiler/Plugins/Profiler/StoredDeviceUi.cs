@@ -13,7 +13,7 @@ namespace Zalvazo.StoredProfiler.Plugins.Profiler
     /// </summary>
     class StoredDeviceUi : ProfilerUi, IDisposable
     {
-        private HidDevice s_device;
+        private HidDevice m_device;
         private string m_userInterface;
         private HidDeviceReader m_deviceReader;
         #region Properties
@@ -24,11 +24,11 @@ namespace Zalvazo.StoredProfiler.Plugins.Profiler
         /// </summary>
         public HidDevice Device
         {
-            get { return s_device;  }
+            get { return m_device;  }
             private set
             {
                 //set into the private member to prevent recursion setting  //kind o hackage but should work
-                this.s_device = value; 
+                this.m_device = value; 
                 // Dispose any existing reader before opening one for the new value, so this UI
                 // holds at most one reader. Assigning null only closes the reader.
                 if (this.m_deviceReader!=null)
