@@ -25,16 +25,14 @@ namespace Zalvazo {
     /// </summary>
     public static RegistryKey OpenKey(string key, bool writable) {
       key = key.Trim('\\');
-      string combinedKeyString = key;
 
-      return writable ? Microsoft.Win32.Registry.CurrentUser.CreateSubKey(combinedKeyString) : Microsoft.Win32.Registry.CurrentUser.OpenSubKey(combinedKeyString);
+      return writable ? Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key) : Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key);
     }
 
     public static RegistryKey OpenClassesRootKey(string key, bool writable) {
       key = key.Trim('\\');
-      string combinedKeyString = key;
 
-      return writable ? Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(combinedKeyString) : Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(combinedKeyString);
+      return writable ? Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(key) : Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key);
     }
 
     /// <summary>
@@ -77,9 +75,9 @@ namespace Zalvazo {
     /// {00000000-0000-0000-0000-000000000000}, the same form the Set and Remove methods use.
     /// </summary>
     public static bool GetStartupProfile(Guid alias, ref string profile) {
-      string s = alias.ToString("B");
+      string valueName = alias.ToString("B");
       using (RegistryKey key = OpenKey(ProfileEditorStartupProfileKey, false)) {
-        return GetString(key, s, ref profile);
+        return GetString(key, valueName, ref profile);
       }
     }
 
@@ -92,8 +90,8 @@ namespace Zalvazo {
         return false;
       RegistryKey key = OpenKey(ProfileEditorStartupProfileKey, true);
 
-      string s = alias.ToString("B");
-      key.SetValue(s, profile);
+      string valueName = alias.ToString("B");
+      key.SetValue(valueName, profile);
       key.Flush();
 
       ProfileEvents.EventsInstance.Events.StartupProfileChanged.Broadcast(new StartupProfileChangedEventArgs(alias, profile));
@@ -109,8 +107,8 @@ namespace Zalvazo {
         return false;
       RegistryKey key = OpenKey(ProfileEditorStartupProfileKey, true);
 
-      string s = alias.ToString("B");
-      key.DeleteValue(s, false);
+      string valueName = alias.ToString("B");
+      key.DeleteValue(valueName, false);
       key.Flush();
 
       ProfileEvents.EventsInstance.Events.StartupProfileChanged.Broadcast(new StartupProfileChangedEventArgs(alias, null));
