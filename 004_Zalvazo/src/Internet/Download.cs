@@ -160,7 +160,7 @@ namespace Zalvazo.Internet
                 writer.Close();
 
                 // A stopped download counts as a failure, so the partial file is deleted below.
-                m_downloadSuccess = m_stopDownload == false ? true : false;
+                m_downloadSuccess = m_stopDownload == false;
             }
             catch (Exception)
             {

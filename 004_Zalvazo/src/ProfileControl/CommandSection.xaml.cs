@@ -112,7 +112,7 @@ namespace Zalvazo.ProfileControl
 		{
 			get
 			{
-				return (w_path.Visibility == System.Windows.Visibility.Visible ? true : false);
+				return w_path.Visibility == System.Windows.Visibility.Visible;
 			}
 			set
 			{
