@@ -33,24 +33,24 @@ namespace Zalvazo.File
             dynamic shellObject = Activator.CreateInstance(shellType);
             try
             {
-                dynamic windowsShell = shellObject.CreateShortcut(shortcutFilename);
+                dynamic shortcut = shellObject.CreateShortcut(shortcutFilename);
                 try
                 {
                     ret = new ShortcutInformation();
-                    ret.Arguments = windowsShell.Arguments;
-                    ret.Description = windowsShell.Description;
-                    ret.FullName = windowsShell.FullName;
-                    ret.Hotkey = windowsShell.Hotkey;
-                    ret.IconLocation = windowsShell.IconLocation;
-                    ret.TargetPath = windowsShell.TargetPath;
-                    ret.WindowStyle = windowsShell.WindowStyle;
-                    ret.WorkingDirectory = windowsShell.WorkingDirectory;
+                    ret.Arguments = shortcut.Arguments;
+                    ret.Description = shortcut.Description;
+                    ret.FullName = shortcut.FullName;
+                    ret.Hotkey = shortcut.Hotkey;
+                    ret.IconLocation = shortcut.IconLocation;
+                    ret.TargetPath = shortcut.TargetPath;
+                    ret.WindowStyle = shortcut.WindowStyle;
+                    ret.WorkingDirectory = shortcut.WorkingDirectory;
                 }
                 finally
                 {
                     // Release the shortcut object even when a property read throws, so no COM
                     // reference outlives the call.
-                    Marshal.FinalReleaseComObject(windowsShell);
+                    Marshal.FinalReleaseComObject(shortcut);
                 }
             }
             finally

@@ -23,12 +23,12 @@ namespace Zalvazo.File
         {
             // The COM object is late-bound through dynamic, so member names below are resolved
             // only at run time.
-            dynamic shellAppType = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
+            dynamic shellObject = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
             try
             {
                 // FullName is the whole link file name, ".lnk" included (as SetupDirectoryInfo
                 // builds it).
-                var shortcut = shellAppType.CreateShortcut(FullName);
+                var shortcut = shellObject.CreateShortcut(FullName);
                 try
                 {
                     shortcut.Arguments = Arguments;
@@ -50,7 +50,7 @@ namespace Zalvazo.File
             }
             finally
             {
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shellAppType);
+                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shellObject);
             }
         }
         public void SetupDirectoryInfo(string dir, string linkDir)
@@ -61,8 +61,8 @@ namespace Zalvazo.File
             IconLocation = ",0";
             // The last path segment names the link; a separator at the end of dir is dropped first,
             // so that segment is the folder's name.
-            string[] tmp = dir.TrimEnd(System.IO.Path.DirectorySeparatorChar).Split(new char[] { System.IO.Path.DirectorySeparatorChar });
-            FullName = linkDir + System.IO.Path.DirectorySeparatorChar + tmp[tmp.Length - 1] + ".lnk";
+            string[] segments = dir.TrimEnd(System.IO.Path.DirectorySeparatorChar).Split(new char[] { System.IO.Path.DirectorySeparatorChar });
+            FullName = linkDir + System.IO.Path.DirectorySeparatorChar + segments[segments.Length - 1] + ".lnk";
         }
 
     }
