@@ -724,7 +724,7 @@ namespace Zalvazo.CustomButton
                     break;
             }
 
-            Rectangle reverseRect = rectangle;
+            Rectangle fullRect = rectangle;
    
             // The fill is kept 1 pixel inside so the border stays uncovered.
             rectangle.Inflate(-1, -1);      // This is to be able to draw the border of the button, So we use rectangle to fill the button.
@@ -748,7 +748,7 @@ namespace Zalvazo.CustomButton
 
                     // Resting states get a blended overlay across the full rectangle instead of a
                     // frame.
-                    graphics.FillRectangle(UIColors.CellLightBlendBrushLess, reverseRect);
+                    graphics.FillRectangle(UIColors.CellLightBlendBrushLess, fullRect);
                     break;
 
                 case PushButtonState.Hot:
@@ -756,7 +756,7 @@ namespace Zalvazo.CustomButton
                     Pen border = new Pen(SystemBrushes.WindowFrame);
                     // The frame is drawn at the origin, which assumes the rectangle starts at 0,0
                     // as it does from UpdateButton.
-                    graphics.DrawRectangle(border, 0, 0, reverseRect.Width - 1, reverseRect.Height - 1);
+                    graphics.DrawRectangle(border, 0, 0, fullRect.Width - 1, fullRect.Height - 1);
                     break;
             }
         }
@@ -820,7 +820,7 @@ namespace Zalvazo.CustomButton
                     break;
             }
 
-            Rectangle reverseRect = rectangle;
+            Rectangle fullRect = rectangle;
    
             rectangle.Inflate(-1, -1);      // This is to be able to draw the border of the button, So we use rectangle to fill the button.
             Rectangle outerEdge = new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
@@ -838,13 +838,13 @@ namespace Zalvazo.CustomButton
                 case PushButtonState.Disabled:
                 case PushButtonState.Default:
 
-                    graphics.FillRectangle(UIColors.CellLightBlendBrushLess, reverseRect);
+                    graphics.FillRectangle(UIColors.CellLightBlendBrushLess, fullRect);
                     break;
 
                 case PushButtonState.Hot:
                 case PushButtonState.Pressed:
                     Pen border = new Pen(SystemBrushes.WindowFrame);
-                    graphics.DrawRectangle(border, 0, 0, reverseRect.Width - 1, reverseRect.Height - 1);
+                    graphics.DrawRectangle(border, 0, 0, fullRect.Width - 1, fullRect.Height - 1);
                     break;
             }
         }
@@ -861,8 +861,6 @@ namespace Zalvazo.CustomButton
                 UIColors.ButtonLight,
                 270f,
                 false);
-
-            Bitmap image = skin;
 
             switch (state)
             {
@@ -899,7 +897,7 @@ namespace Zalvazo.CustomButton
             rectangle.Inflate(-1, -1);      // This is to be able to draw the border of the button, So we use rectangle to fill the button.
             Rectangle outerEdge = new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
             Rectangle skinLocator = new Rectangle(rectangle.X + rectangle.Width - ((rectangle.Width + skin.Width) >> 1), rectangle.Y + rectangle.Height - ((rectangle.Height + skin.Height) >> 1), skin.Width, skin.Height);
-            graphics.DrawImage(image, skinLocator);
+            graphics.DrawImage(skin, skinLocator);
         }
 
         private void DrawString(Graphics graphics, Rectangle rectangle, string text, Font font )
