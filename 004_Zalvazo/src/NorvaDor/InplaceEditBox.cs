@@ -1,4 +1,3 @@
-//@file(InplaceEditBox.cs)
 using System;
 using System.Windows.Forms;
 

@@ -1,4 +1,3 @@
-//@file(Pr0file.cs)
 using System;
 using System.IO;
 using System.Text;
@@ -77,8 +76,8 @@ namespace RalroRo
 			{
 				// Encoding.Unicode writes UTF-16 with a byte order mark.
 				System.IO.StreamWriter writer = new StreamWriter(output, m_encoding);
-				WritePr0 parser = new WritePr0();
-				parser.Write(m_root, writer);
+				WritePr0 pr0Writer = new WritePr0();
+				pr0Writer.Write(m_root, writer);
 				// The writer buffers its text: it is flushed before the file closes.
 				writer.Flush();
 			}
