@@ -129,18 +129,18 @@ namespace Zalvazo.CustomArgs
     public class ControlDataChangeArgs
     {
         // Private Declarations
-        private Object oObject;
+        private Object oData;
 
         // Constructors
         public ControlDataChangeArgs(Object data)
         {
-            oObject = data;
+            oData = data;
         }
 
         // Public Accessors
         public Object Data
         {
-            get { return oObject; }
+            get { return oData; }
         }
     }
 
