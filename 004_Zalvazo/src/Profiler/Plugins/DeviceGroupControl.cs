@@ -127,7 +127,7 @@ namespace Zalvazo.Profiler.Plugins
         /// </summary>
         public override bool IsProfileActive()
         {
-            bool bHasDevice = false;
+            bool bHasProfile = false;
             string profile = string.Empty;
 
             lock (this.m_groupedDevices)
@@ -142,7 +142,7 @@ namespace Zalvazo.Profiler.Plugins
 
                         if (!string.IsNullOrEmpty(profile))
                         {
-                            bHasDevice = true;
+                            bHasProfile = true;
                         }
 
                         if (!string.IsNullOrEmpty(profile) && string.Compare(this.m_currentProfile, profile, true, CultureInfo.InvariantCulture) != 0)
@@ -153,7 +153,7 @@ namespace Zalvazo.Profiler.Plugins
                     }
                 }
 
-                if (!bHasDevice && !string.IsNullOrEmpty(this.m_currentProfile))
+                if (!bHasProfile && !string.IsNullOrEmpty(this.m_currentProfile))
                 {
                     ClearProfile();
                 }

@@ -46,9 +46,9 @@ namespace Zalvazo.Profiler.Plugins
             lock (this.m_groupedDevices)
             {
                 this.m_running = true;
-                foreach (var device in this.m_groupedDevices.Values)
+                foreach (var group in this.m_groupedDevices.Values)
                 {
-                    device.Start();
+                    group.Start();
                 }
                 // Listening starts before enumeration so a device arriving in between still raises
                 // an added event.
@@ -61,9 +61,9 @@ namespace Zalvazo.Profiler.Plugins
         {
             lock (this.m_groupedDevices)
             {
-                foreach (var device in this.m_groupedDevices.Values)
+                foreach (var group in this.m_groupedDevices.Values)
                 {
-                    device.Stop();
+                    group.Stop();
                 }
             }
             this.m_groupedDeviceList.StopListen();
