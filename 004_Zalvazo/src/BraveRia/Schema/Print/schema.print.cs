@@ -263,8 +263,8 @@ namespace BraveRia.Schema.Print {
 	/// </summary>
 	public sealed class Schema {
     private Schema() { }
-    public static ISchema Instance { get { return s; } }
-    static readonly QuickerSchema s = new QuickerSchema(
+    public static ISchema Instance { get { return schema; } }
+    static readonly QuickerSchema schema = new QuickerSchema(
         new ValidatorInContext(Assembly.GetExecutingAssembly(), "schema_print.pr0"),
         new RegisterNodeHandler(RegisterNodes)
     );
