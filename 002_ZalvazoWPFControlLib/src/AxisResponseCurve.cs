@@ -258,13 +258,11 @@ namespace Zalvazo.WPF_ControlLib
             Double yB = 3d * (p2.Y - p1.Y) - yC;
             Double yA = end.Y - start.Y - yC - yB;
 
-            // Despite the names, tt holds t cubed and ttt holds t squared, which matches how they
-            // are used below.
-            Double tt = t * t * t;
-            Double ttt = t * t;
+            Double ttt = t * t * t;
+            Double tt = t * t;
 
-            Double fX = xA * tt + xB * ttt + xC * t + start.X;
-            Double fY = yA * tt + yB * ttt + yC * t + start.Y;
+            Double fX = xA * ttt + xB * tt + xC * t + start.X;
+            Double fY = yA * ttt + yB * tt + yC * t + start.Y;
             x = (Int32)fX;
             y = (Int32)fY;
         }
@@ -314,7 +312,7 @@ namespace Zalvazo.WPF_ControlLib
             Int32 deadBand = (Int32)(xRange * m_deadBand);
             Int32 saturation = xRange - (Int32)(xRange * m_saturationX);
 
-            Int32 sX = (Int32)0;
+            Int32 sX = 0;
             Int32 sY = yRange - (Int32)(yRange * m_saturationY);
             Int32 min = (deadBand < saturation) ? deadBand : saturation;
             Int32 max = (deadBand < saturation) ? saturation : deadBand;
