@@ -144,10 +144,8 @@ namespace Zalvazo.WPF_ControlLib
         {
             if (w_graph.IsVisible)
             {
-                // The names width and height are swapped here and used consistently below: height
-                // holds the horizontal extent.
-                var width = w_graph.ActualHeight - 1;
-                var height = w_graph.ActualWidth - 1;
+                var height = w_graph.ActualHeight - 1;
+                var width = w_graph.ActualWidth - 1;
                 var now = time.ElapsedMilliseconds / 1000.0;
                 // Clearing removes w_line too; it is added back at the end after the grid, so it
                 // draws on top.
@@ -156,8 +154,8 @@ namespace Zalvazo.WPF_ControlLib
                 {
                     for (double timeInterval = 0; timeInterval <= Period; timeInterval += GridTimeInterval)
                     {
-                        var x = height * timeInterval / Period + 0.5;
-                        var gridLine = new Line { X1 = x, Y1 = 0, X2 = x, Y2 = width };
+                        var x = width * timeInterval / Period + 0.5;
+                        var gridLine = new Line { X1 = x, Y1 = 0, X2 = x, Y2 = height };
                         gridLine.Stroke = Grid;
                         gridLine.StrokeThickness = GridThickness;
                         gridLine.SnapsToDevicePixels = true;
@@ -165,8 +163,8 @@ namespace Zalvazo.WPF_ControlLib
                     }
                     for (double value = Min; value <= Max; value += GridValueInterval)
                     {
-                        var y = width - width * (value - Min) / (Max - Min) + 0.5;
-                        var gridLine = new Line { Y1 = y, X1 = 0, Y2 = y, X2 = height };
+                        var y = height - height * (value - Min) / (Max - Min) + 0.5;
+                        var gridLine = new Line { Y1 = y, X1 = 0, Y2 = y, X2 = width };
                         gridLine.Stroke = Grid;
                         gridLine.StrokeThickness = GridThickness;
                         gridLine.SnapsToDevicePixels = true;
@@ -180,18 +178,18 @@ namespace Zalvazo.WPF_ControlLib
                     from p in w_line.Points
                     let timespan = (p.X - 0.5) * Period / lastWidth
                     let value = Min + (Max - Min) * (lastHeight - (p.Y - 0.5)) / lastHeight
-                    let x = height * timespan / Period + 0.5
-                    let y = width - width * (value - Min) / (Max - Min) + 0.5
-                    where x >= height * (now / Period - 1.1)
+                    let x = width * timespan / Period + 0.5
+                    let y = height - height * (value - Min) / (Max - Min) + 0.5
+                    where x >= width * (now / Period - 1.1)
                     select new Point() { X = x, Y = y });
-                lastWidth = height;
-                lastHeight = width;
+                lastWidth = width;
+                lastHeight = height;
                 // Slides the line left by one full width over Period seconds, so the current time
                 // stays at the right edge. When it finishes, it resets again and never stops.
                 var animate = new DoubleAnimation();
                 animate.Duration = new Duration(TimeSpan.FromSeconds(Period));
-                animate.From = height - height * now / Period;
-                animate.To = height - height * (now + Period) / Period;
+                animate.From = width - width * now / Period;
+                animate.To = width - width * (now + Period) / Period;
                 animate.Completed += (sender2, e2) =>
                 {
                     ResetChart();
