@@ -108,10 +108,10 @@ namespace Zalvazo.WPF_ControlLib
         /// </summary>
         private static void ImageHAlignPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ImageColourRadioButton dependencyObject = (ImageColourRadioButton)d;
+            ImageColourRadioButton source = (ImageColourRadioButton)d;
             HorizontalAlignment oldValue = (HorizontalAlignment)e.OldValue;
             HorizontalAlignment newValue = (HorizontalAlignment)e.NewValue;
-            dependencyObject.OnImageHAlignChanged(oldValue, newValue);
+            source.OnImageHAlignChanged(oldValue, newValue);
         }
 
         private void OnImageHAlignChanged(HorizontalAlignment oldValue, HorizontalAlignment newValue)
@@ -154,10 +154,10 @@ namespace Zalvazo.WPF_ControlLib
 
         private static void ImageVAlignPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ImageColourRadioButton dependencyObject = (ImageColourRadioButton)d;
+            ImageColourRadioButton source = (ImageColourRadioButton)d;
             VerticalAlignment oldValue = (VerticalAlignment)e.OldValue;
             VerticalAlignment newValue = (VerticalAlignment)e.NewValue;
-            dependencyObject.OnImageVAlignChanged(oldValue, newValue);
+            source.OnImageVAlignChanged(oldValue, newValue);
         }
 
         private void OnImageVAlignChanged(VerticalAlignment oldValue, VerticalAlignment newValue)
@@ -204,10 +204,10 @@ namespace Zalvazo.WPF_ControlLib
 
         private static void ImageMarginPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ImageColourRadioButton dependencyObject = (ImageColourRadioButton)d;
+            ImageColourRadioButton source = (ImageColourRadioButton)d;
             Thickness oldValue = (Thickness)e.OldValue;
             Thickness newValue = (Thickness)e.NewValue;
-            dependencyObject.OnImageMarginChanged(oldValue, newValue);
+            source.OnImageMarginChanged(oldValue, newValue);
         }
 
         private void OnImageMarginChanged(Thickness oldValue, Thickness newValue)

@@ -29,10 +29,10 @@ namespace Zalvazo.WPF_ControlLib
         }
         static void YouTubeUrlPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SocialNetworkingLinks my = (SocialNetworkingLinks)d;
-            string col = (string)e.OldValue;
-            string col1 = (string)e.NewValue;
-            my.OnYouTubeChanged(col, col1);
+            SocialNetworkingLinks links = (SocialNetworkingLinks)d;
+            string oldValue = (string)e.OldValue;
+            string newValue = (string)e.NewValue;
+            links.OnYouTubeChanged(oldValue, newValue);
         }
 
          public static readonly DependencyProperty TwitterUrlProperty =
@@ -46,10 +46,10 @@ namespace Zalvazo.WPF_ControlLib
         }
         static void TwitterUrlPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SocialNetworkingLinks my = (SocialNetworkingLinks)d;
-            string col = (string)e.OldValue;
-            string col1 = (string)e.NewValue;
-            my.OnTwitterChanged(col, col1);
+            SocialNetworkingLinks links = (SocialNetworkingLinks)d;
+            string oldValue = (string)e.OldValue;
+            string newValue = (string)e.NewValue;
+            links.OnTwitterChanged(oldValue, newValue);
         }
 
          public static readonly DependencyProperty FacebookUrlProperty =
@@ -63,10 +63,10 @@ namespace Zalvazo.WPF_ControlLib
         }
         static void FacebookUrlPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SocialNetworkingLinks my = (SocialNetworkingLinks)d;
-            string col = (string)e.OldValue;
-            string col1 = (string)e.NewValue;
-            my.OnFacebookChanged(col, col1);
+            SocialNetworkingLinks links = (SocialNetworkingLinks)d;
+            string oldValue = (string)e.OldValue;
+            string newValue = (string)e.NewValue;
+            links.OnFacebookChanged(oldValue, newValue);
         }
 
         /// <summary>

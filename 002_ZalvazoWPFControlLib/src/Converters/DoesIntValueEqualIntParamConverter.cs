@@ -27,12 +27,12 @@ namespace Zalvazo.WPF_ControlLib.Converters
         {
             try
             {
-                Boolean desttValue = System.Convert.ToBoolean(value);
+                Boolean isChecked = System.Convert.ToBoolean(value);
                 Int32 compareValue = System.Convert.ToInt32(parameter);
 
                 // Checking writes the parameter back to the source. Unchecking writes 0, which
                 // acts as "none selected".
-                return desttValue ? compareValue : 0;
+                return isChecked ? compareValue : 0;
 
             }
             catch
