@@ -111,7 +111,7 @@ namespace Zalvazo.WPF_ControlLib
             m_applyContent = Template.FindName(ApplyContentName, this) as UIElement;
             m_resetContent = Template.FindName(ResetContentName, this) as UIElement;
 
-            m_resetToFactoryContent = Template.FindName(ResetToFactoryDefaults, this) as UIElement;
+            m_resetToFactoryContent = Template.FindName(ResetToFactoryDefaultsName, this) as UIElement;
 
             if (m_applyContent == null) { throw new Exception("Unable to find part: PART_Apply"); }
             if (m_resetContent == null) { throw new Exception("Unable to find part: PART_Reset"); }
@@ -186,7 +186,7 @@ namespace Zalvazo.WPF_ControlLib
         # region Members
         private const string ApplyContentName = "PART_Apply";
         private const string ResetContentName = "PART_Reset";
-        private const string ResetToFactoryDefaults = "PART_ResetToFactoryDefaults";
+        private const string ResetToFactoryDefaultsName = "PART_ResetToFactoryDefaults";
 
         private UIElement m_applyContent;
         private UIElement m_resetContent;

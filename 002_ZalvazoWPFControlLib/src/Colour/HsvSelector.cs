@@ -8,8 +8,8 @@ namespace Zalvazo.WPF_ControlLib.Colour
     /// <summary>
     /// Expects a hue slider and an SvSelection in the template; either may be missing.
     /// </summary>
-    [TemplatePart(Name = HsvSelector.m_HueSlider, Type = typeof (Slider))]
-    [TemplatePart(Name = HsvSelector.m_SvSelection, Type = typeof (SvSelection))]
+    [TemplatePart(Name = HsvSelector.m_HueSliderName, Type = typeof (Slider))]
+    [TemplatePart(Name = HsvSelector.m_SvSelectionName, Type = typeof (SvSelection))]
     public class HsvSelector : Control
     {
         /// <summary>
@@ -33,8 +33,8 @@ namespace Zalvazo.WPF_ControlLib.Colour
             remove { RemoveHandler(OnSelectedColourPropertyChangedEvent, value); }
         }
 
-        private const string m_HueSlider = "PART_HueSlider";
-        private const string m_SvSelection = "PART_SvSelection";
+        private const string m_HueSliderName = "PART_HueSlider";
+        private const string m_SvSelectionName = "PART_SvSelection";
         private Slider m_hueSlider;
         private SvSelection m_svselection;
 
@@ -61,7 +61,7 @@ namespace Zalvazo.WPF_ControlLib.Colour
                 m_hueSlider.Loaded -= Event_HueSlider_Loaded;
                 m_hueSlider.ValueChanged -= Event_HueSlider_OnValueChanged;
             }
-            m_hueSlider = GetTemplateChild(m_HueSlider) as Slider;
+            m_hueSlider = GetTemplateChild(m_HueSliderName) as Slider;
             if (m_hueSlider != null)
             {
                 m_hueSlider.ValueChanged += Event_HueSlider_OnValueChanged;
@@ -76,7 +76,7 @@ namespace Zalvazo.WPF_ControlLib.Colour
                 m_svselection.OnHuePropertyChanged -= EventSvselectionColourChange;
                 m_svselection.OnValuePropertyChanged -= EventSvselectionColourChange;
             }
-            m_svselection = GetTemplateChild(m_SvSelection) as SvSelection;
+            m_svselection = GetTemplateChild(m_SvSelectionName) as SvSelection;
             if (m_svselection != null)
             {
                 m_svselection.Loaded += Event_SvSelection_Loaded;

@@ -5,9 +5,9 @@ using System.Windows.Media;
 
 namespace Zalvazo.WPF_ControlLib.Colour
 {
-    [TemplatePart(Name = LedProperties.m_RgbaSlider, Type = typeof(RgbaSliders))]
-    [TemplatePart(Name = LedProperties.m_HsvSelector, Type = typeof(HsvSelector))]
-    [TemplatePart(Name = LedProperties.m_HexTextBox, Type = typeof(ValidatedTextBox))]
+    [TemplatePart(Name = LedProperties.m_RgbaSliderName, Type = typeof(RgbaSliders))]
+    [TemplatePart(Name = LedProperties.m_HsvSelectorName, Type = typeof(HsvSelector))]
+    [TemplatePart(Name = LedProperties.m_HexTextBoxName, Type = typeof(ValidatedTextBox))]
 
     public class LedProperties : Control
     {
@@ -21,9 +21,9 @@ namespace Zalvazo.WPF_ControlLib.Colour
         public static readonly DependencyProperty NewColourProperty =
             DependencyProperty.Register("NewColour", typeof(Color), typeof(LedProperties), new UIPropertyMetadata(Colors.White));
 
-        private const string m_RgbaSlider = "PART_RgbaSlider";
-        private const string m_HsvSelector = "PART_HsvSelector";
-        private const string m_HexTextBox = "PART_HexTextBox";
+        private const string m_RgbaSliderName = "PART_RgbaSlider";
+        private const string m_HsvSelectorName = "PART_HsvSelector";
+        private const string m_HexTextBoxName = "PART_HexTextBox";
 
         private HsvSelector m_hsvSelector;
         private ValidatedTextBox m_hexTextBox;
@@ -54,7 +54,7 @@ namespace Zalvazo.WPF_ControlLib.Colour
                 m_hsvSelector.OnSelectedColourPropertyChanged -= Event_HsvSelector_SelectedColourChanged;
             }
 
-            m_hsvSelector = GetTemplateChild(m_HsvSelector) as HsvSelector;
+            m_hsvSelector = GetTemplateChild(m_HsvSelectorName) as HsvSelector;
             if (m_hsvSelector != null)
             {
                 m_hsvSelector.OnSelectedColourPropertyChanged += Event_HsvSelector_SelectedColourChanged;
@@ -66,7 +66,7 @@ namespace Zalvazo.WPF_ControlLib.Colour
                 m_hexTextBox.TextChanged -= Event_HexTextBox_TextChanged;
 
             }
-            m_hexTextBox = GetTemplateChild(m_HexTextBox) as ValidatedTextBox;
+            m_hexTextBox = GetTemplateChild(m_HexTextBoxName) as ValidatedTextBox;
             if (m_hexTextBox != null)
             {
                 m_hexTextBox.TextChanged += Event_HexTextBox_TextChanged;
