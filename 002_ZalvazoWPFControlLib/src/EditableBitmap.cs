@@ -84,7 +84,7 @@ public sealed class EditableBitmap
         UintColourAsBytes(colour, out red, out green, out blue, out alpha);
         // Clear takes and releases its own lock, so it must not be called between Lock and Unlock.
         m_bitmap.Lock();
-        byte* backBuffer = (byte*)(void*)m_backBuffer;
+        byte* backBuffer = (byte*)m_backBuffer;
         // The loop fills the entire buffer whatever updateRect says; only the region reported to
         // WPF depends on updateRect.
         for (int i = 0; i < m_backBufferSize; )
@@ -114,7 +114,7 @@ public sealed class EditableBitmap
 
         // DrawPixel does not lock; callers wrap drawing in Lock and Unlock so the change is
         // tracked and shown.
-        byte* backBuffer = (byte*)(void*)m_backBuffer;
+        byte* backBuffer = (byte*)m_backBuffer;
         backBuffer[index++] = blue;
         backBuffer[index++] = green;
         backBuffer[index++] = red;
@@ -327,7 +327,7 @@ public sealed class EditableBitmap
         Width = width;
         Height = height;
         //Stride is 32-bits (4 bytes)
-        m_stride = width * 4;
+        m_stride = width * BYTES_PER_PIXEL;
         m_backBufferSize = m_stride * height;
         // A blank and transparent bitmap
         m_bitmapSource = BitmapSource.Create(width, height, 96, 96, PIXEL_FORMAT, null, new byte[m_backBufferSize], m_stride);

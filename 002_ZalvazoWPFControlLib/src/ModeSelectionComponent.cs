@@ -35,7 +35,7 @@ namespace Zalvazo.WPF_ControlLib
       [Category("Mode Selection")]
       public object SelectedItem
       {
-         get { return (object)GetValue(SelectedItemProperty); }
+         get { return GetValue(SelectedItemProperty); }
          set{SetValue(SelectedItemProperty, value);}
       }
       public static readonly DependencyProperty SelectedItemProperty;

@@ -153,13 +153,13 @@ namespace Zalvazo.WPF_ControlLib
             // The steps run back to back. With AnimationSpeed 100, step 1 runs 0–100 ms, step 2
             // runs 100–300 ms and step 3 runs 300–400 ms. Step 2 is twice as long because it
             // crosses twice the distance.
-            m_animation_Step2.BeginTime = new TimeSpan?(TimeSpan.FromMilliseconds(AnimationSpeed));
+            m_animation_Step2.BeginTime = TimeSpan.FromMilliseconds(AnimationSpeed);
             m_animation_Step2.Duration = new Duration(TimeSpan.FromMilliseconds(AnimationSpeed * 2));
             m_animationStoryboard.FillBehavior = FillBehavior.Stop;
             Storyboard.SetTargetName(m_animation_Step2, m_movingImage.Name);
             Storyboard.SetTargetProperty(m_animation_Step2, new PropertyPath(Image.MarginProperty));
 
-            m_animation_Step3.BeginTime = new TimeSpan?(TimeSpan.FromMilliseconds(AnimationSpeed * 3));
+            m_animation_Step3.BeginTime = TimeSpan.FromMilliseconds(AnimationSpeed * 3);
             m_animation_Step3.Duration = new Duration(TimeSpan.FromMilliseconds(AnimationSpeed));
             m_animationStoryboard.FillBehavior = FillBehavior.Stop;
             Storyboard.SetTargetName(m_animation_Step3, m_movingImage.Name);
