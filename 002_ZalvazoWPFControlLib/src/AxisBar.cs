@@ -180,38 +180,38 @@ namespace Zalvazo.WPF_ControlLib
 
         public static void BarVisiblePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            AxisBar AxisBar = (AxisBar)d;
+            AxisBar axisBar = (AxisBar)d;
             bool oldBarVisible = (bool)e.OldValue;
             bool newBarVisible = (bool)e.NewValue;
 
-            AxisBar.OnBarVisibleChanged(oldBarVisible, newBarVisible);
+            axisBar.OnBarVisibleChanged(oldBarVisible, newBarVisible);
         }
 
         public static void MinimumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            AxisBar AxisBar = (AxisBar)d;
+            AxisBar axisBar = (AxisBar)d;
             double oldMinimum = (double)e.OldValue;
             double newMinimum = (double)e.NewValue;
 
-            AxisBar.OnMinimumChanged(oldMinimum, newMinimum);
+            axisBar.OnMinimumChanged(oldMinimum, newMinimum);
         }
 
         public static void MaximumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            AxisBar AxisBar = (AxisBar)d;
+            AxisBar axisBar = (AxisBar)d;
             double oldMaximum = (double)e.OldValue;
             double newMaximum = (double)e.NewValue;
 
-            AxisBar.OnMaximumChanged(oldMaximum, newMaximum);
+            axisBar.OnMaximumChanged(oldMaximum, newMaximum);
         }
 
         public static void ValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            AxisBar AxisBar = (AxisBar)d;
+            AxisBar axisBar = (AxisBar)d;
             double oldValue = (double)e.OldValue;
             double newValue = (double)e.NewValue;
 
-            AxisBar.OnValueChanged(oldValue, newValue);
+            axisBar.OnValueChanged(oldValue, newValue);
         }
 
         #endregion

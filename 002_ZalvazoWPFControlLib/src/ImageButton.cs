@@ -117,10 +117,10 @@ namespace Zalvazo.WPF_ControlLib
         {
             // The cast holds because the property is registered with ImageButton as owner, so WPF
             // only calls this for ImageButton instances.
-            var ImageButton = (ImageButton)d;
+            var imageButton = (ImageButton)d;
             var oldValue = (ImageSource)e.OldValue;
             var newValue = (ImageSource)e.NewValue;
-            ImageButton.OnNormalChanged(oldValue, newValue);
+            imageButton.OnNormalChanged(oldValue, newValue);
         }
 
         protected virtual void OnNormalChanged(ImageSource oldValue, ImageSource newValue)
@@ -149,10 +149,10 @@ namespace Zalvazo.WPF_ControlLib
         /// <summary>ClickedImagePropertyChanged</summary>
         public static void ClickedImagePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var ImageButton = (ImageButton)d;
+            var imageButton = (ImageButton)d;
             var oldValue = (ImageSource)e.OldValue;
             var newValue = (ImageSource)e.NewValue;
-            ImageButton.OnClickedImageChanged(oldValue, newValue);
+            imageButton.OnClickedImageChanged(oldValue, newValue);
         }
 
         protected virtual void OnClickedImageChanged(ImageSource oldValue, ImageSource newValue)
@@ -179,10 +179,10 @@ namespace Zalvazo.WPF_ControlLib
         /// <summary>OverPropertyChanged</summary>
         public static void OverPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var ImageButton = (ImageButton)d;
+            var imageButton = (ImageButton)d;
             var oldValue = (ImageSource)e.OldValue;
             var newValue = (ImageSource)e.NewValue;
-            ImageButton.OnOverChanged(oldValue, newValue);
+            imageButton.OnOverChanged(oldValue, newValue);
         }
 
         protected virtual void OnOverChanged(ImageSource oldValue, ImageSource newValue)
@@ -209,10 +209,10 @@ namespace Zalvazo.WPF_ControlLib
         /// <summary>DisabledPropertyChanged</summary>
         public static void DisabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var ImageButton = (ImageButton)d;
+            var imageButton = (ImageButton)d;
             var oldValue = (ImageSource)e.OldValue;
             var newValue = (ImageSource)e.NewValue;
-            ImageButton.OnDisabledChanged(oldValue, newValue);
+            imageButton.OnDisabledChanged(oldValue, newValue);
         }
 
         protected virtual void OnDisabledChanged(ImageSource oldValue, ImageSource newValue)
@@ -239,10 +239,10 @@ namespace Zalvazo.WPF_ControlLib
         /// <summary>CollapseWhenDisabledPropertyChanged</summary>
         public static void CollapseWhenDisabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var ImageButton = (ImageButton)d;
+            var imageButton = (ImageButton)d;
             var oldValue = (bool)e.OldValue;
             var newValue = (bool)e.NewValue;
-            ImageButton.OnCollapseWhenDisabledChanged(oldValue, newValue);
+            imageButton.OnCollapseWhenDisabledChanged(oldValue, newValue);
         }
 
         /// <summary>
