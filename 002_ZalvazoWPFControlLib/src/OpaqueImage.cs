@@ -47,14 +47,14 @@ public class OpaqueImage : Image
         // One bit per pixel, rounded up by one byte: a 10x10 image needs 100 bits and gets 13
         // bytes.
         m_mask = new byte[m_width * bitmapSource.PixelHeight / 8 + 1];
-        int numPixels = bitmapSource.PixelWidth * bitmapSource.PixelHeight * 4;
-        byte[] pixels = new byte[numPixels];
+        int numBytes = bitmapSource.PixelWidth * bitmapSource.PixelHeight * 4;
+        byte[] pixels = new byte[numBytes];
 
         croppedBitmap.CopyPixels(pixels, bitmapSource.PixelWidth * 4, 0);
         int i = 0;
         // x starts at 3 and steps by 4, so it visits only the alpha bytes. Any nonzero alpha
         // counts as a hit.
-        for (int x = 3; x < numPixels; i++)
+        for (int x = 3; x < numBytes; i++)
         {
             m_mask[i] = 0;
             for (int j = 0; j < 8; j++)
@@ -62,7 +62,7 @@ public class OpaqueImage : Image
                 // Bits fill from the most significant end; past the last pixel, zeros pad the
                 // final byte.
                 m_mask[i] <<= 1;
-                if (x < numPixels)
+                if (x < numBytes)
                 {
                     m_mask[i] |= (byte)(pixels[x] == 0 ? 0 : 1);
                     x += 4;
