@@ -63,7 +63,7 @@ namespace Zalvazo.RATPro
                 // SetFeature result.
                 return -1;
             }
-            return Device.SetFeature(new byte[] {1, 1});
+            return Device.SetFeature(new byte[] { RatProInterface.REPORT_COMMAND, RatProInterface.COMMAND_SAVE });
         }
 
         public void Dispose()

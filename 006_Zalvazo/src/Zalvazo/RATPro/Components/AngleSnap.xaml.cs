@@ -79,7 +79,7 @@ namespace Zalvazo.RATPro.Components
             // index 1.
             byte[] data = new byte[2];
 
-            data[0] = 23;
+            data[0] = RatProInterface.REPORT_ANGLE_SNAP;
             this.SettingReference.Serialize(ref data, 1);
             packets.Add(data);
 

@@ -66,7 +66,7 @@ namespace Zalvazo.RATPro.Components
             // One byte for command 18 plus Size bytes for the levels; with a Size of 8 the packet
             // is 9 bytes long.
             byte[] data = new byte[this.SettingReference.Size +1];
-            data[0] = 18;
+            data[0] = RatProInterface.REPORT_DPI;
             // The levels are written from index 1 so the command byte at index 0 is kept.
             this.SettingReference.Serialize(ref data, 1);
             packets.Add(data);

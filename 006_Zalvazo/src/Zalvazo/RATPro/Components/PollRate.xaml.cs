@@ -63,7 +63,7 @@ namespace Zalvazo.RATPro.Components
             // The packet is three bytes: command 22 at index 0 and two bytes from index 1 for the
             // setting to fill.
             byte[] data = new byte[3];
-            data[0] = 22;
+            data[0] = RatProInterface.REPORT_POLL_RATE;
             this.SettingReference.Serialize(ref data, 1);
             packets.Add(data);
 

@@ -54,7 +54,7 @@ namespace Zalvazo.RATPro.Components
 
             // The report id for power is fixed here, unlike SensorDamping and LiftHeight, which
             // take theirs from FeatureId.
-            packet[0] = 0x10;
+            packet[0] = RatProInterface.REPORT_POWER;
             this.SettingReference.Serialize(ref packet, 1);
             result.Add(packet);
 
