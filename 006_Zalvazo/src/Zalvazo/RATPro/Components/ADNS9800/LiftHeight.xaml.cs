@@ -10,7 +10,7 @@ namespace Zalvazo.RATPro.Components.ADNS9800
     public partial class LiftHeight : UserControl, ICommonSetting
     {
         private const string TEXT_FORMAT = "{0:N1} mm";
-        private ProfileDevice s_profileDevice = null;
+        private ProfileDevice m_profileDevice = null;
 
         public LiftHeight()
         {
@@ -58,10 +58,10 @@ namespace Zalvazo.RATPro.Components.ADNS9800
         /// </summary>
         public ProfileDevice Device
         {
-            private get { return s_profileDevice; }
+            private get { return m_profileDevice; }
             set
             {
-                s_profileDevice = value;
+                m_profileDevice = value;
                 ProfileDeviceUpdated();
             }
         }

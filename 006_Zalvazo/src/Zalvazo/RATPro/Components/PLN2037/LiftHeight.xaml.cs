@@ -15,7 +15,7 @@ namespace Zalvazo.RATPro.Components.PLN2037
         /// <summary>
         /// The connected device, or null; all feature reads and writes use it.
         /// </summary>
-        private ProfileDevice s_profileDevice = null;
+        private ProfileDevice m_profileDevice = null;
 
         /// <summary>
         /// The title shows three decimals, for example 0.350 mm, because the slider moves in steps
@@ -82,10 +82,10 @@ namespace Zalvazo.RATPro.Components.PLN2037
         /// </summary>
         public ProfileDevice Device
         {
-            private get { return s_profileDevice; }
+            private get { return m_profileDevice; }
             set
             {
-                s_profileDevice = value;
+                m_profileDevice = value;
                 ProfileDeviceUpdated();
             }
         }

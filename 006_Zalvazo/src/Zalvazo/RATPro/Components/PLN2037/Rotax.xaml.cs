@@ -12,7 +12,7 @@ namespace Zalvazo.RATPro.Components.PLN2037
         /// <summary>
         /// The connected device, or null.
         /// </summary>
-        private ProfileDevice s_profileDevice = null;
+        private ProfileDevice m_profileDevice = null;
 
         public Rotax()
         {
@@ -68,10 +68,10 @@ namespace Zalvazo.RATPro.Components.PLN2037
         /// </summary>
         public ProfileDevice Device
         {
-            private get { return s_profileDevice; }
+            private get { return m_profileDevice; }
             set
             {
-                s_profileDevice = value;
+                m_profileDevice = value;
                 ProfileDeviceUpdated();
             }
         }

@@ -11,7 +11,7 @@ namespace Zalvazo.RATPro.Components.PLN2037
         /// <summary>
         /// The connected device, or null.
         /// </summary>
-        private ProfileDevice s_profileDevice = null;
+        private ProfileDevice m_profileDevice = null;
         /// <summary>
         /// The reader exists only while the surface-data box is checked.
         /// </summary>
@@ -42,13 +42,13 @@ namespace Zalvazo.RATPro.Components.PLN2037
 
         public ProfileDevice Device
         {
-            private get { return s_profileDevice; }
+            private get { return m_profileDevice; }
             set
             {
                 // Unchecking stops the old device's surface reports and reader before it is
                 // replaced; the box is checked again to read the new one.
                 w_surfaceData.IsChecked = false;
-                s_profileDevice = value;
+                m_profileDevice = value;
                 ProfileDeviceUpdated();
             }
         }

@@ -24,7 +24,7 @@ namespace Zalvazo.RATPro.Components.PMW3310
             this.IsEnabled = false;
         }
 
-        private Zalvazo.Devices.ProfileDevice s_profileDevice;
+        private Zalvazo.Devices.ProfileDevice m_profileDevice;
 
         /// <summary>
         /// Set by the dialog's Cancel button to end the polling thread at its next wait, and
@@ -63,12 +63,12 @@ namespace Zalvazo.RATPro.Components.PMW3310
         {
             private get
             {
-                return this.s_profileDevice;
+                return this.m_profileDevice;
             }
 
             set
             {
-                this.s_profileDevice = value;
+                this.m_profileDevice = value;
                 this.ProfileDeviceUpdated();
             }
         }

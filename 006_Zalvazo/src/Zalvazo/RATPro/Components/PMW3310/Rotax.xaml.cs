@@ -12,7 +12,7 @@ namespace Zalvazo.RATPro.Components.PMW3310
         /// <summary>
         /// The connected device, or null; every read and write below goes through it.
         /// </summary>
-        private ProfileDevice s_profileDevice = null;
+        private ProfileDevice m_profileDevice = null;
 
         /// <summary>
         /// Starts disabled so the control cannot be used until a device is assigned through Device.
@@ -72,10 +72,10 @@ namespace Zalvazo.RATPro.Components.PMW3310
         /// </summary>
         public ProfileDevice Device
         {
-            private get { return s_profileDevice; }
+            private get { return m_profileDevice; }
             set
             {
-                s_profileDevice = value;
+                m_profileDevice = value;
                 ProfileDeviceUpdated();
             }
         }

@@ -11,7 +11,7 @@ namespace Zalvazo.RATPro.Components.PMW3330
     
     public partial class LiftDetection : UserControl, ICommonSetting, ISetting
     {
-        private ProfileDevice s_profileDevice;
+        private ProfileDevice m_profileDevice;
 
         public LiftDetection()
         {
@@ -56,12 +56,12 @@ namespace Zalvazo.RATPro.Components.PMW3330
             {
                 // Assigning the device immediately reads its current lift height, so FeatureId
                 // must already be set.
-                this.s_profileDevice = value;
+                this.m_profileDevice = value;
                 this.ProfileDeviceUpdated(); 
             }
             private get
             {
-                return s_profileDevice; 
+                return m_profileDevice; 
             }
         }
 

@@ -21,7 +21,7 @@ namespace Zalvazo.RATPro.Components.PMW3360
             InitializeComponent();
         }
 
-        private Zalvazo.Devices.ProfileDevice s_profileDevice;
+        private Zalvazo.Devices.ProfileDevice m_profileDevice;
 
         [System.ComponentModel.Category("LiftHeight")]
         public System.Windows.Media.ImageSource DeviceImage
@@ -53,14 +53,14 @@ namespace Zalvazo.RATPro.Components.PMW3360
         {
             private get
             {
-                return this.s_profileDevice;
+                return this.m_profileDevice;
             }
 
             set
             {
                 // Assigning the device immediately reloads the control from it, or disables the
                 // panel when null.
-                this.s_profileDevice = value;
+                this.m_profileDevice = value;
                 this.ProfileDeviceUpdated();
             }
         }
