@@ -69,8 +69,8 @@ namespace Zalvazo.RATPro
 
         // The lock is the device's: its owner is kept by link name, shared by every instance of
         // the process.
-        private static readonly object m_lockSync = new object();
-        private static readonly Dictionary<string, Guid> m_lockOwners = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase);
+        private static readonly object s_lockSync = new object();
+        private static readonly Dictionary<string, Guid> s_lockOwners = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase);
         private ProfileDevice m_profileDevice;
         private byte m_selectedProfile;
         private string m_settingsFile;
@@ -141,8 +141,8 @@ namespace Zalvazo.RATPro
         /// </summary>
         private Guid LockOwner
         {
-            get { Guid owner; m_lockOwners.TryGetValue(LockName, out owner); return owner; }
-            set { m_lockOwners[LockName] = value; }
+            get { Guid owner; s_lockOwners.TryGetValue(LockName, out owner); return owner; }
+            set { s_lockOwners[LockName] = value; }
         }
 
         private string LockName
@@ -199,7 +199,7 @@ namespace Zalvazo.RATPro
         /// </summary>
         public bool LockProfileDevice(Guid owner)
         {
-            lock (m_lockSync)
+            lock (s_lockSync)
             {
                 DateTime end = DateTime.UtcNow.AddMilliseconds(LOCK_TIMEOUT);
                 while (LockOwner != Guid.Empty && LockOwner != owner)
@@ -209,7 +209,7 @@ namespace Zalvazo.RATPro
                     {
                         return false;
                     }
-                    Monitor.Wait(m_lockSync, remaining);
+                    Monitor.Wait(s_lockSync, remaining);
                 }
                 LockOwner = owner;
                 return true;
@@ -221,12 +221,12 @@ namespace Zalvazo.RATPro
         /// </summary>
         public void UnlockProfileDevice(Guid owner)
         {
-            lock (m_lockSync)
+            lock (s_lockSync)
             {
                 if (LockOwner == owner)
                 {
                     LockOwner = Guid.Empty;
-                    Monitor.PulseAll(m_lockSync);
+                    Monitor.PulseAll(s_lockSync);
                 }
             }
         }
