@@ -21,7 +21,7 @@ namespace Zalvazo.RATPro
         /// 255 means there is no slot to restore. An empty m_restoreFilepath means there is no file
         /// to re-upload.
         /// </summary>
-        private byte m_restoreMode = 255;
+        private byte m_restoreSlot = 255;
         private string m_restoreFilepath = string.Empty;
 
         public ProfileLinker(string linksFileName, string profileFolder)
@@ -49,7 +49,7 @@ namespace Zalvazo.RATPro
         protected override void RestoreDevice(HidDevice device)
         {
             // Does nothing unless an earlier FindAndSetProfile recorded a slot or file to restore.
-            if (m_restoreMode == 255 && m_restoreFilepath == string.Empty)
+            if (m_restoreSlot == 255 && m_restoreFilepath == string.Empty)
             {
                 return;
             }
@@ -66,30 +66,30 @@ namespace Zalvazo.RATPro
                     {
                         rat.LockedDeviceInterface.LoadSettings(m_restoreFilepath);
                         Profile profile;
-                        List<byte[]> profilePackets= rat.LockedDeviceInterface.GetProfilePackets(rat.LockedDeviceInterface.ProfileDevice, m_restoreFilepath, m_restoreMode, out profile);
+                        List<byte[]> profilePackets= rat.LockedDeviceInterface.GetProfilePackets(rat.LockedDeviceInterface.ProfileDevice, m_restoreFilepath, m_restoreSlot, out profile);
                         SendProfilePackets(new SendProfileInfo() { 
-                            Args = new ProfileUploadedEventArgs(rat.LockedDeviceInterface.ProfileDevice, m_restoreMode, m_restoreFilepath, profile.Name),
+                            Args = new ProfileUploadedEventArgs(rat.LockedDeviceInterface.ProfileDevice, m_restoreSlot, m_restoreFilepath, profile.Name),
                             ChangeToSlot = true, 
                             Device = rat.LockedDeviceInterface.ProfileDevice, 
                             Packets = profilePackets });
 
-                        m_restoreMode = 255;
+                        m_restoreSlot = 255;
                         m_restoreFilepath = string.Empty;
                     }
-                    else if (m_restoreMode != 255)
+                    else if (m_restoreSlot != 255)
                     {
                         // If the original profile was a default one or had no file, its slot is
                         // cleared. Otherwise the device is just switched back to the original
                         // slot.
                         if (m_restoreDefaultProfile)
                         {
-                            rat.LockedDeviceInterface.ClearProfile(m_restoreMode);
+                            rat.LockedDeviceInterface.ClearProfile(m_restoreSlot);
                         }
                         else
                         {
-                            RatProInterface.SetSelectedProfile(rat.LockedDeviceInterface.ProfileDevice, m_restoreMode);
+                            RatProInterface.SetSelectedProfile(rat.LockedDeviceInterface.ProfileDevice, m_restoreSlot);
                         }
-                        m_restoreMode = 255;
+                        m_restoreSlot = 255;
                         m_restoreDefaultProfile = false;
                     }
                 }
@@ -127,10 +127,10 @@ namespace Zalvazo.RATPro
                     m_restoreFilepath = string.Empty;
 
                     // get the current profile that the device is set to. We need to reset the profile back to this.
-                    RatProInterface.GetSelectedProfile(device, out m_restoreMode);
+                    RatProInterface.GetSelectedProfile(device, out m_restoreSlot);
 
                     Profile linkProfile;
-                    List<byte[]> profilePackets = rat.LockedDeviceInterface.GetProfilePackets(device, filename, m_restoreMode, out linkProfile);
+                    List<byte[]> profilePackets = rat.LockedDeviceInterface.GetProfilePackets(device, filename, m_restoreSlot, out linkProfile);
 
                     // check to see if the Id is on the device already in the 3 slots.
                     Guid foundId = Guid.Empty;
@@ -143,7 +143,7 @@ namespace Zalvazo.RATPro
                         foundId = rat.LockedDeviceInterface.GetProfileId(loop);
 
                         // If we're on the restore profile... get the id..
-                        if (loop == m_restoreMode)
+                        if (loop == m_restoreSlot)
                         {
                             restoreProfileId = foundId;
                         }
@@ -163,7 +163,7 @@ namespace Zalvazo.RATPro
                     if (!foundProfile)
                     {
                         // Get the current profile (We're restoring to this profile in the event we upload a new profile)
-                        // m_restoreMode is already set to what the profile device was set to, but we just need to
+                        // m_restoreSlot is already set to what the profile device was set to, but we just need to
                         // know if it's the default profile or not.
                         if (restoreProfileId == Guid.Empty)
                         {
@@ -180,7 +180,7 @@ namespace Zalvazo.RATPro
                         {
                             Device = device,
                             Packets = profilePackets,
-                            Args = new ProfileUploadedEventArgs(device, m_restoreMode, filename, linkProfile.Name),
+                            Args = new ProfileUploadedEventArgs(device, m_restoreSlot, filename, linkProfile.Name),
                             ChangeToSlot = true
                         });
                     }
@@ -212,7 +212,7 @@ namespace Zalvazo.RATPro
                     // must already be built.
                     lockedDevice.LockedDeviceInterface.LoadSettings(path);
                     Profile loadedProfile;
-                    lockedDevice.LockedDeviceInterface.GetProfilePackets(lockedDevice.LockedDeviceInterface.ProfileDevice, path, m_restoreMode, out loadedProfile);
+                    lockedDevice.LockedDeviceInterface.GetProfilePackets(lockedDevice.LockedDeviceInterface.ProfileDevice, path, m_restoreSlot, out loadedProfile);
 
                     if (currentProfileId == loadedProfile.Id)
                     {
