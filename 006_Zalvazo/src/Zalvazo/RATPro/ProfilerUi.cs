@@ -255,10 +255,9 @@ namespace Zalvazo.RATPro
 
         private void SendProfilePackets(SendProfileInfo info)
         {
-            ParameterizedThreadStart ts = Thread_SendProfilePackets;
             // Upload runs on its own thread so the UI stays responsive while feature reports are
             // written.
-            new Thread(ts).Start(info);
+            new Thread(Thread_SendProfilePackets).Start(info);
         }
 
         private void UpdateProfileText(params object[] args)

@@ -218,8 +218,7 @@ namespace Zalvazo.RATPro.Components.PMW3310
 
             // Polling runs on a background thread because ShowDialog below blocks the UI thread
             // until the dialog closes.
-            Thread t = new Thread(this.Thread_DetectCalibration);
-            t.Start();
+            new Thread(this.Thread_DetectCalibration).Start();
 
             this.m_calibrationDialog.ShowDialog();
             // Removing a newly constructed delegate still detaches the handler because delegate
