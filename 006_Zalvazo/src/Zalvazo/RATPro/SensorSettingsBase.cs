@@ -199,9 +199,9 @@ namespace Zalvazo.RATPro
                 // 10-byte chunk becomes a 13-byte packet.
                 data = new byte[buffer.Length + 3];
 
-                data[0] = (byte)1;
-                data[1] = (byte)6;
-                data[2] = (byte)1;
+                data[0] = 1;
+                data[1] = 6;
+                data[2] = 1;
                 
                 for (int loop = 0; loop < buffer.Length; ++loop)
                 {

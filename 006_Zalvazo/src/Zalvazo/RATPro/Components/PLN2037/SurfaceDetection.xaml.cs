@@ -95,7 +95,7 @@ namespace Zalvazo.RATPro.Components.PLN2037
         private void SetSurfaceDetection()
         {
             // Dynamic is used when neither button is checked.
-            Zalvazo.Devices.Sensors.PLN2037.SurfaceDistance.Modes value = Zalvazo.Devices.Sensors.PLN2037.SurfaceDistance.Modes.Dynamic;;
+            Zalvazo.Devices.Sensors.PLN2037.SurfaceDistance.Modes value = Zalvazo.Devices.Sensors.PLN2037.SurfaceDistance.Modes.Dynamic;
 
             if (w_dynamic.IsChecked == true)
             {
