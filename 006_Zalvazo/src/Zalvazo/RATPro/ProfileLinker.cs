@@ -299,7 +299,7 @@ namespace Zalvazo.RATPro
             PR("Sending packets");
             foreach (byte[] packet in info.Packets)
             {
-                // Packets are sent in list order, which is the order ToFeatureBlock built them in.
+                // Packets are sent in list order, which is the order GetProfilePackets built them in.
                 // The slot switch and the uploaded event come only after every packet is sent.
                 info.Device.SetFeature(packet);
             }

@@ -17,7 +17,7 @@ namespace Zalvazo.RATPro
     {
         #region Member Variables
         /// <summary>
-        /// This constant is not referenced by the code shown here.
+        /// Nothing uses this constant.
         /// </summary>
         private const int WAIT_TIMEOUT = 1000;
         private readonly Threading m_threadHelper = new Threading();
