@@ -110,25 +110,25 @@ namespace Zalvazo.RATPro
                     DirectorySearch(d);
                 }
 
-                string[] files1 = Directory.GetFiles(directory, "*.lnk");
+                string[] shortcutFiles = Directory.GetFiles(directory, "*.lnk");
 
-                foreach (string f in files1)
+                foreach (string f in shortcutFiles)
                 {
                     // A new COM object is created for each shortcut and released in the finally
                     // blocks below. CreateShortcut on it reads the .lnk file's target.
                     dynamic shell = Activator.CreateInstance(Type.GetTypeFromCLSID(Guid.Parse("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
                     try
                     {
-                        var shrtct = shell.CreateShortcut(f);
+                        var shortcut = shell.CreateShortcut(f);
                         try
                         {
                             // A shortcut's target is searched like a subfolder, so profiles
                             // reached through it go into the same table.
-                            DirectorySearch(shrtct.TargetPath);
+                            DirectorySearch(shortcut.TargetPath);
                         }
                         finally
                         {
-                            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shrtct);
+                            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(shortcut);
                         }
                     }
                     finally
