@@ -24,7 +24,7 @@ namespace Zalvazo.RATPro.Components.PMW3310
             this.IsEnabled = false;
         }
 
-        private Zalvazo.Devices.ProfileDevice s_profileDevice;
+        private Zalvazo.Devices.ProfileDevice m_profileDevice;
 
         /// <summary>
         /// Set by the dialog's Cancel button to end the polling thread at its next wait, and
@@ -63,12 +63,12 @@ namespace Zalvazo.RATPro.Components.PMW3310
         {
             private get
             {
-                return this.s_profileDevice;
+                return this.m_profileDevice;
             }
 
             set
             {
-                this.s_profileDevice = value;
+                this.m_profileDevice = value;
                 this.ProfileDeviceUpdated();
             }
         }
@@ -218,8 +218,7 @@ namespace Zalvazo.RATPro.Components.PMW3310
 
             // Polling runs on a background thread because ShowDialog below blocks the UI thread
             // until the dialog closes.
-            Thread t = new Thread(this.Thread_DetectCalibration);
-            t.Start();
+            new Thread(this.Thread_DetectCalibration).Start();
 
             this.m_calibrationDialog.ShowDialog();
             // Removing a newly constructed delegate still detaches the handler because delegate
