@@ -9,7 +9,6 @@ namespace Zalvazo.Devices
     /// </summary>
     public class HidDeviceReader : IDisposable
     {
-        private const int WaitTimeout = 258;
         private readonly HidDevice m_device;
         private Thread m_thread;
         private volatile bool m_running;
@@ -88,7 +87,7 @@ namespace Zalvazo.Devices
                         handler(this, new HidDataEventArgs(data));
                     }
                 }
-                else if (m_device.LastError != WaitTimeout)
+                else if (m_device.LastError != NativeMethods.Kernel32.WAIT_TIMEOUT)
                 {
                     // The device is gone or the handle was closed.
                     break;

@@ -210,8 +210,8 @@ namespace Zalvazo.Devices
             internal static extern bool WinUsb_SetPipePolicy(IntPtr interfaceHandle, byte pipeId, POLICY_TYPE policyType,
                 uint valueLength, [MarshalAs(UnmanagedType.U1)] ref bool value);
 
-            [DllImport("winusb.dll", EntryPoint = "WinUsb_SetPipePolicy", SetLastError = true)]
-            internal static extern bool WinUsb_SetPipePolicy1(IntPtr interfaceHandle, byte pipeId, POLICY_TYPE policyType,
+            [DllImport("winusb.dll", SetLastError = true)]
+            internal static extern bool WinUsb_SetPipePolicy(IntPtr interfaceHandle, byte pipeId, POLICY_TYPE policyType,
                 uint valueLength, ref uint value);
 
             [DllImport("winusb.dll", SetLastError = true)]

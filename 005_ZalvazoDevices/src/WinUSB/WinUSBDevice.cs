@@ -73,8 +73,6 @@ namespace Zalvazo.Devices.WinUSB
                 bResult = InitializeDevice(DeviceHandleAsync, ref m_handle, ref m_deviceInfo, PipeTimeout);
             }
 
-            int error = 0;
-            error = Marshal.GetLastWin32Error();
             return bResult;
         }
 
@@ -148,29 +146,29 @@ namespace Zalvazo.Devices.WinUSB
 
                     // Holds the IN pipe id: the bulk pipe by default, the interrupt pipe when
                     // asked.
-                    byte bulkOutPipeID = m_deviceInfo.BulkInPipe;
+                    byte inPipeID = m_deviceInfo.BulkInPipe;
                     if (type == PipeType.Interrupt)
                     {
-                        bulkOutPipeID = m_deviceInfo.InterruptInPipe;
+                        inPipeID = m_deviceInfo.InterruptInPipe;
                     }
 
                     if (useTimeout)
                     {
-                        uint test;
+                        uint ignored;
                         NativeOverlapped lpOverlapped = new NativeOverlapped();
                         {
                             lpOverlapped = new NativeOverlapped();
-                            ManualResetEvent ar = new ManualResetEvent(false);
-                            lpOverlapped.EventHandle = ar.SafeWaitHandle.DangerousGetHandle();
+                            ManualResetEvent done = new ManualResetEvent(false);
+                            lpOverlapped.EventHandle = done.SafeWaitHandle.DangerousGetHandle();
 
                             // The return value is ignored. An overlapped call normally returns
                             // false with ERROR_IO_PENDING, and completion is seen through the
                             // event.
-                            NativeMethods.WinUSB.WinUsb_ReadPipe(m_handle, bulkOutPipeID, lpBuffer, (UInt32)(data.Length), out test, &lpOverlapped);
+                            NativeMethods.WinUSB.WinUsb_ReadPipe(m_handle, inPipeID, lpBuffer, (UInt32)(data.Length), out ignored, &lpOverlapped);
 
                             // Index 0 means the transfer completed, 1 means an abort was
                             // requested, and WaitTimeout means ReadTimeout ran out.
-                            switch (WaitHandle.WaitAny(new WaitHandle[] { ar, m_abortRead }, ReadTimeout))
+                            switch (WaitHandle.WaitAny(new WaitHandle[] { done, m_abortRead }, ReadTimeout))
                             {
                                 case 0:
                                     if (NativeMethods.WinUSB.WinUsb_GetOverlappedResult(m_handle, ref lpOverlapped, out recievedBytes, true) == true)
@@ -208,7 +206,7 @@ namespace Zalvazo.Devices.WinUSB
                     }
                     else
                     {
-                        if (NativeMethods.WinUSB.WinUsb_ReadPipe(m_handle, bulkOutPipeID, lpBuffer, (UInt32)(data.Length), out recievedBytes, null) == true)
+                        if (NativeMethods.WinUSB.WinUsb_ReadPipe(m_handle, inPipeID, lpBuffer, (UInt32)(data.Length), out recievedBytes, null) == true)
                         {
                             bResult = true;
                         }
@@ -239,39 +237,39 @@ namespace Zalvazo.Devices.WinUSB
             bool bResult = false;
             bytesWritten = 0;
 
-            uint bytesWritten2;
-            uint bytesWritten3 = 0;
+            uint ignored;
+            uint writtenBytes = 0;
 
-            byte bulkInPipeID = m_deviceInfo.BulkOutPipe;
+            byte outPipeID = m_deviceInfo.BulkOutPipe;
             if (type == PipeType.Interrupt)
             {
-                bulkInPipeID = m_deviceInfo.InterruptOutPipe;
+                outPipeID = m_deviceInfo.InterruptOutPipe;
             }
 
             if (useTimeout)
             {
-                ManualResetEvent ar = new ManualResetEvent(false);
+                ManualResetEvent done = new ManualResetEvent(false);
                 NativeOverlapped lpOverlapped = new NativeOverlapped();
                 // The raw event handle must stay valid until GetOverlappedResult or CancelIo has
                 // finished with the OVERLAPPED structure.
-                lpOverlapped.EventHandle = ar.SafeWaitHandle.DangerousGetHandle();
+                lpOverlapped.EventHandle = done.SafeWaitHandle.DangerousGetHandle();
 
                 int waitResult;
                 unsafe
                 {
                     fixed (byte* ptrBuffer = &data[index])
                     {
-                        NativeMethods.WinUSB.WinUsb_WritePipe(m_handle, bulkInPipeID, ptrBuffer, (uint)length, out bytesWritten2, &lpOverlapped);
+                        NativeMethods.WinUSB.WinUsb_WritePipe(m_handle, outPipeID, ptrBuffer, (uint)length, out ignored, &lpOverlapped);
                         // The wait happens inside the fixed block, so the buffer stays pinned
                         // while the device may still be reading it.
-                        waitResult = WaitHandle.WaitAny(new WaitHandle[] { ar, m_abortWrite }, WriteTimeout);
+                        waitResult = WaitHandle.WaitAny(new WaitHandle[] { done, m_abortWrite }, WriteTimeout);
 
                         // An abort or timeout cancels the transfer and waits for it to end here,
                         // before the buffer is unpinned and the OVERLAPPED goes away.
                         if (waitResult != 0)
                         {
                             NativeMethods.Kernel32.CancelIo(DeviceHandleAsync);
-                            NativeMethods.Kernel32.GetOverlappedResult(DeviceHandleAsync, ref lpOverlapped, out bytesWritten3, true);
+                            NativeMethods.Kernel32.GetOverlappedResult(DeviceHandleAsync, ref lpOverlapped, out writtenBytes, true);
                         }
                     }
                 }
@@ -280,13 +278,13 @@ namespace Zalvazo.Devices.WinUSB
                 {
                     case 0:
                         {
-                            if (NativeMethods.Kernel32.GetOverlappedResult(DeviceHandleAsync, ref lpOverlapped, out bytesWritten3, true) == false)
+                            if (NativeMethods.Kernel32.GetOverlappedResult(DeviceHandleAsync, ref lpOverlapped, out writtenBytes, true) == false)
                             {
                                 PR("Write: Failed NativeMethods.GetOverlappedResult: ErrorNo: " + base.LastError);
                             }
                             else
                             {
-                                bytesWritten = (int)bytesWritten3;
+                                bytesWritten = (int)writtenBytes;
                                 bResult = true;
                             }
                             break;
@@ -308,13 +306,13 @@ namespace Zalvazo.Devices.WinUSB
                     {
                         // The offset is applied to the pinned pointer, and a negative index counts
                         // as 0.
-                        if (NativeMethods.WinUSB.WinUsb_WritePipe(m_handle, bulkInPipeID, ptrBuffer + (index > 0 ? index : 0), (uint)length, out bytesWritten3, null) == false)
+                        if (NativeMethods.WinUSB.WinUsb_WritePipe(m_handle, outPipeID, ptrBuffer + (index > 0 ? index : 0), (uint)length, out writtenBytes, null) == false)
                         {
                             PR("Write Failed: ErrorNo: " + base.LastError + "\n");
                         }
                         else
                         {
-                            bytesWritten = (int)bytesWritten3;
+                            bytesWritten = (int)writtenBytes;
                             bResult = true;
                         }
                     }
@@ -463,8 +461,7 @@ namespace Zalvazo.Devices.WinUSB
         {
             try
             {
-                bool result = NativeMethods.WinUSB.WinUsb_SetPipePolicy(winUsbHandle, pipeId, policyType, 1, ref value);
-                return result;
+                return NativeMethods.WinUSB.WinUsb_SetPipePolicy(winUsbHandle, pipeId, policyType, 1, ref value);
             }
             catch (System.AccessViolationException)
             {
@@ -481,8 +478,7 @@ namespace Zalvazo.Devices.WinUSB
         {
             try
             {
-                bool result = NativeMethods.WinUSB.WinUsb_SetPipePolicy1(winUsbHandle, pipeId, policyType, 4, ref value);
-                return result;
+                return NativeMethods.WinUSB.WinUsb_SetPipePolicy(winUsbHandle, pipeId, policyType, 4, ref value);
 
             }
             catch (System.AccessViolationException)
