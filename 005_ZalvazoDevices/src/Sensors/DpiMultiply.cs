@@ -27,8 +27,7 @@ namespace Zalvazo.Devices.Sensors
         /// </summary>
         static public ushort Deserialize(byte[] data, int start)
         {
-            ushort extra = data[start];
-            return extra;
+            return data[start];
         }
 
         public void Serialize(ref byte[] data, int index)

@@ -120,12 +120,12 @@ namespace Zalvazo.Devices.Sensors
         /// </summary>
         static public void Deserialize(byte[] data, int start, int dpiStep, ref DpiValue value)
         {
-            UInt16 dpi1 = (UInt16)((data[start] << 8) | data[start + 1]);
-            UInt16 dpi2 = (UInt16)((data[start + 2] << 8) | data[start + 3]);
+            UInt16 x = (UInt16)((data[start] << 8) | data[start + 1]);
+            UInt16 y = (UInt16)((data[start + 2] << 8) | data[start + 3]);
             value.Linked = (data[start + 4] & 1) > 0;
             // Example: 32 units with step 50 gives 1600. Products above 65535 wrap when cast.
-            value.XAxis = (UInt16)(dpi1 * dpiStep);
-            value.YAxis = (UInt16)(dpi2 * dpiStep);
+            value.XAxis = (UInt16)(x * dpiStep);
+            value.YAxis = (UInt16)(y * dpiStep);
         }
 
         public void Copy(DpiValue value)
@@ -149,7 +149,7 @@ namespace Zalvazo.Devices.Sensors
         /// </summary>
         public override int GetHashCode()
         {
-            return (UInt16)XAxis ^ (UInt16)YAxis ^ (UInt16)(Linked == true ? 1 : 0);
+            return XAxis ^ YAxis ^ (UInt16)(Linked == true ? 1 : 0);
         }
 
         public virtual void Serialize(ref byte[] data, int start, int dpiStep)

@@ -8,13 +8,13 @@ namespace Zalvazo.Devices.Sensors
 		/// Each subclass passes its own limits; the defaults describe a placeholder with zero
 		/// range.
 		/// </summary>
-		public SensorBase( string name = "NoSensor", int max = 0, int min = 0, int step = 0, bool canAxesSpit = true )
+		public SensorBase( string name = "NoSensor", int max = 0, int min = 0, int step = 0, bool canAxesSplit = true )
 		{
 			Name		 = name;
 			DpiMaximum		 = max;
 			DpiMinimum		 = min;
 			DpiStep			 = step;
-			CanAxesSplit	 = canAxesSpit;
+			CanAxesSplit	 = canAxesSplit;
 		}
 
 		public object[] Settings { get; protected set; }

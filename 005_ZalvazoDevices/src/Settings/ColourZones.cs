@@ -11,7 +11,7 @@ namespace Zalvazo.Devices.Settings
     {
         public UInt16 Size
         {
-            get { return (UInt16)(Count * 3); }
+            get { return (UInt16)(Count * Colour.SIZE); }
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace Zalvazo.Devices.Settings
             foreach (Colour colour in values)
             {
                 Colour.Serialize(ref data, index, colour.Values);
-                index += 3;
+                index += Colour.SIZE;
             }
         }
 
@@ -42,7 +42,7 @@ namespace Zalvazo.Devices.Settings
                 c.Values = Colour.Deserialize(data, index);
                 values.Add(c);
 
-                index += 3;
+                index += Colour.SIZE;
             }
             return values;
         }

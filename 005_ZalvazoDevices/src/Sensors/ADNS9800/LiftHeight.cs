@@ -41,7 +41,7 @@ namespace Zalvazo.Devices.Sensors.ADNS9800
         {
             // Rounds rather than truncating, so 0.9 serializes to 3 even with floating-point
             // error. The maximum of 3.0 gives 10.
-            data[start] = (byte)Math.Round( liftHeight / 0.3 );
+            data[start] = (byte)Math.Round( liftHeight / STEP_VALUE );
         }
 
         public static double Deserialize( byte[] data, int start )

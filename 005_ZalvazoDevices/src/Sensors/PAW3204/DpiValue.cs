@@ -8,7 +8,7 @@ namespace Zalvazo.Devices.Sensors.PAW3204
 		public DpiValue() {}
 
 		public DpiValue( DpiValue origonal )
-			: base( (Sensors.DpiValue) origonal )
+			: base( origonal )
 		{ }
 
 		public DpiValue( ushort x, ushort y, bool linked )
@@ -53,7 +53,7 @@ namespace Zalvazo.Devices.Sensors.PAW3204
 		{
 			// Code 0, and any code not listed, reads back as 600, which pairs with code 0 on
 			// write.
-			ushort dpi = (ushort) 600;
+			ushort dpi = 600;
 
 			// Only the low byte of the X pair is read; the Y bytes and the changed flag are
 			// ignored.

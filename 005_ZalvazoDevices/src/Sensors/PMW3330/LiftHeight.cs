@@ -39,7 +39,7 @@ namespace Zalvazo.Devices.Sensors.PMW3330
 			if ( value == LiftHeight.Distance.Unset )
 				throw new InvalidOperationException( "LiftHeight is unset" );
 				
-			data[start] = (byte)((ushort)value); 
+			data[start] = (byte)value; 
         }
 		//
 		// Description: Deserializes the data in the array

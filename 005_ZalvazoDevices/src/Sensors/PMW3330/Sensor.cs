@@ -13,7 +13,7 @@ namespace Zalvazo.Devices.Sensors.PMW3330
         public const int DPI_MAXIMUM = 7200;
         public const int DPI_STEP = 50;
 
-        public Sensor() : base( "PMW3330", DPI_MAXIMUM, DPI_MINIMUM, DPI_STEP, true )
+        public Sensor() : base( NAME, DPI_MAXIMUM, DPI_MINIMUM, DPI_STEP, true )
         {
             PollRate = new PollRate();
             DpiValues = new DpiValues( DPI_STEP );

@@ -25,7 +25,7 @@ namespace Zalvazo.Devices.Sensors.PMW3385
         {
             byte value = data[start];
             // A set top bit means a negative angle stored in two's complement.
-            if (((byte)Convert.ToUInt16(0x80) &  value) > 0)
+            if ((0x80 & value) > 0)
             {
                 // The negative value is recovered by inverting and adding one, e.g. 0xF6 becomes
                 // 0x09 then 10, and -10 is returned.

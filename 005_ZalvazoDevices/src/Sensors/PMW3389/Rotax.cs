@@ -32,7 +32,7 @@ namespace Zalvazo.Devices.Sensors.PMW3389
 			if ((b & 0x80) > 0)
 			{
 				b = (byte)~b;
-				b = ++b;
+				b += 1;
 				rtn = b * -1;
 			}
 			else
