@@ -81,7 +81,7 @@ namespace Zalvazo.Devices
                 // not missed.
                 m_burnableDevices = new DeviceList(FirmwareBurningDevice.InterfaceGuid);
 
-                RegisterForBurnableDeviveEvents();
+                RegisterForBurnableDeviceEvents();
 
                 // On failure, stop listening so a late arrival does not start an upload.
                 if (flam.SwitchToFirmwareBurningDevice() == false)
@@ -150,7 +150,7 @@ namespace Zalvazo.Devices
             }
         }
 
-        void RegisterForBurnableDeviveEvents()
+        void RegisterForBurnableDeviceEvents()
         {
             if (m_burnableDevices != null)
             {
@@ -313,20 +313,20 @@ namespace Zalvazo.Devices
             {
                 string strVid;
                 string strPid;
-                string temp;
+                string header;
 
                 // A new reader is built after the seek because the old one may still hold buffered
                 // data from an earlier read.
                 if (stream.BaseStream.CanSeek)
                 {
-                    (stream).BaseStream.Seek(0, SeekOrigin.Begin);
+                    stream.BaseStream.Seek(0, SeekOrigin.Begin);
                     stream = new StreamReader(stream.BaseStream);
                 }
 
-                temp = stream.ReadLine();
+                header = stream.ReadLine();
 
-                strVid = temp.Substring(4, 4);
-                strPid = temp.Substring(8, 4);
+                strVid = header.Substring(4, 4);
+                strPid = header.Substring(8, 4);
 
                 vid = ushort.Parse(strVid, NumberStyles.HexNumber);
                 pid = ushort.Parse(strPid, NumberStyles.HexNumber);

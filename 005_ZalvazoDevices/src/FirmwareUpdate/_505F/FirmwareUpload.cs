@@ -68,9 +68,9 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
                     stream = new StreamReader(stream.BaseStream);
                 }
 
-                string s3 = stream.ReadLine();
-                string vidstr = s3.Substring(4, 4);
-                string pidstr = s3.Substring(8, 4);
+                string header = stream.ReadLine();
+                string vidstr = header.Substring(4, 4);
+                string pidstr = header.Substring(8, 4);
 
                 vid = UInt16.Parse(vidstr, NumberStyles.HexNumber);
                 pid = UInt16.Parse(pidstr, NumberStyles.HexNumber);
@@ -124,7 +124,7 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
                 // The device list starts listening before the switch command is sent, so a burning
                 // device that appears quickly is not missed.
                 m_burnableDevices = new DeviceList( FirmwareBurningDevice.InterfaceGuid );
-                this.RegisterForBurnableDeviveEvents();
+                this.RegisterForBurnableDeviceEvents();
                 
                 if (ff.SwitchToFirmwareBurningDevice())
                 {
@@ -177,7 +177,7 @@ namespace Zalvazo.Devices.FirmwareUpdate._505F
             }
         }
 
-        private void RegisterForBurnableDeviveEvents()
+        private void RegisterForBurnableDeviceEvents()
         {
             if (m_burnableDevices != null)
             {
