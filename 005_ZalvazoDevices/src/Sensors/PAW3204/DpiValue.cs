@@ -23,24 +23,24 @@ namespace Zalvazo.Devices.Sensors.PAW3204
 		//				dpi step	 - What range of numbers to serialize.
 		public static void Serialize( ref byte[] data, int start, int dpiStep, DpiValue value )
 		{
-			byte _dpi = 0;
+			byte code = 0;
 
 			// Only XAxis is encoded, and this sensor always has linked axes. Any value not listed,
 			// including 600, stays as code 0.
 			switch( value.XAxis )
 			{
-				case 800:  _dpi = 1; break;
-				case 1000: _dpi = 2; break;
-				case 1200: _dpi = 3; break;
-				case 1600: _dpi = 4; break;
+				case 800:  code = 1; break;
+				case 1000: code = 2; break;
+				case 1200: code = 3; break;
+				case 1600: code = 4; break;
 			}
 
             // Codes are at most 4, so the high bytes are always zero. Bytes 0..1 carry X, bytes
             // 2..3 carry Y, and the array needs at least 5 bytes from start.
-            data[start]     = (byte)((_dpi >> 8) & 0xFF);
-            data[start + 1] = (byte)(_dpi        & 0xFF);
-            data[start + 2] = (byte)((_dpi >> 8) & 0xFF);
-			data[start + 3] = (byte)(_dpi		 & 0xFF);
+            data[start]     = (byte)((code >> 8) & 0xFF);
+            data[start + 1] = (byte)(code        & 0xFF);
+            data[start + 2] = (byte)((code >> 8) & 0xFF);
+			data[start + 3] = (byte)(code		 & 0xFF);
 			data[start + 4] = 1; // encode if changed
 		}
 		//
