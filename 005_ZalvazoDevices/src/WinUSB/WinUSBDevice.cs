@@ -1,7 +1,6 @@
 using System;
 
 using Microsoft.Win32.SafeHandles;
-using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace Zalvazo.Devices.WinUSB

@@ -1,5 +1,3 @@
-using System;
-
 namespace Zalvazo.Devices.Sensors.PMW3385
 {
     public class Rotax
