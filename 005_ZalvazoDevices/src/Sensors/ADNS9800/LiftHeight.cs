@@ -27,8 +27,8 @@ namespace Zalvazo.Devices.Sensors.ADNS9800
         public static double GetValidLiftHeightValue( double value )
         {
             value = Math.Round( value, 2 );
-            ushort temp = (ushort)(value / STEP_VALUE);
-            value = temp * STEP_VALUE;
+            ushort steps = (ushort)(value / STEP_VALUE);
+            value = steps * STEP_VALUE;
 
             // Clamps to 0.3..3.0 after snapping, so 0 becomes 0.3.
             if ( value > MAXIMUM ) value = MAXIMUM;// prevent out of spec values
