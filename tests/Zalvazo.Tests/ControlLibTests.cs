@@ -19,9 +19,9 @@ namespace Zalvazo.Tests
         public void EveryStyledControlHasAStyleWithItsParts()
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "002_ZalvazoWPFControlLib")))
+            while (!Directory.Exists(Path.Combine(dir.FullName, "Zalvazo.WPF_ControlLib")))
                 dir = dir.Parent;
-            string lib = Path.Combine(dir.FullName, "002_ZalvazoWPFControlLib");
+            string lib = Path.Combine(dir.FullName, "Zalvazo.WPF_ControlLib");
             XDocument theme = XDocument.Load(Path.Combine(lib, "Themes", "Generic.xaml"));
             XNamespace x = "http://schemas.microsoft.com/winfx/2006/xaml";
             Dictionary<string, string[]> styles = theme.Root.Elements()
